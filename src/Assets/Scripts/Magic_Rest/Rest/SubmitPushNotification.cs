@@ -1,0 +1,68 @@
+using UnityEngine;
+
+namespace LanlaTix
+{
+		public class SubmitPushNotification : NetworkRequest
+		{
+				//We need the access token in order to process every request
+	
+				private string _accessToken;
+		
+				public SubmitPushNotification (REST restType, string url, string accessToken, bool needToken = true) : base (restType, url, needToken)
+				{
+						//Initialized fields for every rest
+						_accessToken = accessToken;
+				}
+		
+				protected override void Initialize ()
+				{
+						//Enter the rest api field here
+						AddField ("platform", Constants.PLATFORM);
+						AddField ("deviceId", NetworkCommunication.Instance.GetUniqueIdentifier ());
+						AddField ("token", _accessToken);
+						AddField ("notificationToken", PlayerProfile.notificationString);
+						Debug.Log ("deviceId = " + NetworkCommunication.Instance.GetUniqueIdentifier ());
+						Debug.Log ("notificationToken" + PlayerProfile.notificationString);
+				}
+
+				//When the call comes back with a 200 OK
+				protected override void ResponseStatus200 ()
+				{
+						//	_responseCode serves as a subset custom response code. The response code is placed in rest service.
+					
+						//For example we give different response code to User name taken (1), Password wrong (2), E-mail taken (3)
+					
+						//This checks if the response is the first one.
+						if (_responseCode == 0) {
+								//We use the once call succeed to to succeed the call
+								if (OnCallSucceed != null) {
+										OnCallSucceed (_restType, _responseData);
+								}
+						} else {
+								RetryCall ();
+						}
+				}
+		
+				//Response Status 412 Precondition Failed (response from the rest server when the request fails)
+				protected override void ResponseStatus412 ()
+				{
+						RetryCall ();
+				}
+		
+				//Response Status failed (response from the rest server when the request fails)
+				protected override void ResponseStatusFailed ()
+				{
+						if (OnCallFailed != null) {
+								OnCallFailed (_restType, false);
+						}
+				}
+		
+				//When there is no internet and the game can't call the rest service
+				protected override void ResponseStatusNoInternet ()
+				{
+						if (OnCallFailed != null) {
+								OnCallFailed (_restType, false);
+						}
+				}
+		}
+}

@@ -1,0 +1,98 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+public class ForgotPassword : Panel
+{
+	public Button backButton;
+	public Button submitButton;
+
+	public InputField email;
+
+	private string _email;
+	
+	#region implemented abstract members of Panel
+	public override void Init ()
+	{
+		base.Init ();
+		_panelType = PANEL.FORGOT;
+	}
+
+	public override void OnPanelReady ()
+	{
+		base.OnPanelReady ();
+	}
+	#endregion
+
+	public override void AddListeners()
+	{
+		base.AddListeners();
+		backButton.onClick.AddListener(ClickBackButton);
+		submitButton.onClick.AddListener(ClickSubmit);
+	}
+
+	public override void RemoveListeners()
+	{
+		backButton.onClick.RemoveAllListeners();
+		submitButton.onClick.RemoveAllListeners();
+	}
+
+	protected override void UpdateConnection()
+	{
+		if (_isConnect)
+		{
+			if (!NetworkCommunication.Instance.registered)
+			{
+				LoginManager.Instance.LoginApp(()=>NetworkCommunication.Instance.ResetPasswordWithEmail(_email));
+			}
+			else
+			{
+				NetworkCommunication.Instance.ResetPasswordWithEmail(_email);	
+			}
+			
+		}
+		else
+		{
+			ForegroundManager.Instance.OpenPopupSpecial(POPUP.NO_INTERNET, Constants.GetSpecialInfo("no_internet"), null, null, null, null, TextAnchor.UpperCenter);
+		}
+	}
+
+	private void ClickBackButton()
+	{
+		ForegroundManager.Instance.PlayTouchEffectBackwardSound();
+		OpenPanel (PANEL.LOGIN_EMAIL);
+	}
+
+	private void ClickSubmit()
+	{
+		ForegroundManager.Instance.PlayTouchEffectForwardSound();
+		if (email.text != string.Empty)
+		{
+			if (ValidateEmail(email.text))
+			{
+				_email = email.text;
+				Debug.Log("Succeed");
+
+				if (NetworkCommunication.Instance.isOnline)
+				{
+					NetworkCommunication.Instance.ResetPasswordWithEmail(_email);
+				}
+				else
+				{
+					NetworkCommunication.Instance.CheckConnection();
+				}
+			}
+			else
+			{
+				Debug.Log("Failed need correct form of email");
+				ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_invalid"), null, null, null, null, TextAnchor.UpperCenter);
+			}
+
+		}
+		else
+		{
+			Debug.Log("Failed need to put all info");
+			ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_invalid"), null, null, null, null, TextAnchor.UpperCenter);
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+namespace DB
+{
+    public class Blocks : Database<Block>
+    {
+    }
+
+    [Serializable]
+    public class Block : Data
+    {
+        [SerializeField]
+        private Sprite sprite;
+
+        public Sprite Sprite { get { return sprite; } }
+    }
+
+    public class Characters : Database<Character>
+    {}
+
+    [Serializable]
+    public class Character : Data
+    {
+        [SerializeField]
+        private Animator prefab;
+
+        public Animator Prefab { get { return prefab; } }
+    }
+
+}
