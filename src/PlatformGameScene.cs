@@ -179,6 +179,8 @@ public class PlatformGameScene : Scene
 
     void OnDisable()
     {
+        NetworkCommunication.OnConnection -= CheckConnection;
+        NetworkCommunication.OnLoginGameFinished -= OnLoginGameFinished;
         ShowForegroundFade(_foregroundDefaultAlpha);
     }
 

@@ -111,7 +111,7 @@ public abstract class Scene : MonoBehaviour
     /// <param name="data">Data.</param>
     public void VersionCheckComplete(string data)
     {
-        NetworkCommunication.OnGetProductInfo -= ReceivedProductInfo;
+        NetworkCommunication.OnCheckVersion -= VersionCheckComplete;
         NetworkCommunication.OnGetBundleVersion += GetAssetBundle;
         NetworkCommunication.Instance.GetAssetBundle();
     }

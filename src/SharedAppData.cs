@@ -36,14 +36,14 @@ public class SharedAppData
 	public string Name = "null";
 	public bool FacebookUser = false;
  
-	public LanlaTix.UserInfo userInfoData = null;
-	public LanlaTix.UserRefInfo userRefInfoData = null;
-	public LanlaTix.UserDailyInfo userDailyInfoData = null;
+	public LanlaTix.UserInfo userInfoData;
+	public LanlaTix.UserRefInfo userRefInfoData;
+	public LanlaTix.UserDailyInfo userDailyInfoData;
 	
 	//internal variables
-	private LanlaTix.UserInfo _serverUserInfoData = null;
-	private LanlaTix.UserRefInfo _serverUserRefInfoData = null;
-	private LanlaTix.UserDailyInfo _serverUserDailyInfoData = null;
+	private LanlaTix.UserInfo _serverUserInfoData;
+	private LanlaTix.UserRefInfo _serverUserRefInfoData;
+	private LanlaTix.UserDailyInfo _serverUserDailyInfoData;
 	
 	private Dictionary<string, int> _userChallenges = new Dictionary<string, int>();
 	public Dictionary<string, int> UserChallengesData

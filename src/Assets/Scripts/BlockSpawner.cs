@@ -240,7 +240,7 @@ public class BlockSpawner : Singleton<BlockSpawner>
             Singleton<PlayerController>.Instance.Rigidbody2D.angularVelocity = 0f;
             Singleton<PlayerController>.Instance.invincible = false;
             Singleton<PlayerController>.Instance.canJump = true;
-            Singleton<PlayerController>.Instance.lastLanded = transform.position;
+            Singleton<PlayerController>.Instance.lastLanded = Singleton<PlayerController>.Instance.transform.position;
             movingBlock = null;
             restacks++;
             speedIncrease.EncryptedVariable = (speedIncrease.GetDecryptedFloat + SPEED_INCREASE_INTERVAL).ToString();

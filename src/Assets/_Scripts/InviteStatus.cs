@@ -59,7 +59,6 @@ public class InviteStatus : Panel
             return;
         }
         ForegroundManager.Instance.PlayTouchEffectBackwardSound();
-        ForegroundManager.Instance.ShowLoader(true);
         string encryptValue = TALNETRO.Encryption.Encrypt("<encryption-code-word>", "<encryption-password>", Constants.CASH_DATA.CashConstantTicket);
         string convertedTickets = TALNETRO.Conversion.AddCommas(Constants.CASH_DATA.CashConstantTicket);        
         string convertedAmounts = string.Format("{0:0.00}", Constants.CASH_DATA.CashConstantAmount);
@@ -74,6 +73,7 @@ public class InviteStatus : Panel
                 }
                 else
                 {
+                    ForegroundManager.Instance.ShowLoader(true);
                     NetworkCommunication.Instance.TransferCash(encryptValue);                   
                 }
             }

@@ -9,6 +9,12 @@ public static class Constants
     public const string KEY_1 = "ENCRYPTION_KEY_1_PLACEHOLDER";
     public const string KEY_2 = "ENCRYPTION_KEY_2_PLACEHOLDER";
     public const string OFF_LINE_ENCRYPT = "OFFLINE_KEY_PLACEHOLDER";
+    // Key pairs of the ticket values (StripPanel, NetworkCommunication) and the offline cache file.
+    public const string UNIQUE_CODE = "UNIQUE_CODE_PLACEHOLDER";
+    public const string PASSCODE = "PASSCODE_PLACEHOLDER";
+    public const string SECURITY_NAME_KEY = "SECURITY_NAME_KEY_PLACEHOLDER";
+    public const string SECURITY_KEY = "SECURITY_KEY_PLACEHOLDER";
+    public const string FILENAME = "bigtime-offline";
     // Key for encrypting the levels on characters for unlocking.
     public const string CHARACTER_KEY_1 = "CHARACTER_SALT_PLACEHOLDER";
     public const string CHARACTER_KEY_2 = "ENCRYPTION_KEY_1_PLACEHOLDER";

@@ -146,7 +146,7 @@ public class InGameUI : BoosterImageUpdate
             if (!PlatformPanelManager.Instance.CheckTutorial())
             {
                 ForegroundManager.Instance.PlayTouchEffectForwardSound();
-                if ((PlatformPanelManager.Instance.currentScene == SCENE.GAME) && (PanelManager.Instance.type == PanelManager.PanelType.NONE) && !PlatformPanelManager.Instance.GameIsAlreadyOver)
+                if ((PlatformPanelManager.Instance.currentScene == SCENE.GAME) && (PanelManager.Instance.type == PANEL.NONE) && !PlatformPanelManager.Instance.GameIsAlreadyOver)
                 {
                     PlatformPanelManager.Instance.Pause(true);
                 }
@@ -156,7 +156,7 @@ public class InGameUI : BoosterImageUpdate
             if (!SceneManager.Instance.CheckTutorial())
             {
                 ForegroundManager.Instance.PlayTouchEffectForwardSound();
-                if (SceneManager.Instance.currentScene == SCENE.GAME && (PanelManager.Instance.type == PanelManager.PanelType.NONE))
+                if (SceneManager.Instance.currentScene == SCENE.GAME && (PanelManager.Instance.type == PANEL.NONE))
                 {
                     Debug.Log(" SceneManager.Instance.GameIsAlreadyOver " + SceneManager.Instance.GameIsAlreadyOver);
 

@@ -91,7 +91,7 @@ namespace LanlaTix
 			}
 			else if (_responseCode == 3)
             {
-                string message = Constants.GetSimpleInfo("err_no_pot");
+                DialogInfo message = Constants.GetSimpleInfo("err_no_pot");
                 
                 ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, message, null, null,
                     // ok
@@ -158,7 +158,7 @@ namespace LanlaTix
             }
             else if (_responseCode == 1)
             {
-                string message = Constants.GetSpecialInfo("version_available");
+                DialogInfo message = Constants.GetSpecialInfo("version_available");
 
                 ForegroundManager.Instance.OpenPopupSpecial(POPUP.VERSION_AVAILABLE, message, null, null,
                     // ok
@@ -191,7 +191,7 @@ namespace LanlaTix
                 string version = Encryption.Encrypt("YOUR_ENCRYPTION_PASSWORD", "YOUR_ENCRYPTION_SALT", "1.0.2");
                 PlayerPrefs.SetString("ttup", version);
 
-                string message = Constants.GetSpecialInfo("version_need");
+                DialogInfo message = Constants.GetSpecialInfo("version_need");
 
                 ForegroundManager.Instance.OpenPopupSpecial(POPUP.VERSION_NEED, message, null, null,
                     // update
@@ -313,7 +313,7 @@ namespace LanlaTix
 
         private void FailedRequest()
         {
-            string message = Constants.GetSimpleInfo("err_request");
+            DialogInfo message = Constants.GetSimpleInfo("err_request");
 
             ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, message, null, null,
                 // ok
@@ -578,7 +578,7 @@ namespace LanlaTix
 
         private void FailedRequest()
         {
-            string message = Constants.GetSimpleInfo("err_request");
+            DialogInfo message = Constants.GetSimpleInfo("err_request");
 
             ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, message, null, null,
                 // ok
@@ -639,7 +639,7 @@ namespace LanlaTix
 
         private void FailedRequest()
         {
-            string message = Constants.GetSimpleInfo("err_request");
+            DialogInfo message = Constants.GetSimpleInfo("err_request");
 
             ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, message, null, null,
                 // ok
@@ -700,7 +700,7 @@ namespace LanlaTix
 
         private void FailedRequest()
         {
-            string message = Constants.GetSimpleInfo("err_request");
+            DialogInfo message = Constants.GetSimpleInfo("err_request");
 
             ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, message, null, null,
                 // ok

@@ -27,6 +27,7 @@ public class TalnetroAdForeground : MonoBehaviour
 
     public void Show()
     {
+        gameObject.SetActive(true);
         Color tmp = Color.black;
         tmp.a = _startAlpha;
         backOverlay.color = tmp;

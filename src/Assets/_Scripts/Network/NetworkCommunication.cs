@@ -15,7 +15,7 @@ public class NetworkCommunication
     public const string WINNERS_DOMAIN = "https://www.games.example";
     public const string LIVE_SERVER = "https://rest.games.example";
     public const string TEST_LOCAL_HOST = "http://localhost:8080";
-    public static readonly string _currenServer = LIVE_SERVER;
+    public static readonly string _currenServer = Environment.GetEnvironmentVariable("TALNETRO_SERVER") ?? LIVE_SERVER;
 
     public static event Action<bool, REST> OnConnection;
 

@@ -9,6 +9,7 @@ using System.Security;
 using SmartLocalization;
 using LanlaTix;
 using Facebook.Unity;
+using Analytics = UnityEngine.Analytics;
 
 public class SceneManager : MonoBehaviour
 {

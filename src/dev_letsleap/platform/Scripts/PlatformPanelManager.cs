@@ -300,7 +300,7 @@ public class PlatformPanelManager : MonoBehaviour {
                 OfflineCache.Instance.Save("bigtime-offline");
 				// Pause when player outside
 				if (!ForegroundManager.Instance.isLoading && !ForegroundManager.Instance.isPopupShow && _currentscene == SCENE.GAME && _gameScene != null && 
-                    PanelManager.Instance.type == PANEL_TYPE.INGAME && !IsSlot && !_gameIsAlreadyOver) {
+                    PanelManager.Instance.type == PANEL.NONE && !IsSlot && !_gameIsAlreadyOver) {
 					Pause(GameIsTheFocus);
 				}
 			}
@@ -433,7 +433,7 @@ public class PlatformPanelManager : MonoBehaviour {
 		return false;
 	}
 	public void CheckFirstTimeTutorial () {
-		if (_currentscene == SCENE.GAME && _gameScene != null) {
+		if (_currentscene == SCENE.MAIN && _scene != null) {
 			_scene.CheckFirstTimeTutorial();
 		} else {
 			SwitchScene(SCENE.MAIN);
@@ -948,7 +948,7 @@ public class PlatformPanelManager : MonoBehaviour {
 		if (_challenges == null || _challenges.Count == 0) {
 			return;
 		}
-		AudioManager.Play("Audio/SFX/Shell/Challenge complete");
+		AudioManager.Play("Audio/SFX/Shell/Challenge complete", SoundType.SFX);
 
 		switch (_currentGameInfo.Id) {
 			case GameId.BubblingAbyss:

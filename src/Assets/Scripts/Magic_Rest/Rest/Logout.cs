@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALNETRO;
-using TALNETRO.Android;
 
 namespace LanlaTix
 {

@@ -121,7 +121,7 @@ public class TalnetroMiniGameManager : MonoBehaviour {
             _TutorialComplete = PlayerPrefs.GetInt("BigTimeInGameTutorial" + PlatformPanelManager.Instance.gameInfo.IdAsString, 0) == 1 ? true : false;
         }
 
-        if (!_backgroundMusicPath.Equals(string.Empty)) {
+        if (_backgroundMusicPath.Equals(string.Empty)) {
             _backgroundMusicPath = "GameSounds/Background";
         }
 
@@ -141,7 +141,7 @@ public class TalnetroMiniGameManager : MonoBehaviour {
             ScoreText.text = "0";
         }
 
-        if (!_backgroundMusicPath.Equals(string.Empty)) {
+        if (_backgroundMusicPath.Equals(string.Empty)) {
             _backgroundMusicPath = "GameSounds/Background";
         }
 

@@ -61,7 +61,7 @@ public class Bank : Panel {
 
 			ForegroundManager.Instance.PlayFlyTicketToBank(start, ()=>{
 				long depositValue = Encryption.DecryptLong(KEY, IV, _amount);
-				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplayNoParticle(-depositValue, isEarned: true);
+				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplayNoParticle(-depositValue, ignoreBoosters: true);
 				BankContent.UpdateBankTickets(true, _amount, false);
 
 				long v = amount - depositValue;
@@ -83,7 +83,7 @@ public class Bank : Panel {
 
 			ForegroundManager.Instance.PlayFlyTicketToStripBar(new Vector3[]{start}, ()=>{
 				long withdrawValue = Encryption.DecryptLong(KEY, IV, _amount);
-				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplay(withdrawValue, isEarned: true);
+				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplay(withdrawValue, ignoreBoosters: true);
 				BankContent.UpdateBankTickets(false, _amount, true);
 
 				long v = amount + withdrawValue;

@@ -231,6 +231,7 @@ public class StripPanel : MonoBehaviour {
 			return;
 		}
 
+		bool wasOffline = !_isOnline && isConnect;
 		_isOnline = isConnect;
 
 		PlatformDebugConsole.Print("UpdateConnection PlayerProfile.Name = " + PlayerProfile.Name);
@@ -246,7 +247,6 @@ public class StripPanel : MonoBehaviour {
 				if (!Pots.Instance.AllowDraws || Pots.Instance.CurrentPot.PotId == null) {
 					NetworkCommunication.Instance.GetActivePots ();
 				} else {
-					bool wasOffline = !_isOnline && !(_isOnline == isConnect);
 					if (!_isFirstTime && wasOffline) {
 						NetworkCommunication.Instance.GetCurrentCountDown ();
 						NetworkCommunication.Instance.GetAverageTicketAmt ();
@@ -536,6 +536,7 @@ public class StripPanel : MonoBehaviour {
 
 	IEnumerator WaitForReferral (string[] fbids, long people, long tickets) {
 		_count = fbids.Length;
+		_failedCount = 0;
 		_tickets = tickets;
 		_people = people;
 		_friendsInstallUpdate = fbids.Length;

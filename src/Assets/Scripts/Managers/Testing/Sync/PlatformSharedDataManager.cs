@@ -145,7 +145,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 		}
 		PlatformDebugConsole.Print("*** DANA PLATFORMSHAREDDATAMANAGER SAVING!!!!");
 		string text = string.Empty;
-		if (_currentUserAppData != null)
+		if (_currentUserAppData != null || _sharedAppDataList != null)
 		{
 			text = text + _currentUserID + string.Empty + _masterDataSeparator;
 		}
@@ -338,6 +338,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 
 	public bool ReceivedDailyToday()
 	{
+		if (_currentUserAppData == null) return false;
 		PlatformDebugConsole.Print("**** DANA last daily received at " + _currentUserAppData.LastDayBoostReceived);
 		string value = DateTime.UtcNow.ToString("yyyy-MM-dd");
 		if (value != _currentUserAppData.LastDayBoostReceived)

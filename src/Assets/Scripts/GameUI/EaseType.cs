@@ -1,0 +1,8 @@
+namespace TALNETRO
+{
+	public enum EaseType
+	{
+		In,
+		Out
+	}
+}

@@ -1,0 +1,5 @@
+public enum ROBOT_POS
+{
+	BOTTOM_LEFT,
+	BOTTOM_RIGHT
+}

@@ -1,0 +1,8 @@
+namespace LanlaTix
+{
+	public class AppRegistration
+	{
+		public string appId;
+		public string token;
+	}
+}

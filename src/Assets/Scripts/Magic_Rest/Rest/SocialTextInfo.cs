@@ -1,0 +1,8 @@
+namespace LanlaTix
+{
+	public class SocialTextInfo
+	{
+		public string name;
+		public string text;
+	}
+}

@@ -1,0 +1,8 @@
+namespace LanlaTix
+{
+	public class TextInfo
+	{
+		public SocialTextInfo[] dtext;
+		public MessageTextInfo[] umessages;
+	}
+}

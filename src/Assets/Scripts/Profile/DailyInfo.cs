@@ -1,0 +1,7 @@
+namespace LanlaTix
+{
+	public struct DailyInfo
+	{
+		public int multiplier;
+	}
+}

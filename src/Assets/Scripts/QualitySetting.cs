@@ -1,0 +1,9 @@
+namespace TALNETRO
+{
+	public enum QualitySetting
+	{
+		LOW,
+		MEDIUM,
+		HIGH
+	}
+}

@@ -1,0 +1,8 @@
+public enum ENCRYPTTYPE
+{
+	DOUBLE,
+	FLOAT,
+	INT,
+	LONG,
+	STRING
+}

@@ -1,0 +1,6 @@
+public enum SoundType
+{
+	MUSIC,
+	SFX,
+	VO
+}

@@ -1,0 +1,6 @@
+public enum CONTACT_TYPE
+{
+	SMS,
+	phone = SMS,
+	EMAIL
+}

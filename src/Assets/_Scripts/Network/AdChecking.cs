@@ -1,0 +1,7 @@
+namespace LanlaTix
+{
+	public class AdChecking
+	{
+		public string typeName;
+	}
+}

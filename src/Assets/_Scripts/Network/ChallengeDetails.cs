@@ -1,0 +1,8 @@
+namespace LanlaTix
+{
+	public class ChallengeDetails
+	{
+		public string eventName;
+		public int times;
+	}
+}

@@ -1,0 +1,4 @@
+public enum EVENT_TYPE
+{
+	START
+}

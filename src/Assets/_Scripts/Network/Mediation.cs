@@ -1,0 +1,6 @@
+namespace LanlaTix
+{
+	public class Mediation
+	{
+	}
+}

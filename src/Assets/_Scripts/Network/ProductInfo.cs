@@ -1,0 +1,9 @@
+namespace LanlaTix
+{
+	public class ProductInfo
+	{
+		public float scoreEventFactor;
+		public long time;
+		public string talnetroAdIdData;
+	}
+}

@@ -1,0 +1,8 @@
+public enum TUTORIAL_TYPE
+{
+	NONE,
+	TAP,
+	DRAG,
+	RELEASE,
+	MARKER
+}

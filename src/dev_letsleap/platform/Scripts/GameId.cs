@@ -1,0 +1,20 @@
+public enum GameId
+{
+	BeamingBoxes,
+	BubblingAbyss,
+	ChronoCombine,
+	CreationStation,
+	DepthDodge,
+	DynamicDash,
+	GalacticGateways,
+	GustyGrove,
+	KineticConsole,
+	MiniGame,
+	OuterOrbit,
+	RoverRanger,
+	SimpleStrider,
+	Slot001,
+	TerraRova,
+	ThrustVector,
+	TotalRecall
+}
