@@ -31,6 +31,7 @@ namespace Host
 					continue;
 				if (line == "quit")
 					break;
+				Console.WriteLine("== " + line);
 				string reply = Run(line);
 				if (reply != null)
 				{

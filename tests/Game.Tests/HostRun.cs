@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	// Runs the app from its start (the host program) with commands on stdin, against one game-server
+	// stand-in on loopback shared by every test; each session has its own data folder (a fresh device).
+	public sealed class HostRun
+	{
+		static readonly GameServer.Server Server = GameServer.Server.Start();
+
+		public readonly string Data = Path.Combine(Path.GetTempPath(), "talnetro-test-" + Guid.NewGuid().ToString("N"));
+
+		// Starts the app, sends the commands and "quit", and returns what it printed.
+		public string Run(params string[] commands)
+		{
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false
+			};
+			start.Environment["TALNETRO_DATA"] = Data;
+			start.Environment["TALNETRO_SERVER"] = Server.Url;
+			using (Process p = Process.Start(start))
+			{
+				p.ErrorDataReceived += (s, e) => { };
+				p.BeginErrorReadLine();
+				foreach (string c in commands)
+					p.StandardInput.WriteLine(c);
+				p.StandardInput.WriteLine("quit");
+				string output = p.StandardOutput.ReadToEnd();
+				Assert.True(p.WaitForExit(120000), "the app did not end");
+				return output;
+			}
+		}
+
+		// The screen printed after the last command.
+		public static string Last(string output)
+		{
+			int i = output.LastIndexOf("\n== ", StringComparison.Ordinal);
+			return i < 0 ? output : output.Substring(i + 1);
+		}
+	}
+}
