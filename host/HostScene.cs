@@ -51,6 +51,8 @@ namespace Host
 			GameObject platform = Root("PlatformPanelManager");
 			PlatformPanelManager ppm = platform.AddComponent<PlatformPanelManager>();
 			ppm.GameUIScene.AddComponent<GameUIController>();
+			ppm.GameUIScene.SetActive(false);
+			ppm.MainUIScene.SetActive(false);
 			ppm.gameToLoad = new GameInfo { Id = GameId.MiniGame, IdAsString = "GameLetsLeap", GameName = "LetsLeap",
 				ScoreEventID = "eid_1969_v1_2", CharacterBonusEvent = "eid_1969_v1_1" };
 			platform.SetActive(true);
@@ -79,6 +81,8 @@ namespace Host
 		{
 			GameObject canvas = Root(Constants.FOREGROUND);
 			Transform t = canvas.transform;
+			canvas.AddComponent<ForegroundManager>();
+			FillAppFields(canvas, 0);
 			ProgressLoader progress = Part<ProgressLoader>(Part<Transform>(t, "Loading"), "ProgressLoader");
 			progress.transform.parent.gameObject.AddComponent<Loading>().progressLoader = progress;
 			StripPanel strip = Part<StripPanel>(t, "StripPanel");
@@ -96,7 +100,6 @@ namespace Host
 			Part<StaticPopup>(t, "NewTutorialPopup").type = POPUP.NEW_TUTORIAL;
 			Part<StaticPopup>(t, "CharacterInfoPopup").type = POPUP.CHARACTER_INFO;
 			Part<PopupInvite>(t, "PopupInvite");
-			canvas.AddComponent<ForegroundManager>();
 			FillAppFields(canvas, 0);
 			return canvas;
 		}

@@ -13,6 +13,9 @@ namespace Game.Tests
 	{
 		static readonly GameServer.Server Server = GameServer.Server.Start();
 
+		// Where the app finds its game server (a test may point it at a closed port).
+		public string ServerUrl = Server.Url;
+
 		public readonly string Data = Path.Combine(Path.GetTempPath(), "talnetro-test-" + Guid.NewGuid().ToString("N"));
 
 		// Starts the app, sends the commands and "quit", and returns what it printed.
@@ -26,7 +29,7 @@ namespace Game.Tests
 				UseShellExecute = false
 			};
 			start.Environment["TALNETRO_DATA"] = Data;
-			start.Environment["TALNETRO_SERVER"] = Server.Url;
+			start.Environment["TALNETRO_SERVER"] = ServerUrl;
 			using (Process p = Process.Start(start))
 			{
 				p.ErrorDataReceived += (s, e) => { };
