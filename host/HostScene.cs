@@ -41,7 +41,7 @@ namespace Host
 			GameObject managers = Root("Managers");
 			foreach (Type t in new[] { typeof(AudioManager), typeof(TimeManager), typeof(PlatformSharedDataManager), typeof(PushManager),
 				typeof(OneSignalManager), typeof(TalnetroAdsManager), typeof(FacebookManager), typeof(SoomlaManager), typeof(TapResearchManager),
-				typeof(PlatformOfferRewardsManager), typeof(LoadManagers) })
+				typeof(PlatformOfferRewardsManager), typeof(LoadManagers), typeof(TwitterManager) })
 				managers.AddComponent(t);
 			managers.SetActive(true);
 
@@ -53,6 +53,7 @@ namespace Host
 			ppm.GameUIScene.AddComponent<GameUIController>();
 			ppm.GameUIScene.SetActive(false);
 			ppm.MainUIScene.SetActive(false);
+			BuildDailyBonusScene(ppm);
 			ppm.gameToLoad = new GameInfo { Id = GameId.MiniGame, IdAsString = "GameLetsLeap", GameName = "LetsLeap",
 				ScoreEventID = "eid_1969_v1_2", CharacterBonusEvent = "eid_1969_v1_1" };
 			platform.SetActive(true);
@@ -74,10 +75,107 @@ namespace Host
 			foregroundPanel.transform.SetParent(canvas.transform);
 			Part<GameFadeAnimation>(foregroundPanel.transform, "GameForegroundFade");
 			FillAppFields(canvas, 0);
+			BuildMoneyPanels(canvas);
+			BuildGameIcons(canvas);
+			BuildLanguageButton(canvas.GetComponentInChildren<LanguagePanel>(true));
+			BuildFreeStuff(canvas);
 			return canvas;
 		}
 
-		static GameObject BuildForeground()
+		// The free-stuff list: one button per way to earn tickets (Facebook invite/share/like/connect, Twitter follow/tweet).
+		static void BuildFreeStuff(GameObject canvas)
+		{
+			FreePanelContent content = Part<FreePanelContent>(canvas.GetComponentInChildren<FreeStuff>(true).transform, "FreePanelContent");
+			content.gameObject.AddComponent<RectTransform>();
+			string[] names = { "invite50Button", "followTwitterButton", "tweetButton", "likeFacebookButton", "shareFacebookButton", "connectFacebookButton" };
+			FreeButton.TYPE[] types = { FreeButton.TYPE.INVITE_50, FreeButton.TYPE.FOLLOW_TWEET, FreeButton.TYPE.TWEET, FreeButton.TYPE.LIKE_FB,
+				FreeButton.TYPE.SHARE_FB, FreeButton.TYPE.CONNECT_FB };
+			content.freeButtons = new FreeButton[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				GameObject item = new GameObject(names[i]);
+				item.transform.SetParent(content.transform);
+				item.AddComponent<Button>();
+				content.freeButtons[i] = item.AddComponent<FreeButton>();
+				content.freeButtons[i].ButtonType = types[i];
+			}
+		}
+
+		// The daily bonus scene's prefab (instantiated on SCENE.DAILY): the bonus control with its multiplier and collect button.
+		static void BuildDailyBonusScene(PlatformPanelManager ppm)
+		{
+			GameObject prefab = ppm.DailyBonusScenePrefab;
+			prefab.transform.SetParent(null);
+			prefab.SetActive(false);
+			prefab.AddComponent<dailyBonusControl>();
+			Resources.Register("Prefab/DailyBonusScene", prefab);
+			prefab.SetActive(true);
+		}
+
+		// LanguagePanel's ButtonLanguage is a prefab: a Button with an Image and a child Text.
+		static void BuildLanguageButton(LanguagePanel panel)
+		{
+			GameObject prefab = panel.ButtonLanguage;
+			prefab.transform.SetParent(null);
+			prefab.SetActive(false);
+			prefab.AddComponent<Image>();
+			prefab.AddComponent<Button>();
+			Part<Text>(prefab.transform, "Text");
+			Resources.Register("Prefab/UI/ButtonLanguage", prefab);
+			prefab.SetActive(true);
+		}
+
+		// The game's play button under the game icons of the first-tutorial and game-selection panels.
+		static void BuildGameIcons(GameObject canvas)
+		{
+			foreach (SpriteFade icons in new[] { canvas.GetComponentInChildren<FTTutorialPanel>(true).GameIcons, canvas.GetComponentInChildren<GameSelection>(true).GameIcons })
+			{
+				PlayGameButton play = Part<PlayGameButton>(icons.transform, "playGameButton");
+				play.GameName = GameId.MiniGame;
+				play.gameObject.AddComponent<Button>().onClick.AddListener(play.ClickButton);
+			}
+		}
+
+		// What the bank, wallet, invite and charity panels hold in the scene beyond their serialized fields.
+		static void BuildMoneyPanels(GameObject canvas)
+		{
+			Bank bank = canvas.GetComponentInChildren<Bank>(true);
+			foreach (Button b in new[] { bank.N100, bank.N1K, bank.N10K })
+				b.gameObject.AddComponent<Image>();
+			Transform tiers = Part<Transform>(bank.BankContent.transform, "Tickets");
+			for (int i = 1; i <= 7; i++)
+				Part<Transform>(tiers, "Tickets" + i);
+
+			// Each wallet toggle shows its tab (wired in the inspector); the two toggles are a group.
+			InviteStatus wallet = canvas.GetComponentInChildren<InviteStatus>(true);
+			ToggleGroup group = wallet.gameObject.AddComponent<ToggleGroup>();
+			GameObject referralItem = Register<ReferralItem>("Prefab/ReferralItem");
+			ReferralItem row = referralItem.GetComponent<ReferralItem>();
+			row.userImage.transform.SetParent(Part<Transform>(referralItem.transform, "Picture"));
+			foreach (KeyValuePair<Toggle, INVITE_STATUS> tab in new[] { new KeyValuePair<Toggle, INVITE_STATUS>(wallet.earnedButton, INVITE_STATUS.EARN),
+				new KeyValuePair<Toggle, INVITE_STATUS>(wallet.pendingButton, INVITE_STATUS.PENDING) })
+			{
+				InviteStatusToggle list = Part<InviteStatusToggle>(wallet.transform, tab.Value == INVITE_STATUS.EARN ? "EarnedTab" : "PendingTab");
+				list.type = tab.Value;
+				list.gameObject.SetActive(false);
+				list.gameObject.AddComponent<VerticalLayoutGroup>();
+				FillAppFields(list.gameObject, 0);
+				list.content.referralItemPrefab = referralItem;
+				tab.Key.onValueChanged.AddListener(list.gameObject.SetActive);
+				tab.Key.group = group;
+			}
+
+			ContactLists contacts = canvas.GetComponentInChildren<ContactLists>(true);
+			contacts.content.gameObject.AddComponent<VerticalLayoutGroup>();
+			GameObject contactButton = Register<ButtonContactName>("Prefab/ContactButton");
+			contactButton.AddComponent<Button>().image = contactButton.AddComponent<Image>();
+			Part<Text>(contactButton.transform, "Name");
+			contacts.contactBtnPrefab = contactButton;
+			InviteButtons invite = canvas.GetComponentInChildren<InviteButtons>(true);
+			invite.layoutGroup.gameObject.AddComponent<VerticalLayoutGroup>();
+		}
+
+		public static GameObject BuildForeground()
 		{
 			GameObject canvas = Root(Constants.FOREGROUND);
 			Transform t = canvas.transform;
@@ -114,7 +212,7 @@ namespace Host
 			Register<AutoActiveParticle>("TALNETRO/Particle/Booster_Glow");
 		}
 
-		static void Register<T>(string path) where T : Component
+		static GameObject Register<T>(string path) where T : Component
 		{
 			GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			prefab.SetActive(false);
@@ -122,6 +220,7 @@ namespace Host
 			FillAppFields(prefab, 0);
 			Resources.Register(path, prefab);
 			prefab.SetActive(true);
+			return prefab;
 		}
 
 		// Fields of the app's own component types that the scene would point at a child: each null one gets a child

@@ -94,13 +94,18 @@ namespace Host
 			}
 		}
 
-		// Runs frames until no web request is in flight and at least that much game time has passed.
+		// Runs frames until no web request is in flight and at least that much game time has passed, also since the
+		// last request ended (what its answer starts, e.g. the next panel, gets time to happen).
 		public static void Settle(float seconds)
 		{
 			float end = Time.time + seconds;
 			int guard = 0;
 			while ((Time.time < end || EngineLoop.PendingRequests > 0) && guard++ < 30 * 120)
+			{
+				if (EngineLoop.PendingRequests > 0)
+					end = Math.Max(end, Time.time + 1f);
 				EngineLoop.Frame();
+			}
 		}
 
 		static T FindActive<T>(string name, Func<T, bool> filter) where T : Component

@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -122,78 +121,36 @@ namespace GameServer
 			return new JObject { ["scoreEventFactor"] = 1f, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["talnetroAdIdData"] = ads };
 		}
 
-		// GET_TALNETRO_ADS: the ads named in "adIds" (all when empty); each links to its image on this server.
+		// GET_TALNETRO_ADS: the ads named in "adIds" (all when empty); each links to its video on this server.
 		private JArray AdList(Call c)
 		{
 			string[] ids = c["adIds"].Split(',', StringSplitOptions.RemoveEmptyEntries);
 			JArray list = new JArray();
 			foreach (AdRecord ad in _ads.Where(ad => ids.Length == 0 || ids.Contains(ad.Id.ToString())))
 			{
-				list.Add(new JObject { ["adId"] = ad.Id, ["adLink"] = "http://" + c.Host + "/wgr/rest/ads/file/ad" + ad.Id + ".png",
+				list.Add(new JObject { ["adId"] = ad.Id, ["adLink"] = "http://" + c.Host + "/wgr/rest/ads/file/ad" + ad.Id + ".mp4",
 					["iOSID"] = ad.IosId, ["androidID"] = ad.AndroidId, ["name"] = ad.Name });
 			}
 			return list;
 		}
 
-		// The ad image: a small PNG filled with a colour taken from the ad's id.
+		// The ad video: an MP4 file whose only content is its file-type box and an empty media box tagged with the ad's id.
 		private Reply AdFile(Call c)
 		{
 			int id;
-			if (c.Path.Length < 3 || !int.TryParse(c.Last.Replace("ad", string.Empty).Replace(".png", string.Empty), out id) || !_ads.Exists(ad => ad.Id == id))
+			if (c.Path.Length < 3 || !int.TryParse(c.Last.Replace("ad", string.Empty).Replace(".mp4", string.Empty), out id) || !_ads.Exists(ad => ad.Id == id))
 			{
 				return new Reply { Status = 404 };
 			}
-			return new Reply { File = Png(16, 16, (byte)(60 * id), (byte)(120 + 40 * id), 200) };
-		}
-
-		private static byte[] Png(int width, int height, byte r, byte g, byte b)
-		{
-			MemoryStream raw = new MemoryStream();
-			for (int y = 0; y < height; y++)
-			{
-				raw.WriteByte(0);
-				for (int x = 0; x < width; x++) { raw.WriteByte(r); raw.WriteByte(g); raw.WriteByte(b); }
-			}
-			MemoryStream packed = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true)) raw.WriteTo(z);
-
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			byte[] header = new byte[13];
-			BigEndian(header, 0, width);
-			BigEndian(header, 4, height);
-			header[8] = 8;
-			header[9] = 2;
-			Chunk(png, "IHDR", header);
-			Chunk(png, "IDAT", packed.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		private static void Chunk(Stream s, string type, byte[] data)
-		{
-			byte[] head = new byte[8];
-			BigEndian(head, 0, data.Length);
-			Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-			s.Write(head);
-			s.Write(data);
-			uint crc = 0xFFFFFFFF;
-			foreach (byte value in head.Skip(4).Concat(data))
-			{
-				crc ^= value;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			byte[] tail = new byte[4];
-			BigEndian(tail, 0, (int)~crc);
-			s.Write(tail);
-		}
-
-		private static void BigEndian(byte[] buffer, int at, int value)
-		{
-			buffer[at] = (byte)(value >> 24);
-			buffer[at + 1] = (byte)(value >> 16);
-			buffer[at + 2] = (byte)(value >> 8);
-			buffer[at + 3] = (byte)value;
+			MemoryStream mp4 = new MemoryStream();
+			mp4.Write(new byte[] { 0, 0, 0, 24 });
+			mp4.Write(Encoding.ASCII.GetBytes("ftypisom"));
+			mp4.Write(new byte[] { 0, 0, 2, 0 });
+			mp4.Write(Encoding.ASCII.GetBytes("isommp41"));
+			mp4.Write(new byte[] { 0, 0, 0, 12 });
+			mp4.Write(Encoding.ASCII.GetBytes("mdat"));
+			mp4.Write(new byte[] { 0, 0, 0, (byte)id });
+			return new Reply { File = mp4.ToArray() };
 		}
 	}
 }

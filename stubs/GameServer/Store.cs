@@ -79,6 +79,12 @@ namespace GameServer
 		private int BundleVersion = 14;
 		private int BundleUses;
 
+		// Moves every pot's next draw (tests: a draw about to happen, or one just passed).
+		public void SetDrawTime(DateTime utc)
+		{
+			lock (_lock) foreach (PotRecord p in _pots) p.TargetDraw = utc;
+		}
+
 		// The product's configuration: ticket events, one daily pot, charities and house ads.
 		private void Seed()
 		{
@@ -98,8 +104,28 @@ namespace GameServer
 				_charities.Add(new CharityRecord { Id = "ch" + (i + 1), Name = charities[i][0], Blurb = charities[i][1], Logo = "/img/charity/ch" + (i + 1) + ".png", Url = "/charity/ch" + (i + 1) });
 			}
 
-			_ads.Add(new AdRecord { Id = 1, Priority = 0.6f, Name = "Lets Leap", IosId = "1000000001", AndroidId = "com.winrgames.letsleap" });
-			_ads.Add(new AdRecord { Id = 2, Priority = 0.4f, Name = "Big Time", IosId = "1000000002", AndroidId = "com.winrgames.bigtime" });
+			_ads.Add(new AdRecord { Id = 1, Priority = 2, Name = "Lets Leap", IosId = "1000000001", AndroidId = "com.winrgames.letsleap" });
+			_ads.Add(new AdRecord { Id = 2, Priority = 1, Name = "Big Time", IosId = "1000000002", AndroidId = "com.winrgames.bigtime" });
+
+			// Two players who have played a while (e-mail log-in; the password kept as the app sends it, md5): one with
+			// tickets for a conversion and a cash balance to cash out, one with a few tickets and a small balance;
+			// both took today's daily bonus.
+			SeedPlayer("riley@example.com", "riley", "Riley", "Rich", 25000, 12.5f);
+			SeedPlayer("pat@example.com", "pat", "Pat", "Short", 500, 2f);
+		}
+
+		private void SeedPlayer(string email, string password, string name, string lastName, long tickets, float cash)
+		{
+			Account a = NewAccount();
+			a.Email = email;
+			a.PassHash = Md5(password);
+			a.Name = name;
+			a.LastName = lastName;
+			a.PolicyAccepted = a.TutorialViewed = true;
+			a.Tickets = a.Lifetime = tickets;
+			a.Cash = cash;
+			a.DailyUsed = DateTime.UtcNow;
+			a.DailyStreak = 1;
 		}
 
 		private bool AppOk(Call c)

@@ -151,7 +151,7 @@ namespace GameServer
 				["currentBooster"] = a.BoosterEnd > now ? 1 : 0, ["lifetimeCredit"] = a.Lifetime, ["dailyDealResetTime"] = Stamp(now.Date.AddDays(1)),
 				["tutorialViewed"] = a.TutorialViewed, ["dailyDealViewed"] = a.DailyUsed.HasValue && a.DailyUsed.Value.Date == now.Date,
 				["minLevel"] = (level - 1) * 10000, ["maxLevel"] = level * 10000, ["lastLogin"] = Stamp(a.LastUpdate),
-				["nameLastName"] = (a.Name + " " + a.LastName).Trim(), ["drawViewed"] = false, ["refUsed"] = a.RefUsed,
+				["nameLastName"] = (a.Name + " " + a.LastName).Trim(), ["drawViewed"] = a.LastDrawCredit == 0, ["refUsed"] = a.RefUsed,
 				["lastDrawCredit"] = a.LastDrawCredit, ["currentCredit"] = a.Tickets, ["bankCredit"] = a.BankTickets,
 				["created"] = Stamp(a.Created), ["lastUpdate"] = Stamp(a.LastUpdate), ["refCode"] = a.UsedRefCode, ["status"] = 1,
 				["name"] = a.Name, ["country"] = string.Empty, ["cashEmail"] = a.CashEmail, ["cashBalance"] = a.Cash, ["cashConAmt"] = CashConAmount,
@@ -191,7 +191,7 @@ namespace GameServer
 
 			return new JObject
 			{
-				["events"] = events, ["user"] = UserTriple(a), ["pot"] = PotList(), ["countdown"] = Countdown(), ["summ"] = BoosterSummary(a),
+				["events"] = events, ["pot"] = PotList(), ["countdown"] = Countdown(), ["user"] = UserTriple(a), ["summ"] = BoosterSummary(a),
 				["specialE"] = challenges, ["charities"] = Charities(),
 				["adsdist"] = new JArray(new JObject { ["typeName"] = "Banner" }, new JObject { ["typeName"] = "Interstitial" }, new JObject { ["typeName"] = "Video" }),
 				["admed"] = new JArray()

@@ -117,7 +117,12 @@ namespace SmartLocalization
 
 		public string GetSupportedSystemLanguageCode()
 		{
+			// A device language without a shipped file gets the default language (the first), as the app expects a usable code.
 			SmartCultureInfo culture = GetSupportedSystemLanguage();
+			if (culture == null && _cultures.Count > 0)
+			{
+				culture = _cultures[0];
+			}
 			return culture == null ? string.Empty : culture.languageCode;
 		}
 

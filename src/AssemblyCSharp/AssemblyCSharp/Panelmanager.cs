@@ -78,7 +78,7 @@ public class PanelManager : MonoBehaviour
 
     private void Awake()
     {
-        if (_midgroundCanvas != null)
+        if (_midgroundCanvas == null)
         {
             DestroyImmediate(_midgroundCanvas);
             _midgroundCanvas = null;

@@ -19,14 +19,10 @@ namespace UnityEngine
 		public static event Action Update;
 		public static event Action LateUpdate;
 
-		// Web requests in flight (finished ones are collected here, on the main loop).
+		// Web requests in flight: a finished one counts until the next frame collects it and resumes its waiter.
 		public static int PendingRequests
 		{
-			get
-			{
-				CollectFinishedRequests();
-				return requests.Count;
-			}
+			get { return requests.Count; }
 		}
 
 		// Scene objects, in creation order (registered prefabs are not in the scene).

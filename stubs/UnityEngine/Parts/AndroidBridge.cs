@@ -2,6 +2,8 @@
 // com.talnetro.unitybridge.UnityBridge, com.fenletra.winrplatformbridge.PlatformBridge, com.unity3d.player.UnityPlayer):
 // answers as those plug-ins would on this machine, calling back into the app as UnitySendMessage("NativeManager", method, arg) does.
 // Contacts come from contacts.json under Application.persistentDataPath (else Resources "contacts"); SMS and e-mail report "Sent".
+// The device user's answers come from native.json there, when a run wants them: {"alert":"1"} accepts native alerts (else "0",
+// dismissed), {"notifications":false} has the app's notifications switched off (else on).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,14 +71,14 @@ namespace UnityEngine
 			{
 				// --- the app's bridge plug-in ---
 				case UnityBridge + ".AlertMessage":
-					// the native alert is dismissed: nobody is at the device to accept it
-					Reply("alertTrueFalse", "0");
+					// the native alert is answered as native.json says; dismissed when nobody is at the device to accept it
+					Reply("alertTrueFalse", Answer("alert", "0"));
 					return null;
 				case UnityBridge + ".InitNotication":
 					// the push token this device registers with
 					return "push-" + SystemInfo.deviceUniqueIdentifier;
 				case UnityBridge + ".IsNoticationEnabled":
-					return true;
+					return Answer("notifications", "true") == "true";
 				case UnityBridge + ".CanSendFBMessage":
 				case UnityBridge + ".CanSendWhatsAppMessage":
 					// neither Messenger nor WhatsApp is installed here
@@ -104,6 +106,9 @@ namespace UnityEngine
 
 				// --- the platform plug-in: the video ad plays through and closes ---
 				case PlatformBridge + ".ShowVideoAd":
+					Debug.Log("Video ad: playing " + Arg(args, 1) + (File.Exists(Arg(args, 1)) ? "" : " (no such file)"));
+					Reply("onTalnetroAdClose", string.Empty);
+					return null;
 				case PlatformBridge + ".ResumeTalnetroVideoAd":
 					Reply("onTalnetroAdClose", string.Empty);
 					return null;
@@ -124,6 +129,16 @@ namespace UnityEngine
 		static string Arg(object[] args, int i)
 		{
 			return args != null && i < args.Length && args[i] != null ? args[i].ToString() : "";
+		}
+
+		// The device user's answer from native.json under persistentDataPath, or the given default.
+		static string Answer(string key, string fallback)
+		{
+			string file = Path.Combine(Application.persistentDataPath, "native.json");
+			if (!File.Exists(file))
+				return fallback;
+			JToken value = JObject.Parse(File.ReadAllText(file))[key];
+			return value == null ? fallback : value.ToString().ToLowerInvariant();
 		}
 
 		/// <summary>

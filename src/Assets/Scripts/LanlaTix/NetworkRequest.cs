@@ -81,6 +81,11 @@ namespace LanlaTix
 			int status = GetStatus(www);
 			if (status <= 0)
 			{
+				// A log-in that can't reach the server: the no-internet popup, then back to the login choice.
+				if (_restType == REST.REGISTER_APP || _restType == REST.LOGIN_GUEST || _restType == REST.LOGIN_EMAIL || _restType == REST.REGISTER_EMAIL || _restType == REST.LOGIN_FB)
+				{
+					NetworkCommunication.Instance.FailedTimeoutLogin();
+				}
 				ResponseStatusNoInternet();
 				yield break;
 			}

@@ -73,7 +73,7 @@ public class ForgotPassword : Panel
 				_email = email.text;
 				Debug.Log("Succeed");
 
-				if (NetworkCommunication.Instance.isOnline)
+				if (NetworkCommunication.Instance.isOnline && NetworkCommunication.Instance.registered)
 				{
 					NetworkCommunication.Instance.ResetPasswordWithEmail(_email);
 				}

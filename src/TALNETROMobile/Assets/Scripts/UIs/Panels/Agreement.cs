@@ -75,7 +75,6 @@ public class Agreement : Panel
 		}
 		
 		Cleanup();
-		LoginManager.Instance.AgreementComplete = true;
 		ForegroundManager.Instance.ShowLoader(true);
 		NetworkCommunication.Instance.AgreeToTermsAndSubmitAge(date.ToString(BIRTHDAY_FORMAT, CultureInfo.InvariantCulture));
 	}

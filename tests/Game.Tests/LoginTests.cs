@@ -1,0 +1,167 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Issue 6: the login and account jobs, run from the start against the game-server stand-in.
+	public class LoginTests
+	{
+		static string NewEmail()
+		{
+			return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+		}
+
+		static string[] Register(string email, string password)
+		{
+			return new[] { "click registerEmailButton", "type firstName Ann", "type lastName Lee", "type email " + email,
+				"type password1 " + password, "click signupButton" };
+		}
+
+		static string[] EmailLogin(string email, string password)
+		{
+			return new[] { "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton" };
+		}
+
+		static string[] Then(string[] first, params string[] more)
+		{
+			string[] all = new string[first.Length + more.Length];
+			first.CopyTo(all, 0);
+			more.CopyTo(all, first.Length);
+			return all;
+		}
+
+		static string Pref(HostRun app, string key)
+		{
+			return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "PlayerPrefs.json")))[key]?["value"]?.ToString();
+		}
+
+		[Fact]
+		public void GuestLoginOpensTheFirstTimeTutorial()
+		{
+			HostRun app = new HostRun();
+			string screen = HostRun.Last(app.Run("click loginGuestButton", "click loginButton"));
+			Assert.Contains("panel: FIRST_TUTORIAL", screen);
+			Assert.Contains("popup: open", screen);
+			Assert.Equal("1", Pref(app, "BigTimeGuestUser"));
+		}
+
+		[Fact]
+		public void EmailRegistrationLogsInAndTheSameEmailAgainIsADuplicate()
+		{
+			string email = NewEmail();
+			Assert.Contains("panel: AGREEMENT", HostRun.Last(new HostRun().Run(Register(email, "secret"))));
+			string again = HostRun.Last(new HostRun().Run(Register(email, "secret")));
+			Assert.Contains("An account with this e-mail address already exists", again);
+		}
+
+		[Fact]
+		public void EmailRegistrationValidatesEveryFieldAndSendsNothing()
+		{
+			string email = NewEmail();
+			string output = new HostRun().Run("click registerEmailButton", "click signupButton", "click positiveButton",
+				"type firstName Ann", "type lastName Lee", "type email " + email.Replace("@", "."), "type password1 secret", "click signupButton", "click positiveButton",
+				"type email " + email, "type password1 ab", "click signupButton");
+			string[] screens = output.Split("\n== ");
+			Assert.Contains("Please enter a valid e-mail address.", screens[1]);
+			Assert.Contains("Please enter a valid e-mail address.", screens[7]);
+			Assert.Contains("Your password must have at least 3 characters.", screens[11]);
+			Assert.Contains("panel: REGISTER_EMAIL", screens[11]);
+			// nothing was sent: the e-mail is still free
+			Assert.Contains("panel: AGREEMENT", HostRun.Last(new HostRun().Run(Register(email, "secret"))));
+		}
+
+		[Fact]
+		public void EmailLoginWithTheRightPasswordAndAWrongOne()
+		{
+			string email = NewEmail();
+			new HostRun().Run(Register(email, "secret"));
+			string wrong = new HostRun().Run(Then(EmailLogin(email, "nope"), "click positiveButton"));
+			Assert.Contains("The e-mail address or password is wrong.", wrong);
+			Assert.Contains("panel: LOGIN_EMAIL", HostRun.Last(wrong));
+			HostRun app = new HostRun();
+			Assert.Contains("panel: AGREEMENT", HostRun.Last(app.Run(EmailLogin(email, "secret"))));
+			Assert.Equal(email, Pref(app, "BigTimeEmail"));
+		}
+
+		[Fact]
+		public void ForgottenPasswordForAKnownAndAnUnknownEmail()
+		{
+			string email = NewEmail();
+			new HostRun().Run(Register(email, "secret"));
+			string output = new HostRun().Run("click loginEmailButton", "click forgotButton", "type email " + email, "click submitButton",
+				"click positiveButton", "click forgotButton", "type email " + NewEmail(), "click submitButton");
+			string[] screens = output.Split("\n== ");
+			Assert.Contains("We have sent you an e-mail to reset your password.", screens[3]);
+			Assert.Contains("panel: LOGIN_EMAIL", screens[4]);
+			Assert.Contains("We cannot find an account with this e-mail address.", screens[7]);
+		}
+
+		[Fact]
+		public void FacebookLoginThroughTheStandIn()
+		{
+			HostRun app = new HostRun();
+			Assert.Contains("panel: AGREEMENT", HostRun.Last(app.Run("click loginFacebookButton")));
+			Assert.Equal("1", Pref(app, "BigTimeFacebookUser"));
+		}
+
+		[Fact]
+		public void AgreementRefusesAnUnderAgeBirthdayAndAcceptsAnAdult()
+		{
+			string email = NewEmail();
+			HostRun app = new HostRun();
+			string output = app.Run(Then(Register(email, "secret"), "type birthday 2020-01-01", "click acceptButton", "click positiveButton"));
+			Assert.Contains("you must be at least", output);
+			Assert.Contains("panel: LOGIN_CHOICE", HostRun.Last(output));
+			// the refusal is not remembered as an agreement: the next log-in asks again
+			string again = app.Run(Then(EmailLogin(email, "secret"), "type birthday 1990-01-01", "click acceptButton"));
+			Assert.Contains("panel: AGREEMENT", again.Split("\n== ")[3]);
+			Assert.Contains("panel: FIRST_TUTORIAL", HostRun.Last(again));
+		}
+
+		[Fact]
+		public void FirstTimeTutorialShowsItsPopupThenTheGameIcon()
+		{
+			HostRun app = new HostRun();
+			string screen = HostRun.Last(app.Run("click loginGuestButton", "click loginButton", "click closeButton"));
+			Assert.Contains("panel: FIRST_TUTORIAL", screen);
+			Assert.DoesNotContain("popup: open", screen);
+			Assert.Contains("button playGameButton", screen);
+			Assert.Equal("1", Pref(app, "BigTimeShowedTutorials"));
+		}
+
+		[Fact]
+		public void AGuestStaysLoggedInAcrossARestart()
+		{
+			HostRun app = new HostRun();
+			app.Run("click loginGuestButton", "click loginButton");
+			string screen = HostRun.Last(app.Run("screen"));
+			Assert.DoesNotContain("LOGIN_CHOICE", screen);
+			Assert.Contains("panel: FIRST_TUTORIAL", screen);
+		}
+
+		[Fact]
+		public void AGuestUpgradesToAnEmailAccount()
+		{
+			string email = NewEmail();
+			HostRun app = new HostRun();
+			string output = app.Run("click loginGuestButton", "click loginButton", "click closeButton", "click playGameButton", "wait 2",
+				"click pauseButton", "click homeButton", "wait 2", "click settingsButton", "click registerButton", "click registerEmailButton",
+				"type firstName Ann", "type lastName Lee", "type email " + email, "type password1 secret", "click signupButton");
+			Assert.Equal(email, Pref(app, "BigTimeEmail"));
+			Assert.Equal("0", Pref(app, "BigTimeGuestUser"));
+			Assert.DoesNotContain("LOGIN_CHOICE", HostRun.Last(output));
+		}
+
+		[Fact]
+		public void LoginWithoutTheServerShowsNoInternetAndReturnsToLoginChoice()
+		{
+			HostRun app = new HostRun { ServerUrl = "http://127.0.0.1:1" };
+			string output = app.Run("click loginGuestButton", "click loginButton", "click positiveButton");
+			string[] screens = output.Split("\n== ");
+			Assert.Contains("You are not connected to the internet.", screens[1]);
+			Assert.Contains("panel: LOGIN_CHOICE", HostRun.Last(output));
+			Assert.DoesNotContain("popup: open", HostRun.Last(output));
+		}
+	}
+}

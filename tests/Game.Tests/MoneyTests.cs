@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Issue 8: bank, wallet, convert to cash, cash out, invites and the limits, from the start. Each test has its own
+	// game-server stand-in, whose seed players are "riley" (25,000 tickets, $12.50) and "pat" (500 tickets, $2.00).
+	public class MoneyTests
+	{
+		static string Run(HostRun app, string email, string password, params string[] commands)
+		{
+			string[] login = { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3" };
+			return app.Run(login.Concat(commands).ToArray());
+		}
+
+		static string Riley(HostRun app, params string[] commands)
+		{
+			return Run(app, "riley@example.com", "riley", commands);
+		}
+
+		static HostRun NewApp(GameServer.Server server)
+		{
+			return new HostRun { ServerUrl = server.Url };
+		}
+
+		// The screen printed after the command (the first one of that text).
+		static string After(string output, string command)
+		{
+			int i = output.IndexOf("== " + command + "\n", StringComparison.Ordinal);
+			Assert.True(i >= 0, "no screen after " + command);
+			int end = output.IndexOf("\n== ", i + 3, StringComparison.Ordinal);
+			return end < 0 ? output.Substring(i) : output.Substring(i, end - i);
+		}
+
+		[Fact]
+		public void BankDepositAndWithdrawMoveTicketsAndTheServerKeepsThem()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			HostRun app = NewApp(server);
+			string output = Riley(app, "click bankButton", "click Deposit", "click N1K", "wait 20", "click Withdraw", "click N100", "wait 20");
+			string deposited = After(output, "wait 20");
+			Assert.Contains("text TicketAmount: 1,000", deposited);
+			Assert.Contains("text ticketText: 24,000", deposited);
+			string last = HostRun.Last(output);
+			Assert.Contains("text TicketAmount: 900", last);
+			Assert.Contains("text ticketText: 24,100", last);
+
+			// A new device logs in to the same account: the bank balance comes from the server.
+			string again = HostRun.Last(Riley(NewApp(server), "click bankButton"));
+			Assert.Contains("text TicketAmount: 900", again);
+			server.Stop();
+		}
+
+		[Fact]
+		public void WalletShowsCashBalancesAndThePendingList()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Riley(NewApp(server), "click walletButton", "click pendingButton");
+			string earned = After(output, "click walletButton");
+			Assert.Contains("panel: INVITE_STATUS", earned);
+			Assert.Contains("text balance: $ 12.50", earned);
+			Assert.Contains("text processing: $ 0.00", earned);
+			Assert.Contains("button paypalButton", earned);
+			string pending = HostRun.Last(output);
+			Assert.Contains("toggle pendingButton on", pending);
+			Assert.DoesNotContain("button paypalButton", pending);
+			server.Stop();
+		}
+
+		[Fact]
+		public void TransferConvertsTicketsToCashAfterConfirming()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Riley(NewApp(server), "click walletButton", "click transferButton", "click positiveButton");
+			Assert.Contains("text title: Convert Tickets", After(output, "click transferButton"));
+			string last = HostRun.Last(output);
+			Assert.Contains("text balance: $ 12.60", last);
+			Assert.Contains("text ticketText: 15,000", last);
+			server.Stop();
+		}
+
+		[Fact]
+		public void CashOutMovesTheBalanceToPendingForAValidEmail()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Riley(NewApp(server), "click walletButton", "click paypalButton", "type emailInput riley.pay@example.com", "click positiveButton");
+			Assert.Contains("text title: Cashed Out", After(output, "click paypalButton"));
+			string last = HostRun.Last(output);
+			Assert.Contains("text balance: $ 0.00", last);
+			Assert.Contains("text processing: $ 12.50", last);
+			server.Stop();
+		}
+
+		[Fact]
+		public void InvitedContactsBecomePendingReferrals()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			HostRun app = NewApp(server);
+			Directory.CreateDirectory(app.Data);
+			File.WriteAllText(Path.Combine(app.Data, "contacts.json"),
+				"[{\"fName\":\"Sam\",\"lName\":\"Lee\",\"phones\":[\"5550101\"]},{\"fName\":\"Ana\",\"lName\":\"Diaz\",\"phones\":[\"5550102\"]}]");
+			string output = Riley(app, "click settingsButton", "click inviteFriendsButton", "click inviteFriends", "click smsButton",
+				"type searchInput ana", "click ContactButton(Clone)", "click sendButton", "click negativeButton", "click pendingButton");
+			string list = After(output, "click smsButton");
+			Assert.Contains("text Name: Ana Diaz", list);
+			Assert.Contains("text Name: Sam Lee", list);
+			Assert.DoesNotContain("text Name: Sam Lee", After(output, "type searchInput ana"));
+			Assert.Contains("text negativeText: Check balance", After(output, "click sendButton"));
+			string last = HostRun.Last(output);
+			Assert.Contains("text userName: Ana Diaz", last);
+			Assert.Contains("text ticketAmount: 2,500", last);
+			server.Stop();
+		}
+
+		[Fact]
+		public void InviteFriendsShowsThePersonalCodeAndShares()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Riley(NewApp(server), "click settingsButton", "click inviteFriendsButton", "click shareCode");
+			string last = HostRun.Last(output);
+			Assert.Contains("panel: INVITE_FRIENDS", last);
+			Assert.Matches("text codeText: TT[0-9A-F]{6}", last);
+			server.Stop();
+		}
+
+		[Fact]
+		public void LimitsRefuseWithTheirPopupAndSendNothing()
+		{
+			// Minimum cash-out and not enough tickets (pat: 500 tickets, $2.00, nothing in the bank).
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Run(NewApp(server), "pat@example.com", "pat", "click bankButton", "click Deposit", "click N1K", "click positiveButton",
+				"click Withdraw", "click N100", "click positiveButton", "click BackButton", "click walletButton", "click paypalButton",
+				"click positiveButton", "click transferButton", "click positiveButton", "wait 1");
+			Assert.Contains("text body: You do not have enough tickets for this.", After(output, "click N1K"));
+			Assert.Contains("text body: There are no tickets in your bank.", After(output, "click N100"));
+			Assert.Contains("minimum balance of $10.00", After(output, "click paypalButton"));
+			string last = HostRun.Last(output);
+			Assert.Contains("You don't have enough tickets", last);
+			Assert.Contains("text ticketText: 500", last);
+			Assert.Contains("text balance: $ 2.00", last);
+
+			// The draw-time window: bank and wallet are closed within 15 minutes either side of the draw.
+			ForegroundManager foreground = (ForegroundManager)RuntimeHelpers.GetUninitializedObject(typeof(ForegroundManager));
+			DateTime saved = Constants.SCHEDULED_DRAW_DATE;
+			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(14);
+			Assert.True(foreground.SkipTransactions());
+			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(-14);
+			Assert.True(foreground.SkipTransactions());
+			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(16);
+			Assert.False(foreground.SkipTransactions());
+			Constants.SCHEDULED_DRAW_DATE = saved;
+			server.Stop();
+		}
+	}
+}
