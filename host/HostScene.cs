@@ -44,6 +44,7 @@ namespace Host
 				typeof(PlatformOfferRewardsManager), typeof(LoadManagers), typeof(TwitterManager) })
 				managers.AddComponent(t);
 			managers.SetActive(true);
+			new GameObject("TalnetroGameConnector").AddComponent<TalnetroGameConnector>();
 
 			BuildMidground().SetActive(true);
 			BuildForeground().SetActive(true);
@@ -74,10 +75,14 @@ namespace Host
 			GameObject foregroundPanel = new GameObject("MiniGameForegroundPanel");
 			foregroundPanel.transform.SetParent(canvas.transform);
 			Part<GameFadeAnimation>(foregroundPanel.transform, "GameForegroundFade");
+			BuildCharityPanels(canvas);
 			FillAppFields(canvas, 0);
 			BuildMoneyPanels(canvas);
 			BuildGameIcons(canvas);
+			BuildGameoverLeaderboard(canvas.GetComponentInChildren<Gameover>(true));
 			BuildLanguageButton(canvas.GetComponentInChildren<LanguagePanel>(true));
+			BuildSettingsBuild(canvas.GetComponentInChildren<Settings>(true));
+			BuildWinnerTexts(canvas.GetComponentInChildren<WinnerPanel>(true));
 			BuildFreeStuff(canvas);
 			return canvas;
 		}
@@ -112,7 +117,20 @@ namespace Host
 			prefab.SetActive(true);
 		}
 
-		// LanguagePanel's ButtonLanguage is a prefab: a Button with an Image and a child Text.
+		// Settings' version text takes taps: its Button calls ShowBuild, which shows the build number from the sixth tap.
+		static void BuildSettingsBuild(Settings settings)
+		{
+			settings.version.gameObject.AddComponent<Button>().onClick.AddListener(settings.ShowBuild);
+		}
+
+		// The winner page's likes, tickets and time texts are localized texts that the page fills with numbers.
+		static void BuildWinnerTexts(WinnerPanel panel)
+		{
+			foreach (Text text in new[] { panel.like, panel.ticketEntered, panel.time })
+				text.gameObject.AddComponent<LocalizedTextUI>();
+		}
+
+		// LanguagePanel's ButtonLanguage is a prefab: a Button with an Image and a child Text; its content lays the buttons out in a column.
 		static void BuildLanguageButton(LanguagePanel panel)
 		{
 			GameObject prefab = panel.ButtonLanguage;
@@ -123,6 +141,7 @@ namespace Host
 			Part<Text>(prefab.transform, "Text");
 			Resources.Register("Prefab/UI/ButtonLanguage", prefab);
 			prefab.SetActive(true);
+			panel.content.gameObject.AddComponent<VerticalLayoutGroup>();
 		}
 
 		// The game's play button under the game icons of the first-tutorial and game-selection panels.
@@ -136,7 +155,41 @@ namespace Host
 			}
 		}
 
-		// What the bank, wallet, invite and charity panels hold in the scene beyond their serialized fields.
+		// The game over panel's leaderboard: its rows sit in a list that the panel hides and shows, made from a row prefab; the pro tip.
+		static void BuildGameoverLeaderboard(Gameover gameover)
+		{
+			gameover.proTip.AddComponent<ProTip>();
+			LeaderboardContent leaders = gameover.leaderContent;
+			leaders.transform.SetParent(Part<CanvasRenderer>(leaders.transform.parent, "Leaderboard").transform);
+			MiniGamePrefab.Replace(leaders, "leaderInfoPrefab", Register<LeaderInfo>("TALNETRO/UI/LeaderInfo"));
+		}
+
+		// The charity pages: the pick page's charity buttons and the pager's cards (in its scroll view), one per charity shown;
+		// the pager shows the pick page's logos. Each logo sits in a frame that is shown once it has loaded.
+		static void BuildCharityPanels(GameObject canvas)
+		{
+			CharityPick pick = canvas.GetComponentInChildren<CharityPick>(true);
+			CharityScroll scroll = canvas.GetComponentInChildren<CharityScroll>(true);
+			scroll.charityPickPage = pick;
+			scroll.scrollRectSnap = Part<ScrollRectSnap>(scroll.transform, "scrollRectSnap");
+			scroll.horizontalGroup.transform.SetParent(scroll.scrollRectSnap.scrollRect.transform);
+			scroll.horizontalGroup.gameObject.AddComponent<RectTransform>();
+			scroll.charities = new CharityInfoObject[Constants.MAX_CHARITY];
+			for (int i = 0; i < Constants.MAX_CHARITY; i++)
+			{
+				CharityObject charity = Part<CharityObject>(pick.transform, "charity" + (i + 1));
+				charity.index = i;
+				charity.userImage.transform.SetParent(Part<Transform>(charity.transform, "Logo"));
+				scroll.charities[i] = Part<CharityInfoObject>(scroll.horizontalGroup.transform, "charityInfo" + (i + 1));
+				scroll.charities[i].index = i;
+				scroll.charities[i].userImage.transform.SetParent(Part<Transform>(scroll.charities[i].transform, "Logo"));
+				scroll.charities[i].scrollRect = Part<TALNETRO.ScrollRectNested>(scroll.charities[i].transform, "scrollRect");
+				scroll.charities[i].scrollRect.gameObject.AddComponent<RectTransform>();
+				scroll.charities[i].infoText.transform.SetParent(scroll.charities[i].scrollRect.transform);
+			}
+		}
+
+		// What the bank, wallet and invite panels hold in the scene beyond their serialized fields.
 		static void BuildMoneyPanels(GameObject canvas)
 		{
 			Bank bank = canvas.GetComponentInChildren<Bank>(true);
@@ -185,7 +238,14 @@ namespace Host
 			progress.transform.parent.gameObject.AddComponent<Loading>().progressLoader = progress;
 			StripPanel strip = Part<StripPanel>(t, "StripPanel");
 			strip.gameObject.SetActive(false);
-			strip.transform.Find("OnlineRegular").gameObject.AddComponent<StripBtnOnline>();
+			strip.gameObject.AddComponent<CanvasGroup>();
+			StripBtnOnline online = strip.transform.Find("OnlineRegular").gameObject.AddComponent<StripBtnOnline>();
+			// the level bar's animation (LevelSlider, which raises the level up) drives the strip's own bar and level text
+			online.levelSlider = online.levelBar.gameObject.AddComponent<LevelSlider>();
+			UnityEngine.Object.Destroy(online.levelSlider.baseSlider.gameObject);
+			UnityEngine.Object.Destroy(online.levelSlider.levelText.gameObject);
+			online.levelSlider.baseSlider = online.levelBar;
+			online.levelSlider.levelText = online.levelText;
 			Part<InGameUI>(t, "InGameUI");
 			Part<TalnetroAdForeground>(t, "TalnetroAdForeground");
 			for (int i = 0; i < 3; i++)
@@ -205,18 +265,30 @@ namespace Host
 		// The in-game bars and titles that PlatformGameScene instantiates.
 		static void RegisterUIPrefabs()
 		{
-			Register<FingerContainer>("TALNETRO/UI/FingerTutorial");
-			Register<InGameChallenge>("TALNETRO/UI/ChallengeBar");
-			Register<InGameTutorialBar>("TALNETRO/UI/TutorialBar");
+			GameObject finger = Register<FingerContainer>("TALNETRO/UI/Finger", go =>
+			{
+				go.AddComponent<AnimatedImageUI>().sprites = new[] { MiniGamePrefab.NewSprite("Finger0", 100, 100), MiniGamePrefab.NewSprite("Finger1", 100, 100) };
+				go.AddComponent<MovementImageUI>();
+				Part<TapEffect>(go.transform, "TapEffect");
+			});
+			Register<FingerTutorial>("TALNETRO/UI/FingerTutorial", go =>
+			{
+				Part<LocalizedTextUI>(go.transform, "InfoText");
+				MiniGamePrefab.Replace(go.GetComponent<FingerTutorial>(), "FingerPrefab", finger);
+			});
+			Register<InGameChallenge>("TALNETRO/UI/ChallengeBar", go => Part<LocalizedTextUI>(go.transform, "InfoText"));
+			Register<InGameTutorialBar>("TALNETRO/UI/TutorialBar", go => Part<LocalizedTextUI>(go.transform, "InfoText"));
 			Register<GameTitleUI>("Prefab/Title");
 			Register<AutoActiveParticle>("TALNETRO/Particle/Booster_Glow");
 		}
 
-		static GameObject Register<T>(string path) where T : Component
+		static GameObject Register<T>(string path, Action<GameObject> parts = null) where T : Component
 		{
 			GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			prefab.SetActive(false);
 			prefab.AddComponent<T>();
+			if (parts != null)
+				parts(prefab);
 			FillAppFields(prefab, 0);
 			Resources.Register(path, prefab);
 			prefab.SetActive(true);

@@ -6,6 +6,7 @@ public class ExclusiveTicketEvent
 	static Dictionary<string, long> eventList = new Dictionary<string, long>()
 	{
 		{"GameLetsLeap-Challenge", 2500},
+		{"GameLetsLeap-Ticket", 10},
 	};
 
 	public static Dictionary<string, long> Events

@@ -17,7 +17,7 @@ namespace Facebook.Unity
 	public enum HttpMethod { GET }
 
 	// The test account lives in <persistentDataPath>/Facebook/: session.json {"id","name","token"} while logged in
-	// (the SDK's token cache) and, optionally, friends.json [{"id","name","installed"}].
+	// (the SDK's token cache), optionally friends.json [{"id","name","installed"}], and feed.json, the posts shared to its feed.
 	public static class FB
 	{
 		const string TestUserName = "Test User";
@@ -132,9 +132,19 @@ namespace Facebook.Unity
 		{
 			_postCount++;
 			string owner = string.IsNullOrEmpty(toId) ? (IsLoggedIn ? AccessToken.CurrentAccessToken.UserId : "0") : toId;
+			string postId = owner + "_" + _postCount;
+
+			// the post lands on the feed (feed.json), newest last
+			string feedFile = Path.Combine(Folder, "feed.json");
+			JArray feed = File.Exists(feedFile) ? JArray.Parse(File.ReadAllText(feedFile)) : new JArray();
+			feed.Add(new JObject { { "id", postId }, { "link", link == null ? "" : link.ToString() }, { "name", linkName }, { "caption", linkCaption },
+				{ "picture", picture == null ? "" : picture.ToString() } });
+			Directory.CreateDirectory(Folder);
+			File.WriteAllText(feedFile, feed.ToString());
+
 			if (callback != null)
 			{
-				callback(new Result(new JObject { { "postId", owner + "_" + _postCount } }.ToString(Formatting.None)));
+				callback(new Result(new JObject { { "postId", postId } }.ToString(Formatting.None)));
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace GameServer
 				if (owner != a || friend == null) return Reply.Code200(1);
 				if (owner.FriendsCounted.Contains(fbid)) return Reply.Fail(2);
 				owner.FriendsCounted.Add(fbid);
-				Earn(owner, friend, tickets);
+				Earn(owner, friend, tickets); // the app adds these tickets itself (ADD_CREDIT "Referral")
 				return Reply.Ok();
 			}
 			if (owner == a) return Reply.Fail(3);
@@ -34,14 +34,14 @@ namespace GameServer
 			a.RefUsed = true;
 			a.UsedRefCode = code;
 			Credit(a, tickets);
+			Credit(owner, tickets);
 			Earn(owner, a, tickets);
 			return Reply.Ok();
 		}
 
-		// The referrer earns the tickets; a pending invite with the friend's name is settled.
+		// The referrer's earned list and counts; a pending invite with the friend's name is settled.
 		private void Earn(Account owner, Account friend, long tickets)
 		{
-			Credit(owner, tickets);
 			owner.RefPeople++;
 			owner.RefTickets += tickets;
 			owner.Pending.RemoveAll(p => string.Equals((string)p["name"], friend.Name, StringComparison.OrdinalIgnoreCase));

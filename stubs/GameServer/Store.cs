@@ -89,9 +89,9 @@ namespace GameServer
 		private void Seed()
 		{
 			string[] names = { "AdMediation-WatchAVideo", "AdMediation-LikeUsOnFB", "AdMediation-FollowUsOnTwitter", "AdMediation-TweetAboutUs",
-				"AdMediation-ShareUsOnFB", "eid_1969_v1_1", "eid_1969_v1_2", "eid_1969-Challenge", "GameLetsLeap-Challenge", "user_referral",
+				"AdMediation-ShareUsOnFB", "eid_1969_v1_1", "eid_1969_v1_2", "eid_1969-Challenge", "GameLetsLeap-Challenge", "GameLetsLeap-Ticket", "user_referral",
 				"user_daily_deal", "user_bonus", "user_bonus_sp01", "rewards", "AdVideoWatch-Daily-Display" };
-			long[] credits = { 100, 500, 500, 250, 250, 5, 1, 2500, 2500, 2500, 50, 1, 1000, 1, 5 };
+			long[] credits = { 100, 500, 500, 250, 250, 5, 1, 2500, 2500, 10, 2500, 50, 1, 1000, 1, 5 };
 			for (int i = 0; i < names.Length; i++) _events[names[i]] = credits[i];
 
 			DateTime today = DateTime.UtcNow.Date;
@@ -112,6 +112,8 @@ namespace GameServer
 			// both took today's daily bonus.
 			SeedPlayer("riley@example.com", "riley", "Riley", "Rich", 25000, 12.5f);
 			SeedPlayer("pat@example.com", "pat", "Pat", "Short", 500, 2f);
+			// one a ticket short of level 2 (10,000 lifetime tickets)
+			SeedPlayer("sam@example.com", "sam", "Sam", "Close", 9999, 0f);
 		}
 
 		private void SeedPlayer(string email, string password, string name, string lastName, long tickets, float cash)

@@ -145,8 +145,8 @@ namespace Game.Tests
 		{
 			string email = NewEmail();
 			HostRun app = new HostRun();
-			string output = app.Run("click loginGuestButton", "click loginButton", "click closeButton", "click playGameButton", "wait 2",
-				"click pauseButton", "click homeButton", "wait 2", "click settingsButton", "click registerButton", "click registerEmailButton",
+			string output = app.Run("click loginGuestButton", "click loginButton", "click closeButton", "click playGameButton", "wait 3",
+				"tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "wait 8", "click homeButton", "click settingsButton", "click registerButton", "click registerEmailButton",
 				"type firstName Ann", "type lastName Lee", "type email " + email, "type password1 secret", "click signupButton");
 			Assert.Equal(email, Pref(app, "BigTimeEmail"));
 			Assert.Equal("0", Pref(app, "BigTimeGuestUser"));

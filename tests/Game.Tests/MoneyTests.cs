@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -40,8 +41,8 @@ namespace Game.Tests
 		{
 			GameServer.Server server = GameServer.Server.Start();
 			HostRun app = NewApp(server);
-			string output = Riley(app, "click bankButton", "click Deposit", "click N1K", "wait 20", "click Withdraw", "click N100", "wait 20");
-			string deposited = After(output, "wait 20");
+			string output = Riley(app, "click bankButton", "click Deposit", "click N1K", "click Withdraw", "click N100");
+			string deposited = After(output, "click N1K");
 			Assert.Contains("text TicketAmount: 1,000", deposited);
 			Assert.Contains("text ticketText: 24,000", deposited);
 			string last = HostRun.Last(output);
@@ -123,6 +124,34 @@ namespace Game.Tests
 			string last = HostRun.Last(output);
 			Assert.Contains("panel: INVITE_FRIENDS", last);
 			Assert.Matches("text codeText: TT[0-9A-F]{6}", last);
+			server.Stop();
+		}
+
+		[Fact]
+		public void FacebookFriendsWhoInstalledEarnTheReferralBonus()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string[] facebook = { "wait 2", "click loginFacebookButton", "type birthday 1990-01-01", "click acceptButton" };
+			HostRun friend = NewApp(server);
+			friend.Run("wait 2", "click loginFacebookButton");
+			string friendId = (string)JObject.Parse(File.ReadAllText(Path.Combine(friend.Data, "Facebook", "session.json")))["id"];
+
+			// A device that has seen the tutorials (a login lands on game selection) invites the friend, who has not installed yet.
+			HostRun app = NewApp(server);
+			string friends = Path.Combine(app.Data, "Facebook", "friends.json");
+			Directory.CreateDirectory(Path.GetDirectoryName(friends));
+			File.WriteAllText(Path.Combine(app.Data, "PlayerPrefs.json"), "{\"BigTimeShowedTutorials\":{\"type\":\"int\",\"value\":\"1\"}}");
+			File.WriteAllText(friends, "[{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":false}]");
+			app.Run(facebook.Concat(new[] { "click collectButton", "click freeButton", "click invite50Button", "click negativeButton" }).ToArray());
+
+			// The friend has the app now: the next start credits the referral and shows the bonus.
+			File.WriteAllText(friends, "[{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":true}]");
+			string output = app.Run("wait 3", "click positiveButton");
+			Assert.Contains("text title: Referral bonus", After(output, "wait 3"));
+			Assert.Contains("You earned <color=#ffcc00>2,500 tickets", After(output, "wait 3"));
+			string last = HostRun.Last(output);
+			Assert.Contains("panel: INVITE_STATUS", last);
+			Assert.Contains("text ticketText: 2,550", last);
 			server.Stop();
 		}
 

@@ -95,8 +95,8 @@ namespace Game.Tests
 			// 412 (a user token the server refuses): TutorialSaw retries, then fails with "update connection"
 			Assert.Equal("failed True", Send(new TutorialSaw(REST.TUTORIAL_SAW, rest + "/user/settutorial_/u0", "bad-token")));
 
-			// no server on the port: no internet (LoginGuest leaves it to the base: failed with "update connection", no popup)
-			Assert.Equal("failed True", Send(new LoginGuest(REST.LOGIN_GUEST, ClosedPortUrl() + "/wgr/rest/user/loginguest_")));
+			// no server on the port: no internet (failed with "update connection", no popup)
+			Assert.Equal("failed True", Send(new GetActivePot(REST.GET_ACTIVE_POT, ClosedPortUrl() + "/wgr/rest/pot/get_")));
 
 			// a field without a value: not sent
 			TutorialSaw empty = new TutorialSaw(REST.TUTORIAL_SAW, rest + "/user/settutorial_/u0", string.Empty);

@@ -30,9 +30,30 @@ namespace Game.Tests
 			return File.ReadAllText(Path.Combine(app.Data, "PlayerPrefs.json"));
 		}
 
+		static string PrefValue(HostRun app, string key)
+		{
+			return (string)Newtonsoft.Json.Linq.JObject.Parse(Prefs(app))[key]?["value"];
+		}
+
 		static string Pref(string key, string value)
 		{
 			return ",\"" + key + "\":{\"type\":\"string\",\"value\":\"" + value + "\"}";
+		}
+
+		// A round from game selection: the game's tutorial (eleven taps), then the fall that ends it on Gameover.
+		static readonly string[] Round = { "click playGameButton", "wait 3", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "wait 8" };
+
+		static string[] Concat(string[] first, params string[] more)
+		{
+			string[] all = new string[first.Length + more.Length];
+			first.CopyTo(all, 0);
+			more.CopyTo(all, first.Length);
+			return all;
+		}
+
+		static string[] EmailLogin(string email, string password, params string[] more)
+		{
+			return Concat(new[] { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3" }, more);
 		}
 
 		[Fact]
@@ -101,12 +122,64 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PauseAndResumeKeepTheAppOnItsPanelAndSaveTheOfflineCache()
+		public void FacebookUserSharesTheReferralCodeAndAScoreToTheFeed()
 		{
 			HostRun app = Device();
-			string output = app.Run(GuestToGameSelection("pause", "resume"));
-			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(output));
-			Assert.True(File.Exists(Path.Combine(app.Data, "bigtime-offline")));
+			string[] facebook = { "wait 2", "click loginFacebookButton", "type birthday 1990-01-01", "click acceptButton", "click collectButton" };
+			string output = app.Run(Concat(Concat(facebook, "click settingsButton", "click inviteFriendsButton", "click shareCode", "click backButton", "click backButton"),
+				Concat(Round, "click shareButton")));
+			Assert.Contains("panel: GAMEOVER", HostRun.Last(output));
+			string code = System.Text.RegularExpressions.Regex.Match(output, "text codeText: (TT[0-9A-F]{6})").Groups[1].Value;
+			Newtonsoft.Json.Linq.JArray feed = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(app.Data, "Facebook", "feed.json")));
+			Assert.Equal(2, feed.Count);
+			Assert.Contains("Join with my code " + code, (string)feed[0]["name"]);
+			Assert.EndsWith(code, (string)feed[0]["link"]);
+			Assert.StartsWith("I just scored 3 in Lets Leap", (string)feed[1]["name"]);
+		}
+
+		[Fact]
+		public void GuestSharingAScoreIsAskedToConnectFacebook()
+		{
+			HostRun app = Device();
+			string last = HostRun.Last(app.Run(Concat(GuestToGameSelection(Round), "click shareButton")));
+			Assert.Contains("text title: Connect to Facebook", last);
+			Assert.False(Directory.Exists(Path.Combine(app.Data, "Facebook")));
+		}
+
+		[Fact]
+		public void NativeAlertsAtLevelThreeAskToRateThenToInviteAndTheAnswersAreFollowed()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string[] twice = EmailLogin("riley@example.com", "riley", "click settingsButton", "click backButton", "click settingsButton", "click backButton");
+
+			HostRun yes = Device();
+			yes.ServerUrl = server.Url;
+			File.WriteAllText(Path.Combine(yes.Data, "native.json"), "{\"alert\":\"1\"}");
+			string accepted = yes.Run(twice);
+			Assert.Contains("panel: INVITE_FRIENDS", HostRun.Last(accepted));
+			Assert.Equal("1", PrefValue(yes, "BigTimeUserReview"));
+			Assert.Equal("1", PrefValue(yes, "BigTimeUserInvitePopup"));
+
+			HostRun no = Device();
+			no.ServerUrl = server.Url;
+			string dismissed = no.Run(twice);
+			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(dismissed));
+			Assert.Equal("3", PrefValue(no, "BigTimeUserSawReviewPopup"));
+			Assert.Equal("0", PrefValue(no, "BigTimeUserReview"));
+			Assert.Equal("0", PrefValue(no, "BigTimeUserInvitePopup"));
+			server.Stop();
+		}
+
+		[Fact]
+		public void PausingSavesTheTicketsToTheOfflineCacheAndPausesARunningRound()
+		{
+			HostRun app = Device();
+			string output = app.Run(GuestToGameSelection("click freeButton", "click followTwitterButton", "click backButton",
+				"click playGameButton", "wait 3", "tap", "pause", "resume"));
+			Assert.Contains("panel: PAUSE", HostRun.Last(output));
+			Assert.Contains("text ticketText: 550", HostRun.Last(output));
+			Newtonsoft.Json.Linq.JObject cache = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "bigtime-offline")));
+			Assert.Equal(550L, TALNETRO.Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, (string)cache["DrawPoints"]));
 		}
 	}
 }

@@ -136,7 +136,11 @@ namespace UnityEngine
 			_stateTime += dt;
 			string move = NextState();
 			if (move != null)
+			{
+				// as in Unity, a transition blends from the frame it starts
 				StartTransition(move);
+				Step(dt);
+			}
 		}
 
 		string NextState()

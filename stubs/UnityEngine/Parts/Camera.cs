@@ -53,6 +53,12 @@ namespace UnityEngine
 			return new Vector3(vx * Screen.width, vy * Screen.height, position.z - c.z);
 		}
 
+		// screen pixels (z: distance from the camera) -> world
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
+		}
+
 		// Is this world-space box inside the view (touching counts)?
 		internal bool Sees(Vector2 min, Vector2 max)
 		{

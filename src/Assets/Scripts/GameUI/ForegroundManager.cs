@@ -407,14 +407,26 @@ public class ForegroundManager : MonoBehaviour
 		FlyTickets(fromPositions, _ingameUI.ticketText.transform.position, onArrive);
 	}
 
-	public void PlayFlyTicketToBank(Vector3 fromPosition, Action onArrive)
+	public void PlayFlyTicketToBank(Vector3 screenPosition, Action onArrive)
 	{
-		FlyTickets(new Vector3[] { fromPosition }, bankTarget.position, onArrive);
+		FlyTickets(ScreenToWorld(new Vector3[] { screenPosition }), bankTarget.position, onArrive);
 	}
 
-	public void PlayFlyTicketToStripBar(Vector3[] fromPositions, Action onArrive)
+	public void PlayFlyTicketToStripBar(Vector3[] screenPositions, Action onArrive)
 	{
-		FlyTickets(fromPositions, stripTicketTarget.position, onArrive);
+		FlyTickets(ScreenToWorld(screenPositions), stripTicketTarget.position, onArrive);
+	}
+
+	// The bank gives screen points of the UI camera; the tickets fly in world space.
+	private Vector3[] ScreenToWorld(Vector3[] screenPositions)
+	{
+		Camera uiCamera = GameObject.Find("Midground/MidgroundCamera").GetComponent<Camera>();
+		Vector3[] positions = new Vector3[screenPositions.Length];
+		for (int i = 0; i < screenPositions.Length; i++)
+		{
+			positions[i] = uiCamera.ScreenToWorldPoint(screenPositions[i]);
+		}
+		return positions;
 	}
 
 	private void FlyTickets(Vector3[] fromPositions, Vector3 toPosition, Action onArrive)

@@ -1687,7 +1687,7 @@ public class NetworkCommunication
             case REST.UPDATE_CHARITY:
                 break;
             case REST.ENTER_REF_CODE:
-                if (isRefChecking)
+                if (isRefChecking || !string.IsNullOrEmpty(_refFbId))
                 {
                     if (string.IsNullOrEmpty(_refFbId))
                     {

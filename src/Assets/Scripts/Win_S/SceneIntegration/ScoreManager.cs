@@ -18,6 +18,7 @@ public class ScoreManager
 	private float _scoreEventFactor = -1f;
 	private bool _isSending;
 	private List<string> _sendingQueue;
+	private long _creditTickets;
 
 	public static ScoreManager Instance
 	{
@@ -172,6 +173,7 @@ public class ScoreManager
 	public void AddCredit(string gameId, string eventId, int num, int slots = 0)
 	{
 		_isSending = true;
+		_creditTickets = GetTicketValue(eventId) * num;
 		NetworkCommunication.Instance.AddCredit(gameId, eventId, num, slots);
 	}
 
@@ -204,6 +206,14 @@ public class ScoreManager
 		}
 		_sendingQueue = null;
 		_countTickets = 0L;
+		if (_creditTickets > 0L)
+		{
+			// a single credit (daily bonus, free stuff): the strip shows the tickets the server added
+			long drawPoints = Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, PlayerProfile.DrawPoints) + _creditTickets;
+			PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.UNIQUE_CODE, Constants.PASSCODE, drawPoints);
+			_creditTickets = 0L;
+			ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
+		}
 		RaiseAddCreditDone(true);
 	}
 
@@ -216,6 +226,7 @@ public class ScoreManager
 
 		_isSending = false;
 		_sendingQueue = null;
+		_creditTickets = 0L;
 		AddOfflineTickets();
 		OfflineCache.Instance.SaveSerializeOnly(Constants.FILENAME);
 		RaiseAddCreditDone(false);

@@ -10,6 +10,7 @@ public class StripBtnOnline : MonoBehaviour
 	public Text ticketText;
 	public Text levelText;
 	public Slider levelBar;
+	public LevelSlider levelSlider;
 	public Text potText;
 	public Text countdownText;
 	public Text messageText;
@@ -76,6 +77,7 @@ public class StripBtnOnline : MonoBehaviour
 	{
 		levelText.text = PlayerProfile.LevelName;
 		levelBar.value = PlayerProfile.GetXpPercent();
+		levelSlider.UpdateLevelBar();
 	}
 
 	public void AddVisualTicketDisplayNoParticle(long amt, bool ignoreBoosters)
