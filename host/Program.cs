@@ -76,7 +76,23 @@ namespace Host
 				slider.value = float.Parse(value, CultureInfo.InvariantCulture);
 				return null;
 			case "tap":
-				Input.SimulateTap(new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
+				if (name.Length == 0)
+				{
+					Input.SimulateTap(new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
+					return null;
+				}
+				MonoBehaviour touched = FindActive<MonoBehaviour>(name, m => m is IPointerDownHandler || m is IPointerUpHandler);
+				if (touched == null)
+					return "no active object that takes touches: " + name;
+				for (int i = value.Length == 0 ? 1 : int.Parse(value); i > 0; i--)
+				{
+					PointerEventData touch = new PointerEventData(EventSystem.current);
+					if (touched is IPointerDownHandler)
+						((IPointerDownHandler)touched).OnPointerDown(touch);
+					if (touched is IPointerUpHandler)
+						((IPointerUpHandler)touched).OnPointerUp(touch);
+					EngineLoop.RunFor(0.1f);
+				}
 				return null;
 			case "wait":
 				EngineLoop.RunFor(float.Parse(name, CultureInfo.InvariantCulture));
@@ -90,7 +106,7 @@ namespace Host
 			case "screen":
 				return null;
 			default:
-				return "commands: click <name> | type <name> <text> | slide <name> <value> | tap | wait <seconds> | pause | resume | screen | quit";
+				return "commands: click <name> | type <name> <text> | slide <name> <value> | tap [<name> [<count>]] | wait <seconds> | pause | resume | screen | quit";
 			}
 		}
 
