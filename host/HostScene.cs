@@ -104,6 +104,29 @@ namespace Host
 				content.freeButtons[i] = item.AddComponent<FreeButton>();
 				content.freeButtons[i].ButtonType = types[i];
 			}
+
+			// The offers below it: invite friends, a rewarded video, a cross-app reward (try the original Big Time), surveys.
+			OffersPanelContent offers = Part<OffersPanelContent>(content.transform.parent, "OffersPanelContent");
+			offers.gameObject.AddComponent<RectTransform>();
+			string[] offerNames = { "inviteButton", "videoButton", "bigTimeRewardButton", "surveyButton" };
+			FreeButton.TYPE[] offerTypes = { FreeButton.TYPE.INVITE, FreeButton.TYPE.VIDEO, FreeButton.TYPE.GAME_REWARD, FreeButton.TYPE.TAPRESEARCH_SURVEY };
+			offers.freeButtons = new FreeButton[offerNames.Length];
+			for (int i = 0; i < offerNames.Length; i++)
+			{
+				GameObject item = new GameObject(offerNames[i]);
+				item.transform.SetParent(offers.transform);
+				Button button = item.AddComponent<Button>();
+				if (offerTypes[i] == FreeButton.TYPE.GAME_REWARD)
+				{
+					NewGameRewardButton reward = item.AddComponent<NewGameRewardButton>();
+					reward.RewardType = PlatformOfferRewardsManager.REWARDTYPE.OPEN_BIGTIME;
+					button.onClick.AddListener(reward.CallbackFenleTraOffers);
+					offers.freeButtons[i] = reward;
+				}
+				else
+					offers.freeButtons[i] = item.AddComponent<FreeButton>();
+				offers.freeButtons[i].ButtonType = offerTypes[i];
+			}
 		}
 
 		// The daily bonus scene's prefab (instantiated on SCENE.DAILY): the bonus control with its multiplier and collect button.

@@ -69,7 +69,8 @@ namespace GameServer
 		{
 			_winners.Add(new WinnerRecord { Id = "w" + (_winners.Count + 1), UserId = a.UserId, Type = type, Level = "Level " + Level(a), Tickets = a.Tickets,
 				Prize = prize, Blurb = type == 1 ? "Won the draw!" : "Top ticket holder", Created = when, FbId = a.FbId, Name = a.Name, LastName = a.LastName });
-			a.Messages.Add(new JObject { ["popup"] = true, ["reward"] = 0, ["subject"] = "Draw", ["message"] = type == 1 ? "You won $" + prize + " in the draw!" : "You were the top ticket holder of the draw!", ["buttonText"] = "Ok", ["buttonLink"] = string.Empty });
+			// the top ticket holder's reward: the tickets it held count again (the app credits them through ADD_CREDIT "rewards")
+			a.Messages.Add(new JObject { ["popup"] = true, ["reward"] = type == 1 ? 0 : a.Tickets, ["subject"] = "Draw", ["message"] = type == 1 ? "You won $" + prize + " in the draw!" : "You were the top ticket holder of the draw!", ["buttonText"] = "Ok", ["buttonLink"] = string.Empty });
 		}
 
 		// [CharityStatus, CharityInfoData[]]

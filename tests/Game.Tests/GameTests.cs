@@ -43,6 +43,49 @@ namespace Game.Tests
 			Assert.Contains("text InfoText: Keep stacking to climb higher.", output);
 		}
 
+		// The tutorial round's Gameover: the first-time tutorial's two highlights (tickets, pot) are clicked, then the score's
+		// tickets are credited (ADD_CREDIT) and the strip shows them.
+		static string[] ToCreditedGameover(params string[] then)
+		{
+			return Concat(ToFirstPlay(Concat(TutorialTaps, "wait 8", "click firstTutorialButton", "click firstTutorialButton", "wait 2")), then);
+		}
+
+		[Fact]
+		public void GameoverCreditsTheRoundsTicketsAndTheStripShowsThem()
+		{
+			string[] screens = new HostRun().Run(ToCreditedGameover("click homeButton")).Split("\n== ");
+			string gameover = screens[screens.Length - 2];
+			Assert.Contains("panel: GAMEOVER", gameover);
+			Assert.Contains("text totalTicket: 3", gameover);
+			Assert.Contains("text ticketText: 3", gameover);
+			Assert.Contains("text ticketText: 0", screens[screens.Length - 5]);
+			Assert.Contains("panel: GAME_SELECTION", screens[screens.Length - 1]);
+			Assert.Contains("text ticketText: 3", screens[screens.Length - 1]);
+		}
+
+		[Fact]
+		public void RestartPauseResumeAndHomeOnASecondRound()
+		{
+			string[] screens = new HostRun().Run(ToCreditedGameover("click restartButton", "wait 0.3", "tap", "click pauseButton", "wait 3",
+				"click resumeButton", "wait 8", "click homeButton", "click firstTutorialButton", "click firstTutorialButton", "click playGameButton",
+				"wait 3", "click pauseButton", "click homeButton")).Split("\n== ");
+			int n = screens.Length;
+			Assert.Contains("text ScoreText: 0", screens[n - 14]);
+			Assert.Contains("text ScoreText: 1", screens[n - 12]);
+			Assert.Contains("panel: PAUSE", screens[n - 11]);
+			Assert.Contains("button homeButton (off)", screens[n - 11]);
+			Assert.Contains("panel: PAUSE", screens[n - 10]);
+			Assert.Contains("panel: NONE", screens[n - 9]);
+			Assert.Contains("text ScoreText: 1", screens[n - 9]);
+			Assert.Contains("panel: GAMEOVER", screens[n - 8]);
+			Assert.Contains("text scoreText: 1", screens[n - 8]);
+			Assert.Contains("panel: PAUSE", screens[n - 2]);
+			Assert.Contains("button homeButton\n", screens[n - 2]);
+			Assert.DoesNotContain("panel: PAUSE", screens[n - 1]);
+			Assert.DoesNotContain("panel: NONE", screens[n - 1]);
+			Assert.DoesNotContain("ScoreText", screens[n - 1]);
+		}
+
 		[Fact]
 		public void ScoreEventsTurnIntoTicketsByTheEventList()
 		{

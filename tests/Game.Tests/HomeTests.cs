@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -102,21 +103,119 @@ namespace Game.Tests
 			Assert.Contains("text CurrentLanguage: Español", again);
 		}
 
+		// DoubleClickButton (first commit) likes on the touch-up that comes within 1 s of its start, which is the panel's
+		// Init and then each second touch-up: so three touches like once whenever the panel became ready.
 		[Fact]
-		public void WinnersListsThePastDrawsWinners()
+		public void WinnersListsThePastDrawsWinnersAndADoubleTapLikesOnce()
 		{
 			HostRun app = Device(DrawServer.Url);
 			app.Run(ToGameSelection());
 			DrawServer.SetDrawTime(DateTime.UtcNow.AddSeconds(-1));
-			string output = app.Run("wait 3", "click talnetroButton", "click Winner1");
+			string output = app.Run("wait 3", "click talnetroButton", "click Winner1", "tap imageButton 3", "tap imageButton 3",
+				"click backButton", "click Winner1");
 			DrawServer.SetDrawTime(DateTime.UtcNow.AddHours(5));
 			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
-			Assert.Contains("panel: WINNERS", screens[screens.Length - 2]);
-			Assert.Contains("button Winner1", screens[screens.Length - 2]);
-			string winner = HostRun.Last(output);
+			Assert.Contains("panel: WINNERS", screens[screens.Length - 6]);
+			Assert.Contains("button Winner1", screens[screens.Length - 6]);
+			string winner = screens[screens.Length - 5];
 			Assert.Contains("panel: WINNER\n", winner);
 			Assert.Matches(@"text prize: \$[\d,]+", winner);
+			Assert.Contains("text time: 0 days ago", winner);
 			Assert.Contains("text like: 0", winner);
+			Assert.Contains("text like: 1", screens[screens.Length - 4]);
+			Assert.Contains("text like: 1", screens[screens.Length - 3]);
+			Assert.Contains("text like: 1", HostRun.Last(output));
+		}
+
+		// The draw's top ticket holder (riley, 25,000 tickets) finds the server's messages (SOCIAL_TEXT) at the next start:
+		// a plain one shows its popup; the reward one credits its tickets (ADD_CREDIT "rewards") and the strip shows them.
+		[Fact]
+		public void ServerMessagesShowTheirPopupsAndARewardIsCredited()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			HostRun app = new HostRun { ServerUrl = server.Url };
+			app.Run("wait 2", "click loginEmailButton", "type email riley@example.com", "type password riley", "click loginButton", "wait 3");
+			server.SetDrawTime(DateTime.UtcNow.AddSeconds(-1));
+			string output = app.Run("wait 3", "click positiveButton", "click positiveButton");
+			server.Stop();
+			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
+			Assert.Contains("text body: You won $1000 in the draw!", screens[screens.Length - 3]);
+			Assert.Contains("text ticketText: 0", screens[screens.Length - 3]);
+			Assert.Contains("text body: You earned 25,000 tickets", screens[screens.Length - 2]);
+			Assert.DoesNotContain("popup: open", HostRun.Last(output));
+			Assert.Contains("text ticketText: 25,000", HostRun.Last(output));
+		}
+
+		// Free stuff for a guest: no Facebook invite/share/connect; a watched video credits its 100 tickets (ADD_CREDIT),
+		// which the strip shows and the server keeps across a restart.
+		[Fact]
+		public void FreeStuffShowsTheGuestsOffersAndAVideoCreditsTickets()
+		{
+			HostRun app = Device();
+			string output = app.Run(ToGameSelection("click freeButton", "click videoButton", "wait 3", "click positiveButton"));
+			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
+			string list = screens[screens.Length - 4];
+			Assert.Contains("panel: FREE_STUFF", list);
+			foreach (string shown in new[] { "followTwitterButton", "tweetButton", "likeFacebookButton", "inviteButton", "videoButton", "bigTimeRewardButton" })
+				Assert.Contains("button " + shown + "\n", list);
+			foreach (string hidden in new[] { "invite50Button", "shareFacebookButton", "connectFacebookButton", "surveyButton" })
+				Assert.DoesNotContain(hidden, list);
+			Assert.Contains("text ticketText: 50\n", list);
+			Assert.Contains("text body: You earned 100 tickets for watching the video!", screens[screens.Length - 2]);
+			Assert.DoesNotContain("More Hints", output);
+			Assert.Contains("text ticketText: 150", HostRun.Last(output));
+			Assert.Contains("text ticketText: 150", HostRun.Last(app.Run("wait 3")));
+		}
+
+		// Which free-stuff buttons show for which user state (FreePanelContent.RefreshLayout), and the app-offer rewards
+		// (PlatformOfferRewardsManager): an offer already rewarded is not offered again.
+		[Fact]
+		public void FreeStuffOffersFollowTheUsersState()
+		{
+			string[] keys = { "BigTimeGuestID", "BigTimeFacebookUser", "BigTimePlayerLikedUsOnFacebook", "btfut", "pft", "BigTimePlayerFollowedUsOnTwitter", "BT_RGTickets" };
+			InProcess.Begin();
+			try
+			{
+				GameObject go = new GameObject("content");
+				go.AddComponent<RectTransform>();
+				FreePanelContent content = go.AddComponent<FreePanelContent>();
+				FreeButton.TYPE[] types = { FreeButton.TYPE.INVITE_50, FreeButton.TYPE.FOLLOW_TWEET, FreeButton.TYPE.LIKE_FB, FreeButton.TYPE.SHARE_FB, FreeButton.TYPE.CONNECT_FB };
+				content.freeButtons = new FreeButton[types.Length];
+				for (int i = 0; i < types.Length; i++)
+				{
+					content.freeButtons[i] = new GameObject(types[i].ToString()).AddComponent<FreeButton>();
+					content.freeButtons[i].ButtonType = types[i];
+				}
+				Func<string> shown = () =>
+				{
+					content.RefreshLayout();
+					return string.Join(",", Array.FindAll(content.freeButtons, b => b.gameObject.activeSelf).Select(b => b.ButtonType.ToString()));
+				};
+				Array.ForEach(keys, PlayerPrefs.DeleteKey);
+				Assert.Equal("FOLLOW_TWEET,LIKE_FB,CONNECT_FB", shown());
+				PlayerPrefs.SetString("BigTimeGuestID", "guest");
+				Assert.Equal("FOLLOW_TWEET,LIKE_FB", shown());
+				PlayerPrefs.SetInt("BigTimeFacebookUser", 1);
+				Assert.Equal("INVITE_50,FOLLOW_TWEET,LIKE_FB,SHARE_FB", shown());
+				PlayerPrefs.SetInt("BigTimePlayerLikedUsOnFacebook", 1);
+				PlayerPrefs.SetString("btfut", TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "foll1Twit", 1));
+				Assert.Equal("INVITE_50,SHARE_FB", shown());
+				PlayerPrefs.DeleteKey("btfut");
+				PlayerPrefs.SetInt("BigTimePlayerFollowedUsOnTwitter", 1);
+				Assert.Equal("INVITE_50,SHARE_FB", shown());
+
+				PlatformOfferRewardsManager offers = PlatformOfferRewardsManager.Instance;
+				Assert.True(offers.IsRewardAvailable(PlatformOfferRewardsManager.REWARDTYPE.OPEN_BIGTIME));
+				Assert.True(offers.updateReceivedTickets(((int)PlatformOfferRewardsManager.REWARDTYPE.OPEN_BIGTIME).ToString()));
+				Assert.False(offers.IsRewardAvailable(PlatformOfferRewardsManager.REWARDTYPE.OPEN_BIGTIME));
+				Assert.True(offers.IsRewardAvailable(PlatformOfferRewardsManager.REWARDTYPE.OPEN_MOREGAMES));
+				Assert.False(offers.updateReceivedTickets(((int)PlatformOfferRewardsManager.REWARDTYPE.OPEN_MOREGAMES).ToString()));
+			}
+			finally
+			{
+				Array.ForEach(keys, PlayerPrefs.DeleteKey);
+				EngineLoop.Reset();
+			}
 		}
 
 		// The draw-time window: bank and wallet are closed 15 minutes either side of the scheduled draw.

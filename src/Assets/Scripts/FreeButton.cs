@@ -112,8 +112,7 @@ public class FreeButton : MonoBehaviour
 				});
 				break;
 			case TYPE.VIDEO:
-				AdMediator.onSpecialGameCurrencyVideoFinished += OnVideoWatched;
-				AdMediator.Instance.ShowSpecialGameCurrencyVideo();
+				AdMediator.Instance.ShowRewardedVideo(OnVideoWatched);
 				break;
 			case TYPE.TAPRESEARCH_SURVEY:
 				TapResearchManager.Instance.ShowSurvey();
@@ -126,8 +125,6 @@ public class FreeButton : MonoBehaviour
 
 	private void OnVideoWatched()
 	{
-		AdMediator.onSpecialGameCurrencyVideoFinished -= OnVideoWatched;
-
 		long tickets = TicketEvent.Events[VIDEO_EVENT];
 		ScoreManager.Instance.AddCredit("AdMediation", VIDEO_EVENT, 1);
 		ForegroundManager.Instance.OpenPopupSpecial(POPUP.TICKET_EARNED, Constants.GetSpecialInfo("watched_video"),

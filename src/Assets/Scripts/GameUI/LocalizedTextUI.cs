@@ -12,6 +12,7 @@ public class LocalizedTextUI : MonoBehaviour
 	public string localizedKey = string.Empty;
 
 	private Text _text;
+	private bool _filledByCaller;
 
 	private Text text
 	{
@@ -25,18 +26,19 @@ public class LocalizedTextUI : MonoBehaviour
 		}
 	}
 
+	// Shows the scene's key; a text a caller has filled keeps what the caller set.
 	void OnEnable()
 	{
-		if (!string.IsNullOrEmpty(localizedKey))
+		if (!_filledByCaller && !string.IsNullOrEmpty(localizedKey))
 		{
-			UpdateKey(localizedKey);
+			text.text = GetValue(localizedKey);
 		}
 	}
 
 	public void UpdateKey(string key)
 	{
 		localizedKey = key;
-		text.text = GetValue(key);
+		SetText(GetValue(key));
 	}
 
 	public void UpdateKeyAndReplaceString(string key, string[] replaces, string[] colorHex)
@@ -53,20 +55,26 @@ public class LocalizedTextUI : MonoBehaviour
 
 	public void ReplaceWithString(string[] replaces, string[] colorHex)
 	{
-		text.text = Replace(GetValue(localizedKey), replaces, colorHex);
+		SetText(Replace(GetValue(localizedKey), replaces, colorHex));
 	}
 
 	public void ReplaceWithNumber(bool usePlural, long number, string[] colorHex)
 	{
 		string format = usePlural && number != 1 ? GetPluralValue(localizedKey) : GetValue(localizedKey);
-		text.text = Replace(format, new string[] { Conversion.AddCommas(number) }, colorHex);
+		SetText(Replace(format, new string[] { Conversion.AddCommas(number) }, colorHex));
 	}
 
 	public void ReplaceWithStringAndPural(bool usePlural, long count, string[] replaces, string[] colorHex, string[] pluralReplaces)
 	{
 		bool plural = usePlural && count != 1;
 		string format = plural ? GetPluralValue(localizedKey) : GetValue(localizedKey);
-		text.text = Replace(format, plural && pluralReplaces != null ? pluralReplaces : replaces, colorHex);
+		SetText(Replace(format, plural && pluralReplaces != null ? pluralReplaces : replaces, colorHex));
+	}
+
+	private void SetText(string value)
+	{
+		_filledByCaller = true;
+		text.text = value;
 	}
 
 	private string GetValue(string key)

@@ -67,9 +67,21 @@ public class AdMediator : MonoBehaviour
 
 	public void ShowSpecialGameCurrencyVideo()
 	{
+		ShowRewardedVideo(() =>
+		{
+			if (onSpecialGameCurrencyVideoFinished != null)
+			{
+				onSpecialGameCurrencyVideoFinished();
+			}
+		});
+	}
+
+	/// A rewarded video of its own (free stuff): only the caller hears that it was watched.
+	public void ShowRewardedVideo(Action onWatched)
+	{
 		if (!_isVideoPlaying)
 		{
-			StartCoroutine(PlayVideo());
+			StartCoroutine(PlayVideo(onWatched));
 		}
 	}
 
@@ -84,15 +96,12 @@ public class AdMediator : MonoBehaviour
 		}
 	}
 
-	private IEnumerator PlayVideo()
+	private IEnumerator PlayVideo(Action onWatched)
 	{
 		_isVideoPlaying = true;
 		yield return new WaitForSeconds(VIDEO_SECONDS);
 		_isVideoPlaying = false;
 
-		if (onSpecialGameCurrencyVideoFinished != null)
-		{
-			onSpecialGameCurrencyVideoFinished();
-		}
+		onWatched();
 	}
 }

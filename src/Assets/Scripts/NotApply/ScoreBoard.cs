@@ -56,6 +56,8 @@ public class ScoreBoard : TotalScore
         }
 
         PlayLastTotalScore();
+        // the credited tickets (PlayerProfile.DrawPoints) show on the strip once the meter has rolled up
+        ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
 
         if (onScoreUpdate != null)
         {
