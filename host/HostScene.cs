@@ -80,6 +80,7 @@ namespace Host
 			BuildMoneyPanels(canvas);
 			BuildGameIcons(canvas);
 			BuildGameoverLeaderboard(canvas.GetComponentInChildren<Gameover>(true));
+			BuildLevelUpPopup(canvas.GetComponentInChildren<Gameover>(true));
 			BuildLanguageButton(canvas.GetComponentInChildren<LanguagePanel>(true));
 			BuildSettingsBuild(canvas.GetComponentInChildren<Settings>(true));
 			BuildWinnerTexts(canvas.GetComponentInChildren<WinnerPanel>(true));
@@ -185,6 +186,12 @@ namespace Host
 			LeaderboardContent leaders = gameover.leaderContent;
 			leaders.transform.SetParent(Part<CanvasRenderer>(leaders.transform.parent, "Leaderboard").transform);
 			MiniGamePrefab.Replace(leaders, "leaderInfoPrefab", Register<LeaderInfo>("TALNETRO/UI/LeaderInfo"));
+		}
+
+		// The game over panel's level-up popup (the prefab it clones) shows the new level in a TextMesh.
+		static void BuildLevelUpPopup(Gameover gameover)
+		{
+			Part<TextMesh>(gameover.levelup.popupPrefab.transform, "levelUpText");
 		}
 
 		// The charity pages: the pick page's charity buttons and the pager's cards (in its scroll view), one per charity shown;

@@ -157,7 +157,10 @@ namespace Host
 			return t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name;
 		}
 
-		// What a person would see: the panel, the popup, and every active control and text.
+		// How many of the URLs the app opened were shown already.
+		static int _shownURLs;
+
+		// What a person would see: the panel, the popup, every active control and text, and the URLs opened since the last screen.
 		public static string Show()
 		{
 			var sb = new System.Text.StringBuilder();
@@ -180,6 +183,13 @@ namespace Host
 				if (!string.IsNullOrEmpty(t.text))
 					sb.AppendLine("text " + t.name + ": " + t.text.Replace("\n", " | "));
 			}
+			foreach (TextMesh t in Active<TextMesh>())
+			{
+				if (!string.IsNullOrEmpty(t.text))
+					sb.AppendLine("text " + t.name + ": " + t.text.Replace("\n", " | "));
+			}
+			for (; _shownURLs < Application.OpenedURLs.Count; _shownURLs++)
+				sb.AppendLine("url " + Application.OpenedURLs[_shownURLs]);
 			return sb.ToString().TrimEnd();
 		}
 	}

@@ -15,6 +15,13 @@ namespace Game.Tests
 		public static readonly string Data = Path.Combine(Path.GetTempPath(), "talnetro-inproc-" + Guid.NewGuid().ToString("N"));
 		public static readonly GameServer.Server Server;
 
+		// Runs when the test assembly loads, before any test class can touch the app.
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void Setup()
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(InProcess).TypeHandle);
+		}
+
 		static InProcess()
 		{
 			Environment.SetEnvironmentVariable("TALNETRO_DATA", Data);

@@ -157,6 +157,7 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(yes.Data, "native.json"), "{\"alert\":\"1\"}");
 			string accepted = yes.Run(twice);
 			Assert.Contains("panel: INVITE_FRIENDS", HostRun.Last(accepted));
+			Assert.Contains("url market://details?id=", accepted);
 			Assert.Equal("1", PrefValue(yes, "BigTimeUserReview"));
 			Assert.Equal("1", PrefValue(yes, "BigTimeUserInvitePopup"));
 
@@ -165,8 +166,25 @@ namespace Game.Tests
 			string dismissed = no.Run(twice);
 			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(dismissed));
 			Assert.Equal("3", PrefValue(no, "BigTimeUserSawReviewPopup"));
+			Assert.DoesNotContain("url market://", dismissed);
 			Assert.Equal("0", PrefValue(no, "BigTimeUserReview"));
 			Assert.Equal("0", PrefValue(no, "BigTimeUserInvitePopup"));
+			server.Stop();
+		}
+
+		[Fact]
+		public void LevelUpSavesTheKiipMomentAndItsRewardIsCredited()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			HostRun app = Device();
+			app.ServerUrl = server.Url;
+			string output = app.Run(EmailLogin("sam@example.com", "sam", Concat(Round, "tap", "click positiveButton")));
+			string levelUp = HostRun.Last(output.Substring(0, output.LastIndexOf("== tap")));
+			Assert.Contains("text levelText: 2", levelUp);
+			Assert.Contains("text levelUpText: 2", levelUp);
+			string reward = HostRun.Last(output.Substring(0, output.LastIndexOf("== click positiveButton")));
+			Assert.Contains("text body: You earned 1,000 tickets", reward);
+			Assert.Contains("text ticketText: 11,002", HostRun.Last(output));
 			server.Stop();
 		}
 

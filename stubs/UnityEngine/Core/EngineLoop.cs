@@ -169,6 +169,8 @@ namespace UnityEngine
 		static void CollectFinishedRequests()
 		{
 			foreach (WWW www in requests.ToArray())
+				www.WaitForReply(TimeSpan.FromSeconds(30));
+			foreach (WWW www in requests.ToArray())
 				if (www.Collect()) requests.Remove(www);
 		}
 

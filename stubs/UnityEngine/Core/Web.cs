@@ -83,6 +83,12 @@ namespace UnityEngine
 			return true;
 		}
 
+		// Blocks until the reply is in (at most the given real time): game time does not pass while the network answers.
+		internal void WaitForReply(TimeSpan limit)
+		{
+			try { task.Wait(limit); } catch (AggregateException) { }
+		}
+
 		public bool isDone
 		{
 			get { return Collect(); }

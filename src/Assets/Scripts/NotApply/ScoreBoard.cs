@@ -56,8 +56,9 @@ public class ScoreBoard : TotalScore
         }
 
         PlayLastTotalScore();
-        // the credited tickets (PlayerProfile.DrawPoints) show on the strip once the meter has rolled up
+        // the credited tickets (PlayerProfile.DrawPoints) and the level they reach show on the strip once the meter has rolled up
         ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
+        ForegroundManager.Instance.stripPanel.UpdateLevelBar();
 
         if (onScoreUpdate != null)
         {
