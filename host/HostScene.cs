@@ -81,6 +81,7 @@ namespace Host
 			BuildGameIcons(canvas);
 			BuildGameoverLeaderboard(canvas.GetComponentInChildren<Gameover>(true));
 			BuildLevelUpPopup(canvas.GetComponentInChildren<Gameover>(true));
+			BuildChallengePopup(canvas.GetComponentInChildren<Gameover>(true));
 			BuildLanguageButton(canvas.GetComponentInChildren<LanguagePanel>(true));
 			BuildSettingsBuild(canvas.GetComponentInChildren<Settings>(true));
 			BuildWinnerTexts(canvas.GetComponentInChildren<WinnerPanel>(true));
@@ -192,6 +193,13 @@ namespace Host
 		static void BuildLevelUpPopup(Gameover gameover)
 		{
 			Part<TextMesh>(gameover.levelup.popupPrefab.transform, "levelUpText");
+		}
+
+		// The game over panel's challenge popup shows three lines ("Next Bonus", "@", the next challenge number).
+		static void BuildChallengePopup(Gameover gameover)
+		{
+			for (int i = 1; i <= 3; i++)
+				Part<TextMesh>(gameover.challenge.popupPrefab.transform, "challengeText" + i);
 		}
 
 		// The charity pages: the pick page's charity buttons and the pager's cards (in its scroll view), one per charity shown;

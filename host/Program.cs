@@ -15,6 +15,15 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			GameServer.Server server = null;
+			if (args.Length > 0 && args[0] == "server")
+			{
+				// The game-server stand-in alone, for several app runs to share: until end of input.
+				server = GameServer.Server.Start(args.Length > 1 ? int.Parse(args[1]) : 0);
+				Console.WriteLine(server.Url);
+				while (Console.ReadLine() != null) { }
+				server.Stop();
+				return 0;
+			}
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("TALNETRO_SERVER")))
 			{
 				server = GameServer.Server.Start();
@@ -35,11 +44,11 @@ namespace Host
 				string reply = Run(line);
 				if (reply != null)
 				{
-					Console.WriteLine(reply);
+					Console.WriteLine(reply + "\n");
 					continue;
 				}
 				Settle(1f);
-				Console.WriteLine(Show());
+				Console.WriteLine(Show() + "\n");
 			}
 			EngineLoop.SendApplicationPause(true);
 			if (server != null)

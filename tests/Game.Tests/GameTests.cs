@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -100,6 +103,83 @@ namespace Game.Tests
 			Assert.Equal(10L, ExclusiveTicketEvent.Events["GameLetsLeap-Ticket"]);
 			scores.ResetQueueCredit();
 			Assert.Equal(0L, scores.GetQueuedScore("GameLetsLeap", "eid_1969_v1_2"));
+		}
+
+		// A round after the tutorial: the restart's first block comes 1.5 s after the click; "tap" then "wait 0" lands one
+		// block every 2 s. The engine's random numbers are seeded, so a round that ends at once, then a restart, makes the
+		// first thing to slide in a ticket pickup (10 % a block); the first tap catches it. Its own server: what the shared
+		// one holds from other tests changes how many random numbers the app draws before the round.
+		[Fact]
+		public void ATicketPickupAddsToTheInGameTickets()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string[] screens = new HostRun { ServerUrl = server.Url }.Run(ToCreditedGameover("click restartButton", "wait 10", "click restartButton",
+				"wait 0.4", "tap", "wait 0", "tap", "wait 8")).Split("\n== ");
+			server.Stop();
+			int n = screens.Length;
+			Assert.Contains("text ticketText: 0\n", screens[n - 5]);
+			Assert.Contains("text ticketText: 10\n", screens[n - 3]);
+			Assert.Contains("text ScoreText: 0", screens[n - 3]);
+			Assert.Contains("panel: GAMEOVER", screens[n - 1]);
+			Assert.Contains("text totalTicket: 11", screens[n - 1]);
+		}
+
+		static string[] EmailLogin(string email, string password, params string[] then)
+		{
+			return Concat(new[] { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3",
+				"click playGameButton", "wait 3" }, then);
+		}
+
+		// An e-mail player (sam, 9,999 tickets) on the test's own server: the tutorial round's 3 tickets are credited; the
+		// second round lands 20 blocks (the restack pickup at the 9th delays the next block: one pair becomes "wait 0.3"),
+		// past the first challenge (15): the game over panel shows the next one (40); a tap closes it, then the score's
+		// and the challenge's tickets (2,500) are credited.
+		[Fact]
+		public void AChallengeRoundEarnsTheBonus()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			List<string> round = new List<string> { "click restartButton", "wait 0.4" };
+			for (int i = 0; i < 21; i++)
+				round.AddRange(i == 9 ? new[] { "wait 0.3" } : new[] { "tap", "wait 0" });
+			round.AddRange(new[] { "wait 8", "tap" });
+			string[] screens = new HostRun { ServerUrl = server.Url }.Run(EmailLogin("sam@example.com", "sam",
+				Concat(Concat(TutorialTaps, "wait 8"), round.ToArray()))).Split("\n== ");
+			server.Stop();
+			int n = screens.Length;
+			string challenge = screens[n - 2];
+			Assert.Contains("text scoreText: 20", challenge);
+			Assert.Contains("text challengeText1: Next Bonus", challenge);
+			Assert.Contains("text challengeText3: 40", challenge);
+			Assert.Contains("text ticketText: 10,002", challenge);
+			string closed = screens[n - 1];
+			Assert.Contains("text ticketText: 12,522", closed);
+		}
+
+		// PlatformPanelManager's challenge number: Let's Leap's first at 15, then every 25 more; none after five;
+		// the times done count up to 5 per game.
+		[Fact]
+		public void ChallengeNumberPerGame()
+		{
+			EngineLoop.Reset();
+			GameObject go = new GameObject("PlatformPanelManager");
+			go.SetActive(false);
+			PlatformPanelManager ppm = go.AddComponent<PlatformPanelManager>();
+			Dictionary<string, int> challenges = new Dictionary<string, int> { { "GameLetsLeap-Challenge", 0 }, { "GustyGrove-Challenge", 1 } };
+			BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Instance;
+			typeof(PlatformPanelManager).GetField("_challenges", priv).SetValue(ppm, challenges);
+			FieldInfo current = typeof(PlatformPanelManager).GetField("_currentGameInfo", priv);
+			current.SetValue(ppm, new GameInfo { Id = GameId.MiniGame });
+			Assert.Equal(15, ppm.GetChallengeNum());
+			challenges["GameLetsLeap-Challenge"] = 2;
+			Assert.Equal(65, ppm.GetChallengeNum());
+			Assert.Equal(2, ppm.GetChallengeTimes(GameId.MiniGame));
+			challenges["GameLetsLeap-Challenge"] = 7;
+			Assert.Equal(int.MaxValue, ppm.GetChallengeNum());
+			Assert.Equal(5, ppm.GetChallengeTimes(GameId.MiniGame));
+			Assert.Equal(1, ppm.GetChallengeTimes(GameId.GustyGrove));
+			current.SetValue(ppm, new GameInfo { Id = GameId.GustyGrove });
+			Assert.Equal(50, ppm.GetChallengeNum());
+			EngineLoop.Reset();
 		}
 
 		static string[] Concat(string[] a, params string[] b)

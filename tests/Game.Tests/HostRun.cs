@@ -21,6 +21,20 @@ namespace Game.Tests
 		// Starts the app, sends the commands and "quit", and returns what it printed.
 		public string Run(params string[] commands)
 		{
+			using (Process p = Start())
+			{
+				foreach (string c in commands)
+					p.StandardInput.WriteLine(c);
+				p.StandardInput.WriteLine("quit");
+				string output = p.StandardOutput.ReadToEnd();
+				Assert.True(p.WaitForExit(120000), "the app did not end");
+				return output;
+			}
+		}
+
+		// Starts the app and leaves it running, for a test that acts between its commands (see Do).
+		public Process Start()
+		{
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
 			{
 				RedirectStandardInput = true,
@@ -30,17 +44,21 @@ namespace Game.Tests
 			};
 			start.Environment["TALNETRO_DATA"] = Data;
 			start.Environment["TALNETRO_SERVER"] = ServerUrl;
-			using (Process p = Process.Start(start))
-			{
-				p.ErrorDataReceived += (s, e) => { };
-				p.BeginErrorReadLine();
-				foreach (string c in commands)
-					p.StandardInput.WriteLine(c);
-				p.StandardInput.WriteLine("quit");
-				string output = p.StandardOutput.ReadToEnd();
-				Assert.True(p.WaitForExit(120000), "the app did not end");
-				return output;
-			}
+			Process p = Process.Start(start);
+			p.ErrorDataReceived += (s, e) => { };
+			p.BeginErrorReadLine();
+			return p;
+		}
+
+		// Sends one command to a running app and returns the screen it printed (a blank line ends it).
+		public static string Do(Process app, string command)
+		{
+			app.StandardInput.WriteLine(command);
+			System.Text.StringBuilder screen = new System.Text.StringBuilder();
+			string line;
+			while ((line = app.StandardOutput.ReadLine()) != null && line.Length > 0)
+				screen.AppendLine(line);
+			return screen.ToString();
 		}
 
 		// The screen printed after the last command.

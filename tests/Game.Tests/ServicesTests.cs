@@ -178,7 +178,7 @@ namespace Game.Tests
 			GameServer.Server server = GameServer.Server.Start();
 			HostRun app = Device();
 			app.ServerUrl = server.Url;
-			string output = app.Run(EmailLogin("sam@example.com", "sam", Concat(Round, "tap", "click positiveButton")));
+			string output = app.Run(EmailLogin("sam@example.com", "sam", Concat(Round, "wait 8", "tap", "click positiveButton")));
 			string levelUp = HostRun.Last(output.Substring(0, output.LastIndexOf("== tap")));
 			Assert.Contains("text levelText: 2", levelUp);
 			Assert.Contains("text levelUpText: 2", levelUp);
@@ -198,6 +198,26 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 550", HostRun.Last(output));
 			Newtonsoft.Json.Linq.JObject cache = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "bigtime-offline")));
 			Assert.Equal(550L, TALNETRO.Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, (string)cache["DrawPoints"]));
+		}
+
+		// Coming back to the app asks the server for its messages (SOCIAL_TEXT): one that arrived while the app was
+		// in the background (a draw won) shows its popup.
+		[Fact]
+		public void ResumingShowsAServerMessageThatArrivedInTheBackground()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			HostRun app = new HostRun { ServerUrl = server.Url };
+			using (System.Diagnostics.Process running = app.Start())
+			{
+				foreach (string c in new[] { "wait 2", "click loginEmailButton", "type email riley@example.com", "type password riley", "click loginButton", "wait 3", "pause" })
+					HostRun.Do(running, c);
+				server.SetDrawTime(System.DateTime.UtcNow.AddSeconds(-1));
+				string screen = HostRun.Do(running, "resume");
+				HostRun.Do(running, "quit");
+				Assert.Contains("panel: GAME_SELECTION", screen);
+				Assert.Contains("text body: You won $1000 in the draw!", screen);
+			}
+			server.Stop();
 		}
 	}
 }

@@ -208,11 +208,13 @@ public class ScoreManager
 		_countTickets = 0L;
 		if (_creditTickets > 0L)
 		{
-			// a single credit (daily bonus, free stuff): the strip shows the tickets the server added
+			// a single credit (daily bonus, free stuff, a reward): the strip shows the tickets the server added;
+			// it is not a round's submitted queue, so Gameover does not count the round's tickets again
 			long drawPoints = Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, PlayerProfile.DrawPoints) + _creditTickets;
 			PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.UNIQUE_CODE, Constants.PASSCODE, drawPoints);
 			_creditTickets = 0L;
 			ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
+			return;
 		}
 		RaiseAddCreditDone(true);
 	}
