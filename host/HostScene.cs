@@ -186,7 +186,10 @@ namespace Host
 			gameover.proTip.AddComponent<ProTip>();
 			LeaderboardContent leaders = gameover.leaderContent;
 			leaders.transform.SetParent(Part<CanvasRenderer>(leaders.transform.parent, "Leaderboard").transform);
-			MiniGamePrefab.Replace(leaders, "leaderInfoPrefab", Register<LeaderInfo>("TALNETRO/UI/LeaderInfo"));
+			// Each row's picture sits in a frame (shown once it has loaded) beside its default image.
+			GameObject row = Register<LeaderInfo>("TALNETRO/UI/LeaderInfo");
+			row.GetComponent<LeaderInfo>().userImage.transform.SetParent(Part<Transform>(row.transform, "Picture"));
+			MiniGamePrefab.Replace(leaders, "leaderInfoPrefab", row);
 		}
 
 		// The game over panel's level-up popup (the prefab it clones) shows the new level in a TextMesh.
@@ -284,7 +287,8 @@ namespace Host
 			UnityEngine.Object.Destroy(online.levelSlider.levelText.gameObject);
 			online.levelSlider.baseSlider = online.levelBar;
 			online.levelSlider.levelText = online.levelText;
-			Part<InGameUI>(t, "InGameUI");
+			// the in-game HUD (tickets, pause button) is hidden until a round shows it (TalnetroMiniGameManager, PlatformPanelManager.Resume)
+			Part<InGameUI>(t, "InGameUI").gameObject.SetActive(false);
 			Part<TalnetroAdForeground>(t, "TalnetroAdForeground");
 			for (int i = 0; i < 3; i++)
 			{

@@ -155,6 +155,21 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 12,522", closed);
 		}
 
+		// The score goes to the leaderboard (ADD_USER_SCORE_PA_LB), whose answer is the game's board: alone on its own server,
+		// riley gets the pro tip; then sam's Gameover shows both rows, ranked, each with its best.
+		[Fact]
+		public void GameoverShowsTheLeaderboardRows()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string[] round = Concat(TutorialTaps, "wait 8");
+			string alone = HostRun.Last(new HostRun { ServerUrl = server.Url }.Run(EmailLogin("riley@example.com", "riley", round)));
+			string both = HostRun.Last(new HostRun { ServerUrl = server.Url }.Run(EmailLogin("sam@example.com", "sam", round)));
+			server.Stop();
+			Assert.Contains("text tipText: Pro tip", alone);
+			Assert.Contains("text rankText: 1\ntext scoreText: 3\ntext userName: Riley Rich\ntext rankText: 2\ntext scoreText: 3\ntext userName: Sam Close\n", both);
+			Assert.DoesNotContain("tipText", both);
+		}
+
 		// PlatformPanelManager's challenge number: Let's Leap's first at 15, then every 25 more; none after five;
 		// the times done count up to 5 per game.
 		[Fact]

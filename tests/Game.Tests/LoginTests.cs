@@ -123,11 +123,20 @@ namespace Game.Tests
 		public void FirstTimeTutorialShowsItsPopupThenTheGameIcon()
 		{
 			HostRun app = new HostRun();
-			string screen = HostRun.Last(app.Run("click loginGuestButton", "click loginButton", "click closeButton"));
+			// then a first play (the tutorial round's eleven taps, its Gameover highlights), home and the game selection's tour
+			string[] screens = app.Run("click loginGuestButton", "click loginButton", "click closeButton", "click playGameButton", "wait 3",
+				"tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "wait 8", "click firstTutorialButton",
+				"click firstTutorialButton", "wait 2", "click homeButton", "click firstTutorialButton", "click firstTutorialButton").Split("\n== ");
+			string screen = screens[2];
 			Assert.Contains("panel: FIRST_TUTORIAL", screen);
 			Assert.DoesNotContain("popup: open", screen);
 			Assert.Contains("button playGameButton", screen);
 			Assert.Equal("1", Pref(app, "BigTimeShowedTutorials"));
+			Assert.Contains("panel: GAME_SELECTION", screens[screens.Length - 1]);
+			// the next start logs in past the tutorial panel, to game selection (its daily bonus on top)
+			string again = app.Run("screen");
+			Assert.DoesNotContain("FIRST_TUTORIAL", again);
+			Assert.Contains("panel: DAILY_BONUS", again);
 		}
 
 		[Fact]
