@@ -197,6 +197,45 @@ namespace Game.Tests
 			EngineLoop.Reset();
 		}
 
+		// Blocks lose 0.1 of their 3.5 width per difficulty, down to 1 (the collider is 0.01 smaller); tall (1.44) and thin (0.48)
+		// blocks, and ticket pickups in place of blocks, come only once the tutorial is complete.
+		[Fact]
+		public void BlocksNarrowWithDifficultyAndOddShapesComeOnlyAfterTheTutorial()
+		{
+			InProcess.Begin();
+			try
+			{
+				typeof(PlatformPanelManager).GetField("_currentGameInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PlatformPanelManager.Instance, new GameInfo { Id = GameId.MiniGame, IdAsString = "GameLetsLeap" });
+				UnityEngine.Object.Instantiate(Host.MiniGamePrefab.Build());
+				BlockSpawner spawner = Singleton<BlockSpawner>.Instance;
+				BlockController block = spawner.BlockPool.Spawn(spawner.transform);
+				Func<int, Vector2> set = d => { block.Set(d, spawner.startPlatform.gameObject); return block.Collider2D.size; };
+				Func<string> shapes = () =>   // the sizes 300 difficulty-0 blocks take, in hundredths: "width:height"
+				{
+					SortedSet<string> seen = new SortedSet<string>();
+					for (int i = 0; i < 300; i++)
+						seen.Add(Math.Round(set(0).x * 100) + ":" + Math.Round(block.Collider2D.size.y * 100));
+					return string.Join(" ", seen);
+				};
+				Assert.Equal(new[] { 3.49f, 2.49f, 0.99f, 0.99f }, new[] { set(0).x, set(10).x, set(25).x, set(40).x }, (a, b) => Math.Abs(a - b) < 0.001f);
+				Assert.Equal("349:95", shapes());
+				for (int i = 0; i < 100; i++)
+					spawner.Spawn();
+				Assert.Empty(spawner.TicketPool.Active);
+				PlayerPrefs.SetInt("BigTimeInGameTutorialGameLetsLeap", 1);   // as the tutorial's last step leaves it
+				Singleton<LLManager>.Instance.talnetroManager.CompletedTutorial();
+				Assert.Equal("199:143 349:95 549:47", shapes());
+				for (int i = 0; i < 100; i++)
+					spawner.Spawn();
+				Assert.NotEmpty(spawner.TicketPool.Active);
+			}
+			finally
+			{
+				PlayerPrefs.DeleteKey("BigTimeInGameTutorialGameLetsLeap");
+				EngineLoop.Reset();
+			}
+		}
+
 		static string[] Concat(string[] a, params string[] b)
 		{
 			string[] all = new string[a.Length + b.Length];
