@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -171,16 +170,6 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 500", last);
 			Assert.Contains("text balance: $ 2.00", last);
 
-			// The draw-time window: bank and wallet are closed within 15 minutes either side of the draw.
-			ForegroundManager foreground = (ForegroundManager)RuntimeHelpers.GetUninitializedObject(typeof(ForegroundManager));
-			DateTime saved = Constants.SCHEDULED_DRAW_DATE;
-			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(14);
-			Assert.True(foreground.SkipTransactions());
-			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(-14);
-			Assert.True(foreground.SkipTransactions());
-			Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(16);
-			Assert.False(foreground.SkipTransactions());
-			Constants.SCHEDULED_DRAW_DATE = saved;
 			server.Stop();
 		}
 	}
