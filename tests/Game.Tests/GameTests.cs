@@ -37,7 +37,7 @@ namespace Game.Tests
 		{
 			HostRun app = new HostRun();
 			string[] play = ToFirstPlay(TutorialTaps);
-			string output = app.Run(Concat(play, "wait 8"));
+			string output = app.Run(HostRun.Then(play, "wait 8"));
 			string gameover = HostRun.Last(output);
 			Assert.Contains("panel: GAMEOVER", gameover);
 			Assert.Contains("text scoreText: 3", gameover);
@@ -50,7 +50,7 @@ namespace Game.Tests
 		// tickets are credited (ADD_CREDIT) and the strip shows them.
 		static string[] ToCreditedGameover(params string[] then)
 		{
-			return Concat(ToFirstPlay(Concat(TutorialTaps, "wait 8", "click firstTutorialButton", "click firstTutorialButton", "wait 2")), then);
+			return HostRun.Then(ToFirstPlay(HostRun.Then(TutorialTaps, "wait 8", "click firstTutorialButton", "click firstTutorialButton", "wait 2")), then);
 		}
 
 		[Fact]
@@ -126,8 +126,7 @@ namespace Game.Tests
 
 		static string[] EmailLogin(string email, string password, params string[] then)
 		{
-			return Concat(new[] { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3",
-				"click playGameButton", "wait 3" }, then);
+			return HostRun.EmailLogin(email, password, HostRun.Then(new[] { "click playGameButton", "wait 3" }, then));
 		}
 
 		// An e-mail player (sam, 9,999 tickets) on the test's own server: the tutorial round's 3 tickets are credited; the
@@ -143,7 +142,7 @@ namespace Game.Tests
 				round.AddRange(i == 9 ? new[] { "wait 0.3" } : new[] { "tap", "wait 0" });
 			round.AddRange(new[] { "wait 8", "tap" });
 			string[] screens = new HostRun { ServerUrl = server.Url }.Run(EmailLogin("sam@example.com", "sam",
-				Concat(Concat(TutorialTaps, "wait 8"), round.ToArray()))).Split("\n== ");
+				HostRun.Then(HostRun.Then(TutorialTaps, "wait 8"), round.ToArray()))).Split("\n== ");
 			server.Stop();
 			int n = screens.Length;
 			string challenge = screens[n - 2];
@@ -161,7 +160,7 @@ namespace Game.Tests
 		public void GameoverShowsTheLeaderboardRows()
 		{
 			GameServer.Server server = GameServer.Server.Start();
-			string[] round = Concat(TutorialTaps, "wait 8");
+			string[] round = HostRun.Then(TutorialTaps, "wait 8");
 			string alone = HostRun.Last(new HostRun { ServerUrl = server.Url }.Run(EmailLogin("riley@example.com", "riley", round)));
 			string both = HostRun.Last(new HostRun { ServerUrl = server.Url }.Run(EmailLogin("sam@example.com", "sam", round)));
 			server.Stop();
@@ -234,14 +233,6 @@ namespace Game.Tests
 				PlayerPrefs.DeleteKey("BigTimeInGameTutorialGameLetsLeap");
 				EngineLoop.Reset();
 			}
-		}
-
-		static string[] Concat(string[] a, params string[] b)
-		{
-			string[] all = new string[a.Length + b.Length];
-			a.CopyTo(all, 0);
-			b.CopyTo(all, a.Length);
-			return all;
 		}
 	}
 }

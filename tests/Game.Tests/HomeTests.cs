@@ -19,24 +19,14 @@ namespace Game.Tests
 			HostRun app = new HostRun();
 			if (server != null)
 				app.ServerUrl = server;
-			Directory.CreateDirectory(app.Data);
-			File.WriteAllText(Path.Combine(app.Data, "PlayerPrefs.json"), "{\"BigTimeShowedTutorials\":{\"type\":\"int\",\"value\":\"1\"}}");
-			return app;
+			return app.SeenTutorials();
 		}
 
-		static string[] ToGameSelection(params string[] then)
-		{
-			string[] login = { "wait 2", "click loginGuestButton", "click loginButton", "click collectButton" };
-			string[] all = new string[login.Length + then.Length];
-			login.CopyTo(all, 0);
-			then.CopyTo(all, login.Length);
-			return all;
-		}
 
 		[Fact]
 		public void StripShowsServerDataAndEachButtonOpensItsPanel()
 		{
-			string output = Device().Run(ToGameSelection("screen", "click freeButton", "click backButton", "click settingsButton",
+			string output = Device().Run(HostRun.GuestToGameSelection("screen", "click freeButton", "click backButton", "click settingsButton",
 				"click backButton", "click talnetroButton", "click backButton", "click walletButton"));
 			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
 			string home = screens[screens.Length - 8];
@@ -55,7 +45,7 @@ namespace Game.Tests
 		{
 			DrawServer.SetDrawTime(DateTime.UtcNow.AddMinutes(10));
 			HostRun app = Device(DrawServer.Url);
-			string output = HostRun.Last(app.Run(ToGameSelection("click bankButton")));
+			string output = HostRun.Last(app.Run(HostRun.GuestToGameSelection("click bankButton")));
 			Assert.Contains("panel: GAME_SELECTION", output);
 			Assert.Contains("popup: open", output);
 			Assert.Contains("bank is offline", output);
@@ -66,7 +56,7 @@ namespace Game.Tests
 		public void DailyBonusOpensOnceAndReturnsToGameSelection()
 		{
 			HostRun app = Device();
-			string output = app.Run(ToGameSelection());
+			string output = app.Run(HostRun.GuestToGameSelection());
 			Assert.Contains("text multiplierText: x1", output);
 			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(output));
 			Assert.Contains("text ticketText: 50", HostRun.Last(output));
@@ -80,7 +70,7 @@ namespace Game.Tests
 		public void SettingsVolumesAreKeptAcrossARestart()
 		{
 			HostRun app = Device();
-			app.Run(ToGameSelection("click settingsButton", "click settingsButton", "slide music 0.3", "slide sfx 0.6"));
+			app.Run(HostRun.GuestToGameSelection("click settingsButton", "click settingsButton", "slide music 0.3", "slide sfx 0.6"));
 			string output = HostRun.Last(app.Run("wait 3", "click settingsButton", "click settingsButton",
 				"click version", "click version", "click version", "click version", "click version", "click version"));
 			Assert.Contains("panel: SETTINGS", output);
@@ -94,7 +84,7 @@ namespace Game.Tests
 		public void LanguagePanelListsTheLanguagesAndKeepsTheChoice()
 		{
 			HostRun app = Device();
-			string output = HostRun.Last(app.Run(ToGameSelection("click settingsButton", "click languageButton", "click ButtonLanguage(Clone)")));
+			string output = HostRun.Last(app.Run(HostRun.GuestToGameSelection("click settingsButton", "click languageButton", "click ButtonLanguage(Clone)")));
 			Assert.Contains("panel: LANGUAGE", output);
 			Assert.Contains("text Text: English", output);
 			Assert.Contains("text Text: Español", output);
@@ -109,7 +99,7 @@ namespace Game.Tests
 		public void WinnersListsThePastDrawsWinnersAndADoubleTapLikesOnce()
 		{
 			HostRun app = Device(DrawServer.Url);
-			app.Run(ToGameSelection());
+			app.Run(HostRun.GuestToGameSelection());
 			DrawServer.SetDrawTime(DateTime.UtcNow.AddSeconds(-1));
 			string output = app.Run("wait 3", "click talnetroButton", "click Winner1", "tap imageButton 3", "tap imageButton 3",
 				"click backButton", "click Winner1");
@@ -152,7 +142,7 @@ namespace Game.Tests
 		public void FreeStuffShowsTheGuestsOffersAndAVideoCreditsTickets()
 		{
 			HostRun app = Device();
-			string output = app.Run(ToGameSelection("click freeButton", "click videoButton", "wait 3", "click positiveButton"));
+			string output = app.Run(HostRun.GuestToGameSelection("click freeButton", "click videoButton", "wait 3", "click positiveButton"));
 			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
 			string list = screens[screens.Length - 4];
 			Assert.Contains("panel: FREE_STUFF", list);

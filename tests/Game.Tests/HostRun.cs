@@ -61,6 +61,40 @@ namespace Game.Tests
 			return screen.ToString();
 		}
 
+		// A device that has shown the tutorials before (a login lands on game selection), with more PlayerPrefs entries if given.
+		public HostRun SeenTutorials(string prefs = "")
+		{
+			Directory.CreateDirectory(Data);
+			File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), "{\"BigTimeShowedTutorials\":{\"type\":\"int\",\"value\":\"1\"}" + prefs + "}");
+			return this;
+		}
+
+		// A saved PlayerPrefs value of this device, or null.
+		public string Pref(string key)
+		{
+			return (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Data, "PlayerPrefs.json")))[key]?["value"];
+		}
+
+		public static string[] Then(string[] first, params string[] more)
+		{
+			string[] all = new string[first.Length + more.Length];
+			first.CopyTo(all, 0);
+			more.CopyTo(all, first.Length);
+			return all;
+		}
+
+		// On a device that has seen the tutorials: guest login, the daily bonus collected, game selection.
+		public static string[] GuestToGameSelection(params string[] then)
+		{
+			return Then(new[] { "wait 2", "click loginGuestButton", "click loginButton", "click collectButton" }, then);
+		}
+
+		// An e-mail login from the login choice.
+		public static string[] EmailLogin(string email, string password, params string[] then)
+		{
+			return Then(new[] { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3" }, then);
+		}
+
 		// The screen printed after the last command.
 		public static string Last(string output)
 		{

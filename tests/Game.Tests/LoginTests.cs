@@ -23,18 +23,6 @@ namespace Game.Tests
 			return new[] { "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton" };
 		}
 
-		static string[] Then(string[] first, params string[] more)
-		{
-			string[] all = new string[first.Length + more.Length];
-			first.CopyTo(all, 0);
-			more.CopyTo(all, first.Length);
-			return all;
-		}
-
-		static string Pref(HostRun app, string key)
-		{
-			return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "PlayerPrefs.json")))[key]?["value"]?.ToString();
-		}
 
 		[Fact]
 		public void GuestLoginOpensTheFirstTimeTutorial()
@@ -43,7 +31,7 @@ namespace Game.Tests
 			string screen = HostRun.Last(app.Run("click loginGuestButton", "click loginButton"));
 			Assert.Contains("panel: FIRST_TUTORIAL", screen);
 			Assert.Contains("popup: open", screen);
-			Assert.Equal("1", Pref(app, "BigTimeGuestUser"));
+			Assert.Equal("1", app.Pref("BigTimeGuestUser"));
 		}
 
 		[Fact]
@@ -76,12 +64,12 @@ namespace Game.Tests
 		{
 			string email = NewEmail();
 			new HostRun().Run(Register(email, "secret"));
-			string wrong = new HostRun().Run(Then(EmailLogin(email, "nope"), "click positiveButton"));
+			string wrong = new HostRun().Run(HostRun.Then(EmailLogin(email, "nope"), "click positiveButton"));
 			Assert.Contains("The e-mail address or password is wrong.", wrong);
 			Assert.Contains("panel: LOGIN_EMAIL", HostRun.Last(wrong));
 			HostRun app = new HostRun();
 			Assert.Contains("panel: AGREEMENT", HostRun.Last(app.Run(EmailLogin(email, "secret"))));
-			Assert.Equal(email, Pref(app, "BigTimeEmail"));
+			Assert.Equal(email, app.Pref("BigTimeEmail"));
 		}
 
 		[Fact]
@@ -102,7 +90,7 @@ namespace Game.Tests
 		{
 			HostRun app = new HostRun();
 			Assert.Contains("panel: AGREEMENT", HostRun.Last(app.Run("click loginFacebookButton")));
-			Assert.Equal("1", Pref(app, "BigTimeFacebookUser"));
+			Assert.Equal("1", app.Pref("BigTimeFacebookUser"));
 		}
 
 		[Fact]
@@ -110,11 +98,11 @@ namespace Game.Tests
 		{
 			string email = NewEmail();
 			HostRun app = new HostRun();
-			string output = app.Run(Then(Register(email, "secret"), "type birthday 2020-01-01", "click acceptButton", "click positiveButton"));
+			string output = app.Run(HostRun.Then(Register(email, "secret"), "type birthday 2020-01-01", "click acceptButton", "click positiveButton"));
 			Assert.Contains("you must be at least", output);
 			Assert.Contains("panel: LOGIN_CHOICE", HostRun.Last(output));
 			// the refusal is not remembered as an agreement: the next log-in asks again
-			string again = app.Run(Then(EmailLogin(email, "secret"), "type birthday 1990-01-01", "click acceptButton"));
+			string again = app.Run(HostRun.Then(EmailLogin(email, "secret"), "type birthday 1990-01-01", "click acceptButton"));
 			Assert.Contains("panel: AGREEMENT", again.Split("\n== ")[3]);
 			Assert.Contains("panel: FIRST_TUTORIAL", HostRun.Last(again));
 		}
@@ -131,7 +119,7 @@ namespace Game.Tests
 			Assert.Contains("panel: FIRST_TUTORIAL", screen);
 			Assert.DoesNotContain("popup: open", screen);
 			Assert.Contains("button playGameButton", screen);
-			Assert.Equal("1", Pref(app, "BigTimeShowedTutorials"));
+			Assert.Equal("1", app.Pref("BigTimeShowedTutorials"));
 			Assert.Contains("panel: GAME_SELECTION", screens[screens.Length - 1]);
 			// the next start logs in past the tutorial panel, to game selection (its daily bonus on top)
 			string again = app.Run("screen");
@@ -157,8 +145,8 @@ namespace Game.Tests
 			string output = app.Run("click loginGuestButton", "click loginButton", "click closeButton", "click playGameButton", "wait 3",
 				"tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "wait 8", "click homeButton", "click settingsButton", "click registerButton", "click registerEmailButton",
 				"type firstName Ann", "type lastName Lee", "type email " + email, "type password1 secret", "click signupButton");
-			Assert.Equal(email, Pref(app, "BigTimeEmail"));
-			Assert.Equal("0", Pref(app, "BigTimeGuestUser"));
+			Assert.Equal(email, app.Pref("BigTimeEmail"));
+			Assert.Equal("0", app.Pref("BigTimeGuestUser"));
 			Assert.DoesNotContain("LOGIN_CHOICE", HostRun.Last(output));
 		}
 

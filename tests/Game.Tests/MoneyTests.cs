@@ -12,8 +12,7 @@ namespace Game.Tests
 	{
 		static string Run(HostRun app, string email, string password, params string[] commands)
 		{
-			string[] login = { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3" };
-			return app.Run(login.Concat(commands).ToArray());
+			return app.Run(HostRun.EmailLogin(email, password, commands));
 		}
 
 		static string Riley(HostRun app, params string[] commands)
@@ -139,7 +138,7 @@ namespace Game.Tests
 			HostRun app = NewApp(server);
 			string friends = Path.Combine(app.Data, "Facebook", "friends.json");
 			Directory.CreateDirectory(Path.GetDirectoryName(friends));
-			File.WriteAllText(Path.Combine(app.Data, "PlayerPrefs.json"), "{\"BigTimeShowedTutorials\":{\"type\":\"int\",\"value\":\"1\"}}");
+			app.SeenTutorials();
 			File.WriteAllText(friends, "[{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":false}]");
 			app.Run(facebook.Concat(new[] { "click collectButton", "click freeButton", "click invite50Button", "click negativeButton" }).ToArray());
 

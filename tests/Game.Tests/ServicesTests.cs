@@ -9,20 +9,7 @@ namespace Game.Tests
 		// A device that has seen the tutorials before, so a login lands on game selection.
 		static HostRun Device(string prefs = "")
 		{
-			HostRun app = new HostRun();
-			Directory.CreateDirectory(app.Data);
-			File.WriteAllText(Path.Combine(app.Data, "PlayerPrefs.json"),
-				"{\"BigTimeShowedTutorials\":{\"type\":\"int\",\"value\":\"1\"}" + prefs + "}");
-			return app;
-		}
-
-		static string[] GuestToGameSelection(params string[] more)
-		{
-			string[] login = { "wait 2", "click loginGuestButton", "click loginButton", "click collectButton" };
-			string[] all = new string[login.Length + more.Length];
-			login.CopyTo(all, 0);
-			more.CopyTo(all, login.Length);
-			return all;
+			return new HostRun().SeenTutorials(prefs);
 		}
 
 		static string Prefs(HostRun app)
@@ -30,10 +17,6 @@ namespace Game.Tests
 			return File.ReadAllText(Path.Combine(app.Data, "PlayerPrefs.json"));
 		}
 
-		static string PrefValue(HostRun app, string key)
-		{
-			return (string)Newtonsoft.Json.Linq.JObject.Parse(Prefs(app))[key]?["value"];
-		}
 
 		static string Pref(string key, string value)
 		{
@@ -43,18 +26,6 @@ namespace Game.Tests
 		// A round from game selection: the game's tutorial (eleven taps), then the fall that ends it on Gameover.
 		static readonly string[] Round = { "click playGameButton", "wait 3", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "tap", "wait 8" };
 
-		static string[] Concat(string[] first, params string[] more)
-		{
-			string[] all = new string[first.Length + more.Length];
-			first.CopyTo(all, 0);
-			more.CopyTo(all, first.Length);
-			return all;
-		}
-
-		static string[] EmailLogin(string email, string password, params string[] more)
-		{
-			return Concat(new[] { "wait 2", "click loginEmailButton", "type email " + email, "type password " + password, "click loginButton", "wait 3" }, more);
-		}
 
 		[Fact]
 		public void PushPermissionIsAskedOnceWhenNotificationsAreOff()
@@ -80,7 +51,7 @@ namespace Game.Tests
 			Assert.Contains("\"1,2|2,1\"", Prefs(app));
 			Assert.False(File.Exists(Path.Combine(app.Data, "cache", "ad2.mp4")));
 
-			string output = app.Run(GuestToGameSelection());
+			string output = app.Run(HostRun.GuestToGameSelection());
 			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(output));
 			Assert.True(File.Exists(Path.Combine(app.Data, "cache", "ad2.mp4")));
 			Assert.Contains("\"1,2|2,0\"", Prefs(app));
@@ -90,12 +61,12 @@ namespace Game.Tests
 		public void AdChoiceSkipsSpentAdsAndClearsTheListWhenAllAreSpent()
 		{
 			HostRun first = Device(Pref("waddblist", "1,2|2,1") + Pref("wadcurlist", "1,2|2,0"));
-			first.Run(GuestToGameSelection());
+			first.Run(HostRun.GuestToGameSelection());
 			Assert.True(File.Exists(Path.Combine(first.Data, "cache", "ad1.mp4")));
 			Assert.Contains("\"1,1|2,0\"", Prefs(first));
 
 			HostRun last = Device(Pref("waddblist", "1,2|2,1") + Pref("wadcurlist", "1,0|2,1"));
-			last.Run(GuestToGameSelection());
+			last.Run(HostRun.GuestToGameSelection());
 			Assert.False(File.Exists(Path.Combine(last.Data, "cache", "ad1.mp4")));
 			Assert.DoesNotContain("\"1,0|2,0\"", Prefs(last));
 			Assert.DoesNotContain("\"1,2|2,1\"", Prefs(last));
@@ -105,7 +76,7 @@ namespace Game.Tests
 		public void TwitterFollowAndTweetCreditTheirTickets()
 		{
 			HostRun app = Device();
-			string output = app.Run(GuestToGameSelection("click freeButton", "click followTwitterButton", "click tweetButton", "click backButton", "click walletButton"));
+			string output = app.Run(HostRun.GuestToGameSelection("click freeButton", "click followTwitterButton", "click tweetButton", "click backButton", "click walletButton"));
 			Assert.DoesNotContain("button followTwitterButton", HostRun.Last(output.Substring(0, output.LastIndexOf("== click backButton"))));
 			Assert.Contains("text ticketText: 800", HostRun.Last(output));
 		}
@@ -126,8 +97,8 @@ namespace Game.Tests
 		{
 			HostRun app = Device();
 			string[] facebook = { "wait 2", "click loginFacebookButton", "type birthday 1990-01-01", "click acceptButton", "click collectButton" };
-			string output = app.Run(Concat(Concat(facebook, "click settingsButton", "click inviteFriendsButton", "click shareCode", "click backButton", "click backButton"),
-				Concat(Round, "click shareButton")));
+			string output = app.Run(HostRun.Then(HostRun.Then(facebook, "click settingsButton", "click inviteFriendsButton", "click shareCode", "click backButton", "click backButton"),
+				HostRun.Then(Round, "click shareButton")));
 			Assert.Contains("panel: GAMEOVER", HostRun.Last(output));
 			string code = System.Text.RegularExpressions.Regex.Match(output, "text codeText: (TT[0-9A-F]{6})").Groups[1].Value;
 			Newtonsoft.Json.Linq.JArray feed = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(app.Data, "Facebook", "feed.json")));
@@ -141,7 +112,7 @@ namespace Game.Tests
 		public void GuestSharingAScoreIsAskedToConnectFacebook()
 		{
 			HostRun app = Device();
-			string last = HostRun.Last(app.Run(Concat(GuestToGameSelection(Round), "click shareButton")));
+			string last = HostRun.Last(app.Run(HostRun.Then(HostRun.GuestToGameSelection(Round), "click shareButton")));
 			Assert.Contains("text title: Connect to Facebook", last);
 			Assert.False(Directory.Exists(Path.Combine(app.Data, "Facebook")));
 		}
@@ -150,7 +121,7 @@ namespace Game.Tests
 		public void NativeAlertsAtLevelThreeAskToRateThenToInviteAndTheAnswersAreFollowed()
 		{
 			GameServer.Server server = GameServer.Server.Start();
-			string[] twice = EmailLogin("riley@example.com", "riley", "click settingsButton", "click backButton", "click settingsButton", "click backButton");
+			string[] twice = HostRun.EmailLogin("riley@example.com", "riley", "click settingsButton", "click backButton", "click settingsButton", "click backButton");
 
 			HostRun yes = Device();
 			yes.ServerUrl = server.Url;
@@ -158,17 +129,17 @@ namespace Game.Tests
 			string accepted = yes.Run(twice);
 			Assert.Contains("panel: INVITE_FRIENDS", HostRun.Last(accepted));
 			Assert.Contains("url market://details?id=", accepted);
-			Assert.Equal("1", PrefValue(yes, "BigTimeUserReview"));
-			Assert.Equal("1", PrefValue(yes, "BigTimeUserInvitePopup"));
+			Assert.Equal("1", yes.Pref("BigTimeUserReview"));
+			Assert.Equal("1", yes.Pref("BigTimeUserInvitePopup"));
 
 			HostRun no = Device();
 			no.ServerUrl = server.Url;
 			string dismissed = no.Run(twice);
 			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(dismissed));
-			Assert.Equal("3", PrefValue(no, "BigTimeUserSawReviewPopup"));
+			Assert.Equal("3", no.Pref("BigTimeUserSawReviewPopup"));
 			Assert.DoesNotContain("url market://", dismissed);
-			Assert.Equal("0", PrefValue(no, "BigTimeUserReview"));
-			Assert.Equal("0", PrefValue(no, "BigTimeUserInvitePopup"));
+			Assert.Equal("0", no.Pref("BigTimeUserReview"));
+			Assert.Equal("0", no.Pref("BigTimeUserInvitePopup"));
 			server.Stop();
 		}
 
@@ -178,7 +149,7 @@ namespace Game.Tests
 			GameServer.Server server = GameServer.Server.Start();
 			HostRun app = Device();
 			app.ServerUrl = server.Url;
-			string output = app.Run(EmailLogin("sam@example.com", "sam", Concat(Round, "wait 8", "tap", "click positiveButton")));
+			string output = app.Run(HostRun.EmailLogin("sam@example.com", "sam", HostRun.Then(Round, "wait 8", "tap", "click positiveButton")));
 			string levelUp = HostRun.Last(output.Substring(0, output.LastIndexOf("== tap")));
 			Assert.Contains("text levelText: 2", levelUp);
 			Assert.Contains("text levelUpText: 2", levelUp);
@@ -192,7 +163,7 @@ namespace Game.Tests
 		public void PausingSavesTheTicketsToTheOfflineCacheAndPausesARunningRound()
 		{
 			HostRun app = Device();
-			string output = app.Run(GuestToGameSelection("click freeButton", "click followTwitterButton", "click backButton",
+			string output = app.Run(HostRun.GuestToGameSelection("click freeButton", "click followTwitterButton", "click backButton",
 				"click playGameButton", "wait 3", "tap", "pause", "resume"));
 			Assert.Contains("panel: PAUSE", HostRun.Last(output));
 			Assert.Contains("text ticketText: 550", HostRun.Last(output));
