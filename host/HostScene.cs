@@ -134,12 +134,7 @@ namespace Host
 		// The daily bonus scene's prefab (instantiated on SCENE.DAILY): the bonus control with its multiplier and collect button.
 		static void BuildDailyBonusScene(PlatformPanelManager ppm)
 		{
-			GameObject prefab = ppm.DailyBonusScenePrefab;
-			prefab.transform.SetParent(null);
-			prefab.SetActive(false);
-			prefab.AddComponent<dailyBonusControl>();
-			Resources.Register("Prefab/DailyBonusScene", prefab);
-			prefab.SetActive(true);
+			AsPrefab(ppm.DailyBonusScenePrefab, "Prefab/DailyBonusScene", go => go.AddComponent<dailyBonusControl>());
 		}
 
 		// Settings' version text takes taps: its Button calls ShowBuild, which shows the build number from the sixth tap.
@@ -158,14 +153,12 @@ namespace Host
 		// LanguagePanel's ButtonLanguage is a prefab: a Button with an Image and a child Text; its content lays the buttons out in a column.
 		static void BuildLanguageButton(LanguagePanel panel)
 		{
-			GameObject prefab = panel.ButtonLanguage;
-			prefab.transform.SetParent(null);
-			prefab.SetActive(false);
-			prefab.AddComponent<Image>();
-			prefab.AddComponent<Button>();
-			Part<Text>(prefab.transform, "Text");
-			Resources.Register("Prefab/UI/ButtonLanguage", prefab);
-			prefab.SetActive(true);
+			AsPrefab(panel.ButtonLanguage, "Prefab/UI/ButtonLanguage", go =>
+			{
+				go.AddComponent<Image>();
+				go.AddComponent<Button>();
+				Part<Text>(go.transform, "Text");
+			});
 			panel.content.gameObject.AddComponent<VerticalLayoutGroup>();
 		}
 
@@ -326,12 +319,21 @@ namespace Host
 
 		static GameObject Register<T>(string path, Action<GameObject> parts = null) where T : Component
 		{
-			GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+			return AsPrefab(new GameObject(path.Substring(path.LastIndexOf('/') + 1)), path, go =>
+			{
+				go.AddComponent<T>();
+				if (parts != null)
+					parts(go);
+				FillAppFields(go, 0);
+			});
+		}
+
+		// Makes an object a registered prefab (out of the scene): its parts are added while it is inactive, so nothing wakes.
+		static GameObject AsPrefab(GameObject prefab, string path, Action<GameObject> parts)
+		{
+			prefab.transform.SetParent(null);
 			prefab.SetActive(false);
-			prefab.AddComponent<T>();
-			if (parts != null)
-				parts(prefab);
-			FillAppFields(prefab, 0);
+			parts(prefab);
 			Resources.Register(path, prefab);
 			prefab.SetActive(true);
 			return prefab;
