@@ -151,14 +151,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LoginWithoutTheServerShowsNoInternetAndReturnsToLoginChoice()
+		public void LoginWithoutTheServerShowsNoInternetAndALaterLoginWorks()
 		{
-			HostRun app = new HostRun { ServerUrl = "http://127.0.0.1:1" };
-			string output = app.Run("click loginGuestButton", "click loginButton", "click positiveButton");
-			string[] screens = output.Split("\n== ");
-			Assert.Contains("You are not connected to the internet.", screens[1]);
-			Assert.Contains("panel: LOGIN_CHOICE", HostRun.Last(output));
-			Assert.DoesNotContain("popup: open", HostRun.Last(output));
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			HostRun app = new HostRun { ServerUrl = "http://127.0.0.1:" + port };
+			using (System.Diagnostics.Process p = app.Start())
+			{
+				HostRun.Do(p, "click loginGuestButton");
+				Assert.Contains("You are not connected to the internet.", HostRun.Do(p, "click loginButton"));
+				string choice = HostRun.Do(p, "click positiveButton");
+				Assert.Contains("panel: LOGIN_CHOICE", choice);
+				Assert.DoesNotContain("popup: open", choice);
+				GameServer.Server server = GameServer.Server.Start(port);
+				try
+				{
+					Assert.Contains("panel: LOGIN_GUEST", HostRun.Do(p, "click loginGuestButton"));
+					Assert.Contains("panel: FIRST_TUTORIAL", HostRun.Do(p, "click loginButton"));
+				}
+				finally
+				{
+					server.Stop();
+					p.StandardInput.WriteLine("quit");
+					p.WaitForExit(60000);
+				}
+			}
 		}
 	}
 }

@@ -63,7 +63,7 @@ public static class Constants
 
     public static int COUNT_SOCIALTEXT = 0;
     public static int INVITE_LIMIT = 3;
-    public static LanlaTix.TimeToDraw TIME_TO_DRAW;
+    public static LanlaTix.TimeToDraw TIME_TO_DRAW = new LanlaTix.TimeToDraw(string.Empty, string.Empty, -1L, -1L);
     public const int MAX_NAME_CHAR = 27;
 
     public const string NORMAL = "Normal";

@@ -81,12 +81,17 @@ namespace LanlaTix
 			int status = GetStatus(www);
 			if (status <= 0)
 			{
-				// A log-in that can't reach the server: the no-internet popup, then back to the login choice.
-				if (_restType == REST.REGISTER_APP || _restType == REST.LOGIN_GUEST || _restType == REST.LOGIN_EMAIL || _restType == REST.REGISTER_EMAIL || _restType == REST.LOGIN_FB)
+				// A log-in in the main scene that can't reach the server: the no-internet popup, then back to the login choice;
+				// elsewhere, and for other requests, the request's own no-internet path.
+				bool inMain = ExclusiveConstants.SINGLE_GAME_PLATFORM && PlatformPanelManager.Instance.currentScene == SCENE.MAIN || !ExclusiveConstants.SINGLE_GAME_PLATFORM && SceneManager.Instance.currentScene == SCENE.MAIN;
+				if (inMain && (_restType == REST.REGISTER_APP || _restType == REST.LOGIN_GUEST || _restType == REST.LOGIN_EMAIL || _restType == REST.REGISTER_EMAIL || _restType == REST.LOGIN_FB))
 				{
 					NetworkCommunication.Instance.FailedTimeoutLogin();
 				}
-				ResponseStatusNoInternet();
+				else
+				{
+					ResponseStatusNoInternet();
+				}
 				yield break;
 			}
 

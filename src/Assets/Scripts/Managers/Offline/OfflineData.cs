@@ -24,7 +24,7 @@ public class OfflineData
 	public Dictionary<string, int> Challenges = new Dictionary<string, int>();
 	public List<string> QueueCredits;
 	public Booster ActiveBooster;
-	public Pots PotManager;
+	public Pots PotManager = new Pots();
 
 	public bool IsAnnouncement;
 	// Seconds left to the draw (or to the announcement) when saved, -1 when unknown, and when that was.
