@@ -64,6 +64,10 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 0", screens[screens.Length - 5]);
 			Assert.Contains("panel: GAME_SELECTION", screens[screens.Length - 1]);
 			Assert.Contains("text ticketText: 3", screens[screens.Length - 1]);
+			// a new guest's first session: the strip shows the pot and the countdown; the round's HUD has gone with the round
+			Assert.Contains("text potText: $1,000", screens[screens.Length - 1]);
+			Assert.Contains("text countdownText: ", screens[screens.Length - 1]);
+			Assert.DoesNotContain("pauseButton", screens[screens.Length - 1]);
 		}
 
 		[Fact]

@@ -26,13 +26,15 @@ namespace Game.Tests
 		[Fact]
 		public void StripShowsServerDataAndEachButtonOpensItsPanel()
 		{
-			string output = Device().Run(HostRun.GuestToGameSelection("screen", "click freeButton", "click backButton", "click settingsButton",
+			string output = Device().Run(HostRun.GuestToGameSelection("screen", "wait 5", "click freeButton", "click backButton", "click settingsButton",
 				"click backButton", "click talnetroButton", "click backButton", "click walletButton"));
 			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
-			string home = screens[screens.Length - 8];
+			string home = screens[screens.Length - 9];
 			Assert.Contains("panel: GAME_SELECTION", home);
 			Assert.Contains("text potText: $1,000", home);
-			Assert.Matches(@"text countdownText: \d\d:\d\d:\d\d", home);
+			// the draw countdown runs: five game-seconds later it shows at least four seconds less
+			Func<string, TimeSpan> countdown = screen => TimeSpan.Parse(System.Text.RegularExpressions.Regex.Match(screen, @"text countdownText: (\d\d:\d\d:\d\d)").Groups[1].Value);
+			Assert.InRange((countdown(home) - countdown(screens[screens.Length - 8])).TotalSeconds, 4, 7);
 			Assert.Contains("text levelText: 1", home);
 			Assert.Contains("panel: FREE_STUFF", screens[screens.Length - 7]);
 			Assert.Contains("panel: ACCOUNT", screens[screens.Length - 5]);

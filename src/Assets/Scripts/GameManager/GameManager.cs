@@ -33,6 +33,8 @@ namespace TALNETRO.MiniGame
 		{
 			base.QuitGame();
 			Singleton<LLManager>.Instance.Reset();
+			// the round's HUD goes with the round (a new round shows it again: TalnetroMiniGameManager.ShowTutorialOrChallenge)
+			ForegroundManager.Instance.ingameUI.gameObject.SetActive(false);
 		}
 
 		public override void PauseGame(bool isPause)

@@ -214,6 +214,8 @@ public class ScoreManager
 			PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.UNIQUE_CODE, Constants.PASSCODE, drawPoints);
 			_creditTickets = 0L;
 			ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
+			// the lifetime tickets and the level they reach, as the server now counts them
+			NetworkCommunication.Instance.GetUserInfo();
 			return;
 		}
 		RaiseAddCreditDone(true);

@@ -22,6 +22,41 @@ public class StripBtnOnline : MonoBehaviour
 	public Transform bankButton;
 
 	private long _shownTickets;
+	private LanlaTix.TimeToDraw _counted;
+	private float _countedSince;
+
+	// Shown again: the values may have changed while the strip was hidden.
+	void OnEnable()
+	{
+		UpdateStripPanel();
+	}
+
+	// The draw countdown runs down each second from the server's last reply; at the draw the server is asked for the next one.
+	void Update()
+	{
+		if (_counted != Constants.TIME_TO_DRAW)
+		{
+			_counted = Constants.TIME_TO_DRAW;
+			_countedSince = Time.time;
+		}
+		long passed = (long)(Time.time - _countedSince);
+		if (passed < 1L || _counted.timeLeftInSeconds <= 0L)
+		{
+			return;
+		}
+
+		_countedSince += passed;
+		_counted.timeLeftInSeconds = Math.Max(0L, _counted.timeLeftInSeconds - passed);
+		if (_counted.timeLeftInSecondsToAnnouncement > 0L)
+		{
+			_counted.timeLeftInSecondsToAnnouncement = Math.Max(0L, _counted.timeLeftInSecondsToAnnouncement - passed);
+		}
+		UpdateCountdown();
+		if (_counted.timeLeftInSeconds == 0L)
+		{
+			NetworkCommunication.Instance.GetCurrentCountDown();
+		}
+	}
 
 	#region Values
 	public void InitStripPanel()
@@ -38,7 +73,12 @@ public class StripBtnOnline : MonoBehaviour
 		{
 			potText.text = "$" + Conversion.AddCommas(Pots.Instance.CurrentPot.EndSize);
 		}
-		if (Constants.TIME_TO_DRAW != null && Constants.TIME_TO_DRAW.timeLeftInSeconds >= 0)
+		UpdateCountdown();
+	}
+
+	private void UpdateCountdown()
+	{
+		if (Constants.TIME_TO_DRAW.timeLeftInSeconds >= 0)
 		{
 			TimeSpan left = TimeSpan.FromSeconds(Constants.TIME_TO_DRAW.timeLeftInSeconds);
 			countdownText.text = string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds);
