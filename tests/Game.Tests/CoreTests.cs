@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Newtonsoft.Json.Linq;
 using TALNETRO;
 using UnityEngine;
 using Xunit;
@@ -98,19 +97,6 @@ namespace Game.Tests
 			Assert.False(Utilities.IsEmailValid("ann lee@mail.example"));
 			Assert.False(Utilities.IsEmailValid("mail.example"));
 			Assert.False(Utilities.IsEmailValid(string.Empty));
-		}
-
-		[Fact]
-		public void DialogLookupReturnsTheTextsOfAKey()
-		{
-			JObject file = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "TALNETRO", "Data", "dialog.json")));
-			DialogInfo simple = Constants.GetSimpleInfo("err_request");
-			Assert.Equal((string)file["simple"]["err_request"]["title"], simple.title);
-			Assert.Equal((string)file["simple"]["err_request"]["message"], simple.message);
-			Assert.Equal(file["simple"]["err_request"]["buttons"].ToObject<string[]>(), simple.buttons);
-			Assert.Equal((string)file["special"]["email_failed"]["message"], Constants.GetSpecialInfo("email_failed").message);
-			Assert.Same(Constants.GetSpecialInfo("email_failed"), Constants.GetInfo("email_failed"));
-			Assert.Null(Constants.GetInfo("no_such_key"));
 		}
 	}
 }

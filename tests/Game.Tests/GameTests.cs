@@ -32,20 +32,6 @@ namespace Game.Tests
 			Assert.Contains("text InfoText: Land on the block to stack it.", HostRun.Last(output));
 		}
 
-		[Fact]
-		public void TutorialIsRememberedAndAFallEndsTheRoundOnGameover()
-		{
-			HostRun app = new HostRun();
-			string[] play = ToFirstPlay(TutorialTaps);
-			string output = app.Run(HostRun.Then(play, "wait 8"));
-			string gameover = HostRun.Last(output);
-			Assert.Contains("panel: GAMEOVER", gameover);
-			Assert.Contains("text scoreText: 3", gameover);
-			Assert.Contains("text totalTicket: 3", gameover);
-			Assert.Contains("button homeButton", gameover);
-			Assert.Contains("text InfoText: Keep stacking to climb higher.", output);
-		}
-
 		// The tutorial round's Gameover: the first-time tutorial's two highlights (tickets, pot) are clicked, then the score's
 		// tickets are credited (ADD_CREDIT) and the strip shows them.
 		static string[] ToCreditedGameover(params string[] then)
@@ -56,9 +42,12 @@ namespace Game.Tests
 		[Fact]
 		public void GameoverCreditsTheRoundsTicketsAndTheStripShowsThem()
 		{
-			string[] screens = new HostRun().Run(ToCreditedGameover("click homeButton")).Split("\n== ");
+			string output = new HostRun().Run(ToCreditedGameover("click homeButton"));
+			string[] screens = output.Split("\n== ");
 			string gameover = screens[screens.Length - 2];
+			Assert.Contains("text InfoText: Keep stacking to climb higher.", output);
 			Assert.Contains("panel: GAMEOVER", gameover);
+			Assert.Contains("text scoreText: 3", gameover);
 			Assert.Contains("text totalTicket: 3", gameover);
 			Assert.Contains("text ticketText: 3", gameover);
 			Assert.Contains("text ticketText: 0", screens[screens.Length - 5]);

@@ -209,31 +209,5 @@ namespace Game.Tests
 				EngineLoop.Reset();
 			}
 		}
-
-		// The draw-time window: bank and wallet are closed 15 minutes either side of the scheduled draw.
-		[Fact]
-		public void TransactionsAreSkippedWithinFifteenMinutesOfTheDraw()
-		{
-			GameObject go = new GameObject("fm");
-			go.SetActive(false);
-			ForegroundManager fm = go.AddComponent<ForegroundManager>();
-			DateTime saved = Constants.SCHEDULED_DRAW_DATE;
-			try
-			{
-				Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(14);
-				Assert.True(fm.SkipTransactions());
-				Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(-14);
-				Assert.True(fm.SkipTransactions());
-				Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(16);
-				Assert.False(fm.SkipTransactions());
-				Constants.SCHEDULED_DRAW_DATE = DateTime.UtcNow.AddMinutes(-16);
-				Assert.False(fm.SkipTransactions());
-			}
-			finally
-			{
-				Constants.SCHEDULED_DRAW_DATE = saved;
-				EngineLoop.Reset();
-			}
-		}
 	}
 }

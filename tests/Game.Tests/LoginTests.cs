@@ -153,11 +153,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoginWithoutTheServerShowsNoInternetAndALaterLoginWorks()
 		{
-			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			HostRun app = new HostRun { ServerUrl = "http://127.0.0.1:" + port };
+			HostRun app = new HostRun { ServerUrl = NetworkTests.ClosedPortUrl() };
 			using (System.Diagnostics.Process p = app.Start())
 			{
 				HostRun.Do(p, "click loginGuestButton");
@@ -165,7 +161,7 @@ namespace Game.Tests
 				string choice = HostRun.Do(p, "click positiveButton");
 				Assert.Contains("panel: LOGIN_CHOICE", choice);
 				Assert.DoesNotContain("popup: open", choice);
-				GameServer.Server server = GameServer.Server.Start(port);
+				GameServer.Server server = GameServer.Server.Start(new Uri(app.ServerUrl).Port);
 				try
 				{
 					Assert.Contains("panel: LOGIN_GUEST", HostRun.Do(p, "click loginGuestButton"));

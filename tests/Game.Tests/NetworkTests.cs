@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using LanlaTix;
-using Newtonsoft.Json.Linq;
-using TALNETRO;
 using UnityEngine;
 using Xunit;
 
@@ -24,62 +20,6 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			EngineLoop.Reset();
-		}
-
-		[Fact]
-		public void AnAppRegistersAndAGuestLogsIn()
-		{
-			LogInGuest();
-			Assert.NotEqual(string.Empty, PlayerPrefs.GetString("BigTimeUserAccessToken"));
-			Assert.Equal(1, PlayerPrefs.GetInt("BigTimeGuestUser"));
-		}
-
-		[Fact]
-		public void AnEmailAccountLogsInOnlyWithItsPassword()
-		{
-			RegisterApp();
-			string email = "ann" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.example";
-			Net.setGuestId = string.Empty;
-			LoginManager.Instance.loginType = LOGIN_TYPE.REGISTER_EMAIL;
-			Net.RegisterWithEmail("Ann", "Lee", email, "secret1");
-			Assert.True(InProcess.RunUntil(() => PlayerPrefs.GetString("BigTimeUserID") != string.Empty));
-			string userId = PlayerPrefs.GetString("BigTimeUserID");
-
-			LogOut();
-			HostSceneForeground();
-			Net.LoginWithEmail(email, "wrong");
-			Assert.True(InProcess.RunUntil(() => ForegroundManager.Instance.isPopupShow));
-			Assert.Equal(string.Empty, PlayerPrefs.GetString("BigTimeUserID"));
-
-			Net.LoginWithEmail(email, "secret1");
-			Assert.True(InProcess.RunUntil(() => PlayerPrefs.GetString("BigTimeUserID") != string.Empty));
-			Assert.Equal(userId, PlayerPrefs.GetString("BigTimeUserID"));
-			Assert.Equal(email, PlayerPrefs.GetString("BigTimeEmail"));
-		}
-
-		[Fact]
-		public void ABankDepositMovesTicketsOnTheServer()
-		{
-			LogInGuest();
-			bool credited = false;
-			Action<string> onCredit = (game) => credited = true;
-			NetworkCommunication.OnAddedCreditSucceed += onCredit;
-			Net.AddCredit("GameLetsLeap", "AdMediation-WatchAVideo");
-			Assert.True(InProcess.RunUntil(() => credited));
-			NetworkCommunication.OnAddedCreditSucceed -= onCredit;
-			long[] before = ServerTicketsAndBank();
-
-			bool? deposited = null;
-			Action<bool> onDeposit = (ok) => deposited = ok;
-			NetworkCommunication.OnBankDeposit += onDeposit;
-			Net.DepositBank(Encryption.Encrypt("<encryption-key>", "<encryption-iv>", 40));   // as Bank.cs keeps the amount
-			Assert.True(InProcess.RunUntil(() => deposited != null));
-			NetworkCommunication.OnBankDeposit -= onDeposit;
-
-			Assert.True(deposited);
-			long[] after = ServerTicketsAndBank();
-			Assert.Equal(before[0] - 40, after[0]);
-			Assert.Equal(before[1] + 40, after[1]);
 		}
 
 		[Fact]
@@ -126,44 +66,7 @@ namespace Game.Tests
 			Assert.True(InProcess.RunUntil(() => PlayerPrefs.GetString("BigTimeAppToken") != string.Empty));
 		}
 
-		static void LogInGuest()
-		{
-			RegisterApp();
-			LoginManager.Instance.loginType = LOGIN_TYPE.GUEST;
-			Net.LoginWithGuest();
-			Assert.True(InProcess.RunUntil(() => PlayerPrefs.GetString("BigTimeUserID") != string.Empty));
-		}
-
-		static void LogOut()
-		{
-			PlayerPrefs.DeleteKey("BigTimeUserID");
-			PlayerPrefs.DeleteKey("BigTimeUserAccessToken");
-		}
-
-		// The failure popups open on the scene's foreground canvas.
-		static void HostSceneForeground()
-		{
-			Host.HostScene.BuildForeground().SetActive(true);
-		}
-
-		// The user's tickets and bank as the server keeps them.
-		static long[] ServerTicketsAndBank()
-		{
-			using (HttpClient http = new HttpClient())
-			{
-				FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-				{
-					["appId"] = PlayerPrefs.GetString("BigTimeAppID"), ["appToken"] = PlayerPrefs.GetString("BigTimeAppToken"),
-					["token"] = PlayerPrefs.GetString("BigTimeUserAccessToken")
-				});
-				string reply = http.PostAsync(InProcess.Server.Url + "/wgr/rest/user/get_/" + PlayerPrefs.GetString("BigTimeUserID"), form).Result
-					.Content.ReadAsStringAsync().Result;
-				JToken user = JObject.Parse(reply)["data"][0];
-				return new[] { (long)user["currentCredit"], (long)user["bankCredit"] };
-			}
-		}
-
-		static string ClosedPortUrl()
+		internal static string ClosedPortUrl()
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();

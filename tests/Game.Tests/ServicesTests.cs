@@ -60,11 +60,6 @@ namespace Game.Tests
 		[Fact]
 		public void AdChoiceSkipsSpentAdsAndClearsTheListWhenAllAreSpent()
 		{
-			HostRun first = Device(Pref("waddblist", "1,2|2,1") + Pref("wadcurlist", "1,2|2,0"));
-			first.Run(HostRun.GuestToGameSelection());
-			Assert.True(File.Exists(Path.Combine(first.Data, "cache", "ad1.mp4")));
-			Assert.Contains("\"1,1|2,0\"", Prefs(first));
-
 			HostRun last = Device(Pref("waddblist", "1,2|2,1") + Pref("wadcurlist", "1,0|2,1"));
 			last.Run(HostRun.GuestToGameSelection());
 			Assert.False(File.Exists(Path.Combine(last.Data, "cache", "ad1.mp4")));

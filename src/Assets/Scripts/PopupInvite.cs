@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LanlaTix;
 
-/// The Facebook invite popup: the player's friends, pick some (up to the limit) and send them an invite.
+/// The Facebook invite popup: the player's friends, and a button that invites them.
 public class PopupInvite : StaticPopup
 {
 	public static List<FacebookFriend> Friends = new List<FacebookFriend>();
@@ -14,10 +14,8 @@ public class PopupInvite : StaticPopup
 	public FriendList friendPrefab;
 	public Transform content;
 	public Button inviteButton;
-	public Text countText;
 
 	private List<FriendList> _items = new List<FriendList>();
-	private int _selected;
 
 	void Awake()
 	{
@@ -43,79 +41,22 @@ public class PopupInvite : StaticPopup
 			_items.Add(item);
 		}
 
-		_selected = Invite50 ? Mathf.Min(Friends.Count, LimitNumber) : 0;
-		UpdateCount();
-
-		FriendList.onSelectFriend += OnSelectFriend;
 		inviteButton.onClick.RemoveAllListeners();
 		inviteButton.onClick.AddListener(ClickInvite);
 	}
 
 	protected override void ClickClose()
 	{
-		FinishInvite();
+		ForegroundManager.Instance.HideLoader();
+		FacebookManager.IsInviteDone = true;
 		base.ClickClose();
 	}
 
-	private void OnSelectFriend(FriendList friend, bool isOn)
-	{
-		_selected += isOn ? 1 : -1;
-		UpdateCount();
-	}
-
-	private void UpdateCount()
-	{
-		countText.text = _selected + (LimitFriends ? "/" + LimitNumber : string.Empty);
-
-		bool full = LimitFriends && _selected >= LimitNumber;
-		for (int i = 0; i < _items.Count; i++)
-		{
-			_items[i].Interactable = !full || _items[i].IsSelected;
-		}
-		inviteButton.interactable = _selected > 0;
-	}
-
+	// Invites through FacebookManager's own sending (its friends, up to 50, and their pending referrals).
 	private void ClickInvite()
 	{
 		ForegroundManager.Instance.PlayTouchEffectForwardSound();
-
-		List<string> ids = new List<string>();
-		string names = string.Empty;
-		string emails = string.Empty;
-		for (int i = 0; i < _items.Count; i++)
-		{
-			if (_items[i].IsSelected)
-			{
-				ids.Add(_items[i].Id);
-				names += _items[i].Name + ",";
-				emails += "$&$" + _items[i].Email + "$&$-,";
-			}
-		}
-		if (ids.Count == 0)
-		{
-			return;
-		}
-		names = names.TrimEnd(',');
-		emails = emails.TrimEnd(',');
-
-		FacebookManager.Instance.SendInviteFriends(ids.ToArray(), (bool success) =>
-		{
-			if (success)
-			{
-				PlayerPrefs.SetString("BigTimeFacebookInvite", names);
-				NetworkCommunication.Instance.AddPendingReferral(FacebookManager.Instance.GetSendingString(names, emails));
-			}
-		}, PlayerProfile.FirstName + " invited you to play Big Time");
-
-		FinishInvite();
+		FacebookManager.Instance.Invite50Friends();
 		Close();
-	}
-
-	private void FinishInvite()
-	{
-		FriendList.onSelectFriend -= OnSelectFriend;
-		inviteButton.onClick.RemoveAllListeners();
-		ForegroundManager.Instance.HideLoader();
-		FacebookManager.IsInviteDone = true;
 	}
 }
