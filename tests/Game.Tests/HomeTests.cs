@@ -138,6 +138,18 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 25,000", HostRun.Last(output));
 		}
 
+		// A single credit counts toward the level as a round's does: sam, one ticket short of level 2, watches a video.
+		[Fact]
+		public void ACreditedVideoRaisesTheLevel()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			string output = Device(server.Url).Run(HostRun.EmailLogin("sam@example.com", "sam", "screen", "click freeButton", "click videoButton", "wait 3"));
+			server.Stop();
+			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
+			Assert.Contains("text levelText: 1\n", screens[screens.Length - 4]);
+			Assert.Contains("text levelText: 2\n", HostRun.Last(output));
+		}
+
 		// Free stuff for a guest: no Facebook invite/share/connect; a watched video credits its 100 tickets (ADD_CREDIT),
 		// which the strip shows and the server keeps across a restart.
 		[Fact]
