@@ -24,6 +24,16 @@ namespace Facebook.Unity
 		static int _requestCount;
 		static int _postCount;
 
+		// The test user's name: the setting TALNETRO_FB_NAME, else "Test User".
+		static string UserName
+		{
+			get
+			{
+				string name = Environment.GetEnvironmentVariable("TALNETRO_FB_NAME");
+				return string.IsNullOrEmpty(name) ? TestUserName : name;
+			}
+		}
+
 		public static bool IsInitialized { get; private set; }
 
 		public static bool IsLoggedIn
@@ -68,10 +78,12 @@ namespace Facebook.Unity
 			{
 				userId = Digits("user:" + UnityEngine.Application.persistentDataPath, 15);
 			}
-			string token = "EAA" + Convert.ToHexString(RandomNumberGenerator.GetBytes(24));
+			// the token carries its user as Facebook's /me answers it (Base64 JSON after the '.'), so the game server can learn who it is
+			JObject me = new JObject { { "id", userId }, { "name", UserName } };
+			string token = "EAA" + Convert.ToHexString(RandomNumberGenerator.GetBytes(24)) + "." + Convert.ToBase64String(Encoding.UTF8.GetBytes(me.ToString(Formatting.None)));
 
 			Directory.CreateDirectory(Folder);
-			File.WriteAllText(SessionFile, new JObject { { "id", userId }, { "name", TestUserName }, { "token", token } }.ToString());
+			File.WriteAllText(SessionFile, new JObject { { "id", userId }, { "name", UserName }, { "token", token } }.ToString());
 			AccessToken.CurrentAccessToken = new AccessToken(token, userId);
 
 			JObject raw = new JObject
@@ -113,7 +125,7 @@ namespace Facebook.Unity
 			switch (path)
 			{
 				case "/me":
-					raw = new JObject { { "id", AccessToken.CurrentAccessToken.UserId }, { "name", TestUserName } };
+					raw = new JObject { { "id", AccessToken.CurrentAccessToken.UserId }, { "name", UserName } };
 					break;
 				case "/me/friends":
 					raw = FriendsPage(Friends().Where(f => f.installed));

@@ -168,7 +168,7 @@ namespace GameServer
 				case "user/up_": return Reply.Ok(new JObject { ["user"] = UserTriple(a), ["pot"] = PotList(), ["countdown"] = Countdown() });
 				case "user/ub_": return Reply.Ok(new JObject { ["user"] = UserTriple(a), ["summ"] = BoosterSummary(a) });
 				case "user/settutorial_": a.TutorialViewed = true; return Reply.Ok();
-				case "user/logout_": a.Token = NewToken(); return Reply.Ok();
+				case "user/logout_": a.Tokens.Remove(c["token"]); return Reply.Ok();
 				case "pushn/adduser_": a.PushToken = c["notificationToken"]; a.PushDevice = c["deviceId"]; return Reply.Ok();
 				case "userbooster/getsumm_": return Reply.Ok(BoosterSummary(a));
 				case "userbooster/addact_": return ActivateBooster(c, a);

@@ -39,11 +39,12 @@ namespace GameServer
 			return Reply.Ok();
 		}
 
-		// The referrer's earned list and counts; a pending invite with the friend's name is settled.
+		// The referrer's earned list and counts, and the cash of one conversion (cashConAmt) per friend; a pending invite with the friend's name is settled.
 		private void Earn(Account owner, Account friend, long tickets)
 		{
 			owner.RefPeople++;
 			owner.RefTickets += tickets;
+			owner.Cash += CashConAmount;
 			owner.Pending.RemoveAll(p => string.Equals((string)p["name"], friend.Name, StringComparison.OrdinalIgnoreCase));
 			owner.Earned.Add(new JObject { ["name"] = friend.Name, ["lastName"] = friend.LastName, ["amount"] = tickets, ["created"] = Stamp(DateTime.UtcNow) });
 			owner.Messages.Add(new JObject { ["popup"] = true, ["reward"] = 0, ["subject"] = "Referral", ["message"] = (friend.Name + " " + friend.LastName).Trim() + " joined with your code: +" + tickets + " tickets.", ["buttonText"] = "Ok", ["buttonLink"] = string.Empty });
@@ -108,7 +109,7 @@ namespace GameServer
 		private Reply Like(Call c)
 		{
 			WinnerRecord w = _winners.Find(x => x.Id == c.Last);
-			Account liker = _accounts.Find(x => x.Token == c["token"]);
+			Account liker = _accounts.Find(x => x.Tokens.Contains(c["token"]));
 			if (w == null) return Reply.Code200(1);
 			if (liker == null) return Reply.Fail(BadToken);
 			w.Likes.Add(liker.UserId);

@@ -7,7 +7,7 @@ namespace GameServer
 {
 	public class Account
 	{
-		public string UserId, Token, DeviceId, GuestId, Email, PassHash, FbId, Name = string.Empty, LastName = string.Empty;
+		public string UserId, DeviceId, GuestId, Email, PassHash, FbId, Name = string.Empty, LastName = string.Empty;
 		public string BirthDate = string.Empty, CharityId = string.Empty, CharityName = string.Empty, CashEmail = string.Empty;
 		public string RefCode, UsedRefCode = string.Empty, PushToken, PushDevice, BoosterName = "NONE";
 		public bool PolicyAccepted, TutorialViewed, RefUsed;
@@ -16,6 +16,7 @@ namespace GameServer
 		public DateTime Created = DateTime.UtcNow, LastUpdate = DateTime.UtcNow, BoosterEnd;
 		public DateTime? DailyUsed;
 		public int DailyStreak;
+		public HashSet<string> Tokens = new HashSet<string>();
 		public HashSet<string> EventsReceived = new HashSet<string>();
 		public HashSet<string> CodesUsed = new HashSet<string>();
 		public HashSet<string> FriendsCounted = new HashSet<string>();
@@ -61,7 +62,7 @@ namespace GameServer
 		public const long CashConTickets = 10000;
 		public const float CashConAmount = 0.1f;
 		public const float MinCashClaim = 10f;
-		public const int MinAge = 18;
+		public const int MinAge = 13;
 		public const string LatestVersion = "1.0.2";
 		public const string MinVersion = "1.0.2";
 
@@ -141,7 +142,7 @@ namespace GameServer
 		{
 			string id = c.Last;
 			Account a = _accounts.Find(x => x.UserId == id);
-			if (a == null || c["token"] != a.Token) return null;
+			if (a == null || !a.Tokens.Contains(c["token"])) return null;
 			return a;
 		}
 	}

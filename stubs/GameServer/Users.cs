@@ -1,6 +1,7 @@
 // Stand-in for the game's REST server: apps, log-ins and the user's profile objects.
 using System;
 using System.Globalization;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -24,7 +25,7 @@ namespace GameServer
 
 		private Account NewAccount()
 		{
-			Account a = new Account { UserId = "u" + (_accounts.Count + 1), Token = NewToken() };
+			Account a = new Account { UserId = "u" + (_accounts.Count + 1) };
 			a.RefCode = "TT" + Md5(a.UserId + Salt).Substring(0, 6).ToUpperInvariant();
 			_accounts.Add(a);
 			return a;
@@ -35,12 +36,13 @@ namespace GameServer
 			return string.IsNullOrEmpty(guestId) ? null : _accounts.Find(x => x.GuestId == guestId);
 		}
 
-		// The User object of a log-in; a new access token each time.
+		// The User object of a log-in; a new access token each time, the earlier ones (other devices) stay valid.
 		private Reply LoggedIn(Account a)
 		{
-			a.Token = NewToken();
+			string token = NewToken();
+			a.Tokens.Add(token);
 			a.LastUpdate = DateTime.UtcNow;
-			return Reply.Ok(new JObject { ["userId"] = a.UserId, ["token"] = a.Token, ["guestId"] = a.GuestId, ["policyAccepted"] = a.PolicyAccepted ? 1 : 0,
+			return Reply.Ok(new JObject { ["userId"] = a.UserId, ["token"] = token, ["guestId"] = a.GuestId, ["policyAccepted"] = a.PolicyAccepted ? 1 : 0,
 				["tutorialviewed"] = a.TutorialViewed ? 1 : 0, ["group"] = 1 });
 		}
 
@@ -82,11 +84,28 @@ namespace GameServer
 			return LoggedIn(a);
 		}
 
-		// LOGIN_FB: 412/1 without an access token; found by Facebook id, else a guest (gid) or a new account.
+		// What Facebook's /me answers for an access token ({"id","name"}): the Facebook stand-in's tokens carry it
+		// (Base64 JSON after the last '.'); null for a token Facebook does not know.
+		private static JObject FacebookMe(string token)
+		{
+			try { return JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(token.Substring(token.LastIndexOf('.') + 1)))); }
+			catch (Exception) { return null; }
+		}
+
+		// The account takes the Facebook user's name: the first word is the name, the rest the last name.
+		private static void TakeFacebookName(Account a, JObject me)
+		{
+			string[] name = ((string)me["name"]).Split(' ', 2);
+			a.Name = name[0];
+			a.LastName = name.Length > 1 ? name[1] : string.Empty;
+		}
+
+		// LOGIN_FB: 412/1 without a Facebook access token; found by Facebook id, else a guest (gid) or a new account.
 		private Reply LoginFacebook(Call c)
 		{
 			string fbId = c.Last;
-			if (c["fbUserAccessToken"].Length == 0) return Reply.Fail(1);
+			JObject me = FacebookMe(c["fbUserAccessToken"]);
+			if (me == null) return Reply.Fail(1);
 			Account a = _accounts.Find(x => x.FbId == fbId);
 			if (a == null)
 			{
@@ -94,17 +113,20 @@ namespace GameServer
 				a.GuestId = null;
 				a.FbId = fbId;
 			}
+			TakeFacebookName(a, me);
 			return LoggedIn(a);
 		}
 
-		// SWITCH_TO_FB: 412/1 without an access token, 412/7 when the Facebook id belongs to another account.
+		// SWITCH_TO_FB: 412/1 without a Facebook access token, 412/7 when the Facebook id belongs to another account.
 		private Reply SwitchToFacebook(Call c, Account a)
 		{
 			string fbId = c["facebookId"];
-			if (fbId.Length == 0 || c["fbUserAccessToken"].Length == 0) return Reply.Fail(1);
+			JObject me = FacebookMe(c["fbUserAccessToken"]);
+			if (fbId.Length == 0 || me == null) return Reply.Fail(1);
 			if (_accounts.Exists(x => x.FbId == fbId && x != a)) return Reply.Fail(7);
 			a.FbId = fbId;
 			a.GuestId = null;
+			TakeFacebookName(a, me);
 			return LoggedIn(a);
 		}
 

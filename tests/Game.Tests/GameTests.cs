@@ -132,7 +132,7 @@ namespace Game.Tests
 		// An e-mail player (sam, 9,999 tickets) on the test's own server: the tutorial round's 3 tickets are credited; the
 		// second round lands 20 blocks (the restack pickup at the 9th delays the next block: one pair becomes "wait 0.3"),
 		// past the first challenge (15): the game over panel shows the next one (40); a tap closes it, then the score's
-		// and the challenge's tickets (2,500) are credited.
+		// and the challenge's tickets (2,500) are credited (shown a second after their reply).
 		[Fact]
 		public void AChallengeRoundEarnsTheBonus()
 		{
@@ -140,12 +140,12 @@ namespace Game.Tests
 			List<string> round = new List<string> { "click restartButton", "wait 0.4" };
 			for (int i = 0; i < 21; i++)
 				round.AddRange(i == 9 ? new[] { "wait 0.3" } : new[] { "tap", "wait 0" });
-			round.AddRange(new[] { "wait 8", "tap" });
+			round.AddRange(new[] { "wait 8", "tap", "wait 1" });
 			string[] screens = new HostRun { ServerUrl = server.Url }.Run(EmailLogin("sam@example.com", "sam",
 				HostRun.Then(HostRun.Then(TutorialTaps, "wait 8"), round.ToArray()))).Split("\n== ");
 			server.Stop();
 			int n = screens.Length;
-			string challenge = screens[n - 2];
+			string challenge = screens[n - 3];
 			Assert.Contains("text scoreText: 20", challenge);
 			Assert.Contains("text challengeText1: Next Bonus", challenge);
 			Assert.Contains("text challengeText3: 40", challenge);

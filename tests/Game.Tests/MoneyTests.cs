@@ -142,7 +142,7 @@ namespace Game.Tests
 			File.WriteAllText(friends, "[{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":false}]");
 			app.Run(facebook.Concat(new[] { "click collectButton", "click freeButton", "click invite50Button", "click negativeButton" }).ToArray());
 
-			// The friend has the app now: the next start credits the referral and shows the bonus.
+			// The friend has the app now: the next start credits the referral and shows the bonus; the one after, its cash.
 			File.WriteAllText(friends, "[{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":true}]");
 			string output = app.Run("wait 3", "click positiveButton");
 			Assert.Contains("text title: Referral bonus", After(output, "wait 3"));
@@ -150,6 +150,8 @@ namespace Game.Tests
 			string last = HostRun.Last(output);
 			Assert.Contains("panel: INVITE_STATUS", last);
 			Assert.Contains("text ticketText: 2,550", last);
+			Assert.Contains("text userName: Test User", last);
+			Assert.Contains("text balance: $ 0.10", HostRun.Last(app.Run("wait 3", "click walletButton")));
 			server.Stop();
 		}
 

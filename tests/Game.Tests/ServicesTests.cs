@@ -103,7 +103,7 @@ namespace Game.Tests
 			string code = System.Text.RegularExpressions.Regex.Match(output, "text codeText: (TT[0-9A-F]{6})").Groups[1].Value;
 			Newtonsoft.Json.Linq.JArray feed = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(app.Data, "Facebook", "feed.json")));
 			Assert.Equal(2, feed.Count);
-			Assert.Contains("Join with my code " + code, (string)feed[0]["name"]);
+			Assert.StartsWith("Test invites you to Big Time! Join with my code " + code, (string)feed[0]["name"]);
 			Assert.EndsWith(code, (string)feed[0]["link"]);
 			Assert.StartsWith("I just scored 3 in Lets Leap", (string)feed[1]["name"]);
 		}

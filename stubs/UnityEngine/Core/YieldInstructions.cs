@@ -18,6 +18,7 @@ namespace UnityEngine
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitingOn;       // what the routine yielded last
 		double resumeAt;        // for WaitForSeconds
+		double yieldedAt;       // for a CustomYieldInstruction: the frame it was yielded on
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
@@ -31,6 +32,7 @@ namespace UnityEngine
 		{
 			if (waitsForEndOfFrame) return false;
 			if (waitingOn is WaitForSeconds) return Time.now + 1e-6 >= resumeAt;
+			if (waitingOn is CustomYieldInstruction) return Time.unscaledNow > yieldedAt + 1e-6;
 			Coroutine other = waitingOn as Coroutine;
 			if (other != null) return other.done;
 			AsyncOperation op = waitingOn as AsyncOperation;
@@ -39,7 +41,7 @@ namespace UnityEngine
 		}
 
 		// Runs until the next yield; a yielded IEnumerator (CustomYieldInstruction, WWW too) runs nested, its
-		// caller going on as soon as it ends.
+		// caller going on as soon as it ends; a CustomYieldInstruction is first checked on a later frame.
 		internal void Step()
 		{
 			waitingOn = null;
@@ -70,6 +72,12 @@ namespace UnityEngine
 				if (nested != null)
 				{
 					stack.Push(nested);
+					if (nested is CustomYieldInstruction)
+					{
+						waitingOn = nested;
+						yieldedAt = Time.unscaledNow;
+						return;
+					}
 					continue;
 				}
 				waitingOn = y;
