@@ -93,19 +93,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FacebookUserSharesTheReferralCodeAndAScoreToTheFeed()
+		public void FacebookUserSharesFreeStuffTheReferralCodeAndAScoreToTheFeed()
 		{
 			HostRun app = Device();
-			string[] facebook = { "wait 2", "click loginFacebookButton", "type birthday 1990-01-01", "click acceptButton", "click collectButton" };
+			string[] facebook = { "wait 2", "click loginFacebookButton", "type birthday 1990-01-01", "click acceptButton", "click collectButton",
+				"click freeButton", "click shareFacebookButton", "click backButton" };
 			string output = app.Run(HostRun.Then(HostRun.Then(facebook, "click settingsButton", "click inviteFriendsButton", "click shareCode", "click backButton", "click backButton"),
 				HostRun.Then(Round, "click shareButton")));
+			Assert.Contains("text ticketText: 300", HostRun.Last(output.Substring(0, output.IndexOf("== click settingsButton"))));
 			Assert.Contains("panel: GAMEOVER", HostRun.Last(output));
 			string code = System.Text.RegularExpressions.Regex.Match(output, "text codeText: (TT[0-9A-F]{6})").Groups[1].Value;
 			Newtonsoft.Json.Linq.JArray feed = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(app.Data, "Facebook", "feed.json")));
-			Assert.Equal(2, feed.Count);
-			Assert.Contains("Join with my code " + code, (string)feed[0]["name"]);
-			Assert.EndsWith(code, (string)feed[0]["link"]);
-			Assert.StartsWith("I just scored 3 in Lets Leap", (string)feed[1]["name"]);
+			Assert.Equal(3, feed.Count);
+			Assert.Equal("I'm playing Let's Leap on Big Time for real prizes! Use my code " + code + ".", (string)feed[0]["name"]);
+			Assert.Contains("Join with my code " + code, (string)feed[1]["name"]);
+			Assert.EndsWith(code, (string)feed[1]["link"]);
+			Assert.StartsWith("I just scored 3 in Lets Leap", (string)feed[2]["name"]);
 		}
 
 		[Fact]

@@ -26,6 +26,7 @@ public class FreeButton : MonoBehaviour
 	private const string VIDEO_EVENT = "AdMediation-WatchAVideo";
 	private const string TWEET_EVENT = "AdMediation-TweetAboutUs";
 	private const string FOLLOW_EVENT = "AdMediation-FollowUsOnTwitter";
+	private const string SHARE_EVENT = "AdMediation-ShareUsOnFB";
 
 	public static event Action onRefresh;
 
@@ -86,14 +87,19 @@ public class FreeButton : MonoBehaviour
 				Refresh();
 				break;
 			case TYPE.SHARE_FB:
-				FacebookManager.Instance.ShareUsOnFacebook();
+				FacebookManager.Instance.ShareUsOnFBWithCallBack(callback: (bool success) => {
+					if (success)
+					{
+						ScoreManager.Instance.AddCredit("AdMediation", SHARE_EVENT, 1);
+					}
+				}, bigText: Constants.FACEBOOK_TEXT);
 				break;
 			case TYPE.CONNECT_FB:
 				FacebookManager.Instance.CallFBSwitch();
 				Refresh();
 				break;
 			case TYPE.TWEET:
-				TwitterManager.TweetWithoutLink("Big Time - Play. Earn. Win!", (bool success) => {
+				TwitterManager.TweetWithoutLink(Constants.TWITTER_TEXT, (bool success) => {
 					if (success)
 					{
 						ScoreManager.Instance.AddCredit("AdMediation", TWEET_EVENT, 1);

@@ -1,11 +1,11 @@
 using System;
-using System.Collections;
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 /// Shows the banner, interstitial and rewarded video ads of the ad lists the server sent (Constants.AD_LISTS).
 public class AdMediator : MonoBehaviour
 {
-	private const float VIDEO_SECONDS = 3f;
+	private const string REWARDED_PLACEMENT = "rewardedVideo";
 
 	public delegate void OnSpecialGameCurrencyVideoFinished();
 	public static event OnSpecialGameCurrencyVideoFinished onSpecialGameCurrencyVideoFinished;
@@ -13,7 +13,6 @@ public class AdMediator : MonoBehaviour
 	private static AdMediator _instance;
 
 	private bool _isBannerShown;
-	private bool _isVideoPlaying;
 
 	public static AdMediator Instance
 	{
@@ -76,13 +75,19 @@ public class AdMediator : MonoBehaviour
 		});
 	}
 
-	/// A rewarded video of its own (free stuff): only the caller hears that it was watched.
+	/// A rewarded video from the ad network (free stuff): only the caller hears that it was watched.
 	public void ShowRewardedVideo(Action onWatched)
 	{
-		if (!_isVideoPlaying)
+		Advertisement.Show(REWARDED_PLACEMENT, new ShowOptions
 		{
-			StartCoroutine(PlayVideo(onWatched));
-		}
+			resultCallback = (ShowResult result) =>
+			{
+				if (result == ShowResult.Finished)
+				{
+					onWatched();
+				}
+			}
+		});
 	}
 
 	public void CheckReward(AdProviders provider)
@@ -94,14 +99,5 @@ public class AdMediator : MonoBehaviour
 			PlayerPrefs.SetInt(key, 0);
 			ScoreManager.Instance.AddCredit("AdMediation", "AdMediation-" + provider + "OfferWall", reward);
 		}
-	}
-
-	private IEnumerator PlayVideo(Action onWatched)
-	{
-		_isVideoPlaying = true;
-		yield return new WaitForSeconds(VIDEO_SECONDS);
-		_isVideoPlaying = false;
-
-		onWatched();
 	}
 }
