@@ -23,7 +23,7 @@ namespace Host
 			Pair<Pause>("Pause"), Pair<RegisterChoice>("RegisterChoice"), Pair<ContactLists>("ContactLists"),
 			Pair<ForgotPassword>("ForgotPassword"), Pair<GameTitle>("GameTitle"), Pair<GuestEmailRegister>("GuestEmailRegister"),
 			Pair<LanguagePanel>("LanguagePanel"), Pair<InviteStatus>("InviteStatus"), Pair<InviteFriends>("InviteFriends"),
-			Pair<InviteButtons>("InviteButtons"), Pair<DailyPanel>("DailyPanel")
+			Pair<InviteButtons>("InviteButtons")
 		};
 
 		public static void Build()
@@ -68,8 +68,7 @@ namespace Host
 				GameObject panel = new GameObject(p.Key);
 				panel.transform.SetParent(canvas.transform);
 				panel.SetActive(false);
-				if (p.Value != typeof(DailyPanel))
-					panel.AddComponent<Animator>();
+				panel.AddComponent<Animator>();
 				panel.AddComponent(p.Value);
 			}
 			GameObject foregroundPanel = new GameObject("MiniGameForegroundPanel");
@@ -85,6 +84,7 @@ namespace Host
 			BuildLanguageButton(canvas.GetComponentInChildren<LanguagePanel>(true));
 			BuildSettingsBuild(canvas.GetComponentInChildren<Settings>(true));
 			BuildWinnerTexts(canvas.GetComponentInChildren<WinnerPanel>(true));
+			BuildWinnersList(canvas.GetComponentInChildren<Winners>(true));
 			BuildFreeStuff(canvas);
 			return canvas;
 		}
@@ -131,10 +131,15 @@ namespace Host
 			}
 		}
 
-		// The daily bonus scene's prefab (instantiated on SCENE.DAILY): the bonus control with its multiplier and collect button.
+		// The daily bonus scene's prefab (instantiated on each SCENE.DAILY): the daily panel (no Animator) with the bonus control,
+		// its multiplier and collect button.
 		static void BuildDailyBonusScene(PlatformPanelManager ppm)
 		{
-			AsPrefab(ppm.DailyBonusScenePrefab, "Prefab/DailyBonusScene", go => go.AddComponent<dailyBonusControl>());
+			AsPrefab(ppm.DailyBonusScenePrefab, "Prefab/DailyBonusScene", go =>
+			{
+				go.AddComponent<DailyPanel>();
+				go.AddComponent<dailyBonusControl>();
+			});
 		}
 
 		// Settings' version text takes taps: its Button calls ShowBuild, which shows the build number from the sixth tap.
@@ -148,6 +153,13 @@ namespace Host
 		{
 			foreach (Text text in new[] { panel.like, panel.ticketEntered, panel.time })
 				text.gameObject.AddComponent<LocalizedTextUI>();
+		}
+
+		// The winners list's row template: a button with its label (name and prize); the line the list shows when it is empty.
+		static void BuildWinnersList(Winners winners)
+		{
+			Part<Text>(winners.winnerButton.transform, "Label");
+			winners.emptyText.gameObject.AddComponent<LocalizedTextUI>().localizedKey = "TALNETRO.Main.WINNERS.Empty";
 		}
 
 		// LanguagePanel's ButtonLanguage is a prefab: a Button with an Image and a child Text; its content lays the buttons out in a column.
@@ -258,6 +270,8 @@ namespace Host
 			contactButton.AddComponent<Button>().image = contactButton.AddComponent<Image>();
 			Part<Text>(contactButton.transform, "Name");
 			contacts.contactBtnPrefab = contactButton;
+			// the invite panel's line about the reward for each friend who joins
+			canvas.GetComponentInChildren<InviteFriends>(true).infoText.localizedKey = "TALNETRO.Text.InviteInfo";
 			InviteButtons invite = canvas.GetComponentInChildren<InviteButtons>(true);
 			invite.layoutGroup.gameObject.AddComponent<VerticalLayoutGroup>();
 		}

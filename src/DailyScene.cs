@@ -22,11 +22,13 @@ public class DailyScene : Scene
 
 	void Start()
 	{
-		if (!ExclusiveConstants.SINGLE_GAME_PLATFORM)
+		if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
 		{
-			// the "DailyBonus" scene brought its own canvas
-			PanelManager.Instance.CheckPanelAgain();
+			// this visit's copy of the daily bonus prefab joins the panels of the canvas
+			FindObjectOfType<DailyPanel>().transform.SetParent(GameObject.Find("MidgroundCanvas").transform, false);
 		}
+		// the panels of the canvas, the daily panel among them (the "DailyBonus" scene brings its own canvas)
+		PanelManager.Instance.CheckPanelAgain();
 		PanelManager.Instance.OpenPanel(PANEL.DAILY_BONUS);
 		ForegroundManager.Instance.HideLoader();
 	}

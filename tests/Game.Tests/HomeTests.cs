@@ -107,6 +107,7 @@ namespace Game.Tests
 			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
 			Assert.Contains("panel: WINNERS", screens[screens.Length - 6]);
 			Assert.Contains("button Winner1", screens[screens.Length - 6]);
+			Assert.Matches(@"text Label: \w.* \$[\d,]+\n", screens[screens.Length - 6]);
 			string winner = screens[screens.Length - 5];
 			Assert.Contains("panel: WINNER\n", winner);
 			Assert.Matches(@"text prize: \$[\d,]+", winner);
@@ -151,7 +152,7 @@ namespace Game.Tests
 			foreach (string hidden in new[] { "invite50Button", "shareFacebookButton", "connectFacebookButton", "surveyButton" })
 				Assert.DoesNotContain(hidden, list);
 			Assert.Contains("text ticketText: 50\n", list);
-			Assert.Contains("text body: You earned 100 tickets for watching the video!", screens[screens.Length - 2]);
+			Assert.Contains("text body: You earned 100 tickets!", screens[screens.Length - 2]);
 			Assert.DoesNotContain("More Hints", output);
 			Assert.Contains("text ticketText: 150", HostRun.Last(output));
 			Assert.Contains("text ticketText: 150", HostRun.Last(app.Run("wait 3")));
