@@ -68,6 +68,20 @@ namespace Game.Tests
 			Assert.DoesNotContain("collectButton", again);
 		}
 
+		// The daily bonus comes from a new copy of its prefab on each visit: a second player in the same run collects too.
+		[Fact]
+		public void TwoPlayersCollectTheirDailyBonusInOneRun()
+		{
+			Func<string, string[]> register = name => new[] { "click registerEmailButton", "type firstName " + name, "type lastName Lee",
+				"type email " + name + Guid.NewGuid().ToString("N").Substring(0, 8) + "@mail.example", "type password1 secret", "click signupButton",
+				"type birthday 1990-01-01", "click acceptButton", "click collectButton" };
+			string output = Device().Run(HostRun.Then(HostRun.Then(HostRun.Then(new[] { "wait 2" }, register("Ann")), "click settingsButton", "click logoutButton"), register("Bob")));
+			string[] screens = output.Split(new[] { "\n== " }, StringSplitOptions.None);
+			Assert.Contains("panel: DAILY_BONUS", screens[screens.Length - 2]);
+			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(output));
+			Assert.Contains("text ticketText: 50", HostRun.Last(output));
+		}
+
 		[Fact]
 		public void SettingsVolumesAreKeptAcrossARestart()
 		{
