@@ -337,7 +337,7 @@ public class SharedAppData
 		if (LifeTimeCredit != -1)
 		{
 			userInfoData.lifetimeCredit = LifeTimeCredit;
-			if (LifeTimeCredit < MaxLevelXP && LifeTimeCredit > MinLevelXP)
+			if (LifeTimeCredit < MaxLevelXP && LifeTimeCredit >= MinLevelXP)
 			{
 				if (MinLevelXP != -1)
 				{
@@ -542,12 +542,14 @@ public class SharedAppData
 		{
 			PlatformDebugConsole.Print("**** ROBIN saving ReceivedTicketsForGames =  " + PlatformOfferRewardsManager.Instance.getReceivedTicketListsString(), false);
 			ReceivedTicketsForGames = PlatformOfferRewardsManager.Instance.getReceivedTicketListsString();
+			SaveSharedAppData = true;
 		}
 		 
 		string nameCombo = PlayerProfile.FirstName + "|" + PlayerProfile.LastName;
 		if (nameCombo != Name)
 		{
 			Name = nameCombo;
+			SaveSharedAppData = true;
 		}
 		 				
 		long LastLevelTemp = TALNETRO.Encryption.DecryptLong(KEY_1, "awesome-application", PlayerProfile.Level.Number);

@@ -86,6 +86,13 @@ namespace GameServer
 			lock (_lock) foreach (PotRecord p in _pots) p.TargetDraw = utc;
 		}
 
+		// Queues a message for the player of this e-mail (tests: one with or without its popup), sent with the next SOCIAL_TEXT.
+		public void AddMessage(string email, bool popup, string text)
+		{
+			lock (_lock) _accounts.Find(a => a.Email == email).Messages.Add(new JObject { ["popup"] = popup, ["reward"] = 0, ["subject"] = "News",
+				["message"] = text, ["buttonText"] = "Ok", ["buttonLink"] = string.Empty });
+		}
+
 		// The product's configuration: ticket events, one daily pot, charities and house ads.
 		private void Seed()
 		{

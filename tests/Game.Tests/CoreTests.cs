@@ -89,6 +89,15 @@ namespace Game.Tests
 			OfflineCache.Instance.ClearData(Constants.FILENAME);
 		}
 
+		// The referral message of a player whose personal code the server has not set yet: the link without a code.
+		[Fact]
+		public void ReferralMessageWithoutAPersonalCode()
+		{
+			PlayerProfile.userRefInfo.personalRefCode = null;
+			Assert.Contains(Constants.SHARE_CODE + " (code )", Constants.REFERRAL_MSG(2500, 1000, true));
+			Assert.Contains("Join with my code  and get", Constants.REFERRAL_MSG(2500, 1000, false));
+		}
+
 		[Fact]
 		public void EmailValidationAcceptsAndRefuses()
 		{

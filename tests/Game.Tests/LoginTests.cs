@@ -72,6 +72,19 @@ namespace Game.Tests
 			Assert.Equal(email, app.Pref("BigTimeEmail"));
 		}
 
+		// The device keeps an e-mail player's password (for a later log-in) only as the MD5 the server checks: in the
+		// preferences and in the shared file (written when the app pauses), never the password itself.
+		[Fact]
+		public void AnEmailLoginKeepsOnlyThePasswordsMd5()
+		{
+			HostRun app = new HostRun();
+			Assert.Contains("panel: GAME_SELECTION", HostRun.Last(app.Run(HostRun.Then(EmailLogin("pat@example.com", "pat"), "pause"))));
+			Assert.Equal(TALNETRO.MD5Core.GetHashString("pat").ToLower(), app.Pref("BigTimePassword"));
+			string[] shared = File.ReadAllText(Path.Combine(app.Data, "sharedkey.txt")).Trim().Split(',');
+			Assert.Contains(TALNETRO.Encryption.Encrypt(null, null, "pat@example.com"), shared);
+			Assert.DoesNotContain(TALNETRO.Encryption.Encrypt(null, null, "pat"), shared);
+		}
+
 		[Fact]
 		public void ForgottenPasswordForAKnownAndAnUnknownEmail()
 		{

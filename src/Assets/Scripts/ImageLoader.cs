@@ -262,9 +262,10 @@ public class ImageLoader : MonoBehaviour
                 ShowDefault();
             } else if (_www != null && _www.texture != null)
             {
-                _sprite = Sprite.Create(_www.texture, new Rect (0.0f, 0.0f, _www.texture.width, _www.texture.height), new Vector2 (0.5f, 0.5f), 100.0f);
-                float width = _www.texture.width;
-                float height = _www.texture.height;
+                Texture2D texture = _www.texture;
+                _sprite = Sprite.Create(texture, new Rect (0.0f, 0.0f, texture.width, texture.height), new Vector2 (0.5f, 0.5f), 100.0f);
+                float width = texture.width;
+                float height = texture.height;
                 float ratio;
 
                 if (width < height)

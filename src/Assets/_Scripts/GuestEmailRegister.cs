@@ -116,7 +116,7 @@ public class GuestEmailRegister : Panel
         info.name = _firstName;
         info.lastName = _lastName;
         info.email = _email;
-        info.password = _password;
+        info.password = TALNETRO.MD5Core.GetHashString(_password).ToLower();
 
         Constants.IS_FIRST_PLAY = true;
 

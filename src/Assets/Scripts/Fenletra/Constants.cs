@@ -469,7 +469,7 @@ public static class Constants
             tickets,
             cash,
             LINK_CODE,
-            PlayerProfile.userRefInfo.personalRefCode.ToUpper() }, null);
+            (PlayerProfile.userRefInfo.personalRefCode ?? string.Empty).ToUpper() }, null);
         }
         else
         {
@@ -478,7 +478,7 @@ public static class Constants
             PlayerProfile.FirstName,
             tickets,
             cash,
-            PlayerProfile.userRefInfo.personalRefCode.ToUpper() }, null);
+            (PlayerProfile.userRefInfo.personalRefCode ?? string.Empty).ToUpper() }, null);
         }
 
         return msg;

@@ -81,6 +81,7 @@ namespace LanlaTix
 			int status = GetStatus(www);
 			if (status <= 0)
 			{
+				www.Dispose();
 				// A log-in in the main scene that can't reach the server: the no-internet popup, then back to the login choice;
 				// elsewhere, and for other requests, the request's own no-internet path.
 				bool inMain = ExclusiveConstants.SINGLE_GAME_PLATFORM && PlatformPanelManager.Instance.currentScene == SCENE.MAIN || !ExclusiveConstants.SINGLE_GAME_PLATFORM && SceneManager.Instance.currentScene == SCENE.MAIN;
@@ -96,6 +97,7 @@ namespace LanlaTix
 			}
 
 			ReadBody(www.text);
+			www.Dispose();
 
 			if (status == 200)
 			{

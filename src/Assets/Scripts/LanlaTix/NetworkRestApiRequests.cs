@@ -823,7 +823,7 @@ namespace LanlaTix
             }
             
             AddField("al", "1");
-            AddField("pass", MD5Core.GetHashString(_password).ToLower());
+            AddField("pass", _password);
         }
 
         protected override void ResponseStatus200()

@@ -606,7 +606,7 @@ public class NetworkCommunication
     /// Registers the with email.
     /// </summary>
     /// <param name="email">Username email address</param>
-    /// <param name="password">Password</param>
+    /// <param name="password">The password's MD5 (lower-case hex)</param>
     public void RegisterWithEmail(string name, string lastName, string email, string password)
     {
         _name = name;
@@ -621,7 +621,7 @@ public class NetworkCommunication
     /// Authenticated to the server using user email and password.
     /// </summary>
     /// <param name="email">Username email address</param>
-    /// <param name="password">Password</param>
+    /// <param name="password">The password's MD5 (lower-case hex)</param>
     public void LoginWithEmail(string email, string password, bool isCache = false)
     {
         _email = email;
@@ -891,16 +891,7 @@ public class NetworkCommunication
 
         if (isRefEmployee)
         {
-            long myTicket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, PlayerProfile.DrawPoints);
-            long ticheckconfirmedEvent = myTicket;
-            if (!ForegroundManager.Instance.stripPanel.CheckTicketSync(myTicket, -1L))
-            {
-                ticheckconfirmedEvent = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, OfflineCache.Instance.Data.DrawPoints);
-            }
-
-            PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, ticheckconfirmedEvent + Constants.INVITE_TICKET_AMOUNT);
-            OfflineCache.Instance.Save("bigtime-offline");
-            ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
+            // the invite tickets are added once the server takes the credit (UpdateRefTicket, ADD_CREDIT)
             this.AddCredit("Bonus", "user_bonus", 1, 0);
         }
         else
@@ -2433,15 +2424,15 @@ public class NetworkCommunication
                         {
                             eventDate = compareDate;
                         }
-                        else if (compareDate.Month > localdate.Month)
+                        else if (compareDate.Year == localdate.Year && compareDate.Month > localdate.Month)
                         {
                             eventDate = compareDate;
                         }
-                        else if (compareDate.Day > localdate.Day)
+                        else if (compareDate.Year == localdate.Year && compareDate.Month == localdate.Month && compareDate.Day > localdate.Day)
                         {
                             eventDate = compareDate;
                         }
-                        else if (compareDate.Day == localdate.Day)
+                        else if (compareDate.Date == localdate.Date)
                         {
                             eventDate = compareDate;
                         }

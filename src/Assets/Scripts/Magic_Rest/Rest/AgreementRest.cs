@@ -46,12 +46,14 @@ namespace LanlaTix
 								} else {
 										SceneManager.Instance.CheckFirstTimeTutorial ();
 								}
-								int age = 0;
-								string birthYear = _birthday.Split (new char[] { '-' }).First ();
-								int currentYear = System.DateTime.Now.Year;
-								age = currentYear - int.Parse (birthYear);
-								Analytics.CustomEvent ("Verify Age", new System.Collections.Generic.Dictionary<string, object> {
-							{ "Age", age }, });
+								if (_birthday != string.Empty) {
+										int age = 0;
+										string birthYear = _birthday.Split (new char[] { '-' }).First ();
+										int currentYear = System.DateTime.Now.Year;
+										age = currentYear - int.Parse (birthYear);
+										Analytics.CustomEvent ("Verify Age", new System.Collections.Generic.Dictionary<string, object> {
+									{ "Age", age }, });
+								}
 								//We use the once call succeed to to succeed the call
 								if (OnCallSucceed != null) {
 										OnCallSucceed (_restType, _responseData);

@@ -28,7 +28,7 @@ namespace LanlaTix
 						//This checks if the response is the first one.
 						if (_responseCode == 0) {
 								//We use the once call succeed to to succeed the call
-								long avg = Mathf.RoundToInt (float.Parse (_responseData));
+								long avg = Mathf.RoundToInt (float.Parse (_responseData, System.Globalization.CultureInfo.InvariantCulture));
 								Pots.Instance.AvgTicket = avg;
 								if (OnCallSucceed != null) {
 										OnCallSucceed (_restType, _responseData);

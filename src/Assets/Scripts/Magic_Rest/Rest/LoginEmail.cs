@@ -17,7 +17,7 @@ namespace LanlaTix
 				protected override void Initialize ()
 				{
 						//Enter the rest api field here
-						AddField ("password", MD5Core.GetHashString (_password).ToLower ());
+						AddField ("password", _password);
 						AddField ("secure", "1");
 				}
 

@@ -88,6 +88,8 @@ namespace LanlaTix
 								}	
 															}, TextAnchor.UpperCenter);
 								}
+						} else if (count + 1 < msgInfos.Length) {
+								CheckPopup (msgInfos, count + 1);
 						}
 				}
 		

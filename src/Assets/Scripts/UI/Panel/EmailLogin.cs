@@ -121,7 +121,7 @@ public class EmailLogin : Panel
 		EmailInfo eU = new EmailInfo();
 
 		eU.email = _email;
-		eU.password = _password;
+		eU.password = MD5Core.GetHashString(_password).ToLower();
 
 		PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 

@@ -123,7 +123,7 @@ public class EmailRegister : Panel
 		eU.name = _firstName;
 		eU.lastName = _lastName;
 		eU.email = _email;
-		eU.password = _password;
+		eU.password = MD5Core.GetHashString(_password).ToLower();
 
 		PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 

@@ -60,6 +60,14 @@ namespace LanlaTix
 				});
 				break;
 			}			
+			default:
+			{
+				if(OnCallFailed != null)
+				{
+					OnCallFailed(_restType, false);
+				}
+				break;
+			}
 			}
 		}
 		

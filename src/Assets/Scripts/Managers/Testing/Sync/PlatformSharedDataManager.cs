@@ -691,7 +691,10 @@ public class PlatformSharedDataManager : MonoBehaviour
 
 	public void SetLastLevel(long level)
 	{
-		_currentUserAppData.LastLevel = level;
+		if (_currentUserAppData != null)
+		{
+			_currentUserAppData.LastLevel = level;
+		}
 	}
 
 	public void LogOutCurrentUser()
