@@ -184,6 +184,9 @@ public class NewGameRewardButton : FreeButton
 		case PlatformOfferRewardsManager.REWARDTYPE.OPEN_SOLITAIRE:
 			id = "com.fenletra.solitaire";
 			break;
+		case PlatformOfferRewardsManager.REWARDTYPE.OPEN_HEXAGLOW:
+			id = Constants.HEXAGLOW_ANDROID_ID;
+			break;
 		case PlatformOfferRewardsManager.REWARDTYPE.OPEN_FREECELL:
 			id = "com.fenletra.freecell";
 			break;

@@ -229,10 +229,18 @@ namespace Game.Tests
 				Assert.False(offers.IsRewardAvailable(PlatformOfferRewardsManager.REWARDTYPE.OPEN_BIGTIME));
 				Assert.True(offers.IsRewardAvailable(PlatformOfferRewardsManager.REWARDTYPE.OPEN_MOREGAMES));
 				Assert.False(offers.updateReceivedTickets(((int)PlatformOfferRewardsManager.REWARDTYPE.OPEN_MOREGAMES).ToString()));
+
+				// An online tap on the Hexa Glow offer opens Hexa Glow's store page, not the more-games page.
+				NetworkCommunication.Instance.isOnline = true;
+				NewGameRewardButton hexa = new GameObject("hexaGlowRewardButton").AddComponent<NewGameRewardButton>();
+				hexa.RewardType = PlatformOfferRewardsManager.REWARDTYPE.OPEN_HEXAGLOW;
+				hexa.CallbackFenleTraOffers();
+				Assert.Equal("market://details?id=" + Constants.HEXAGLOW_ANDROID_ID, Application.OpenedURLs.Last());
 			}
 			finally
 			{
 				Array.ForEach(keys, PlayerPrefs.DeleteKey);
+				NetworkCommunication.Instance.isOnline = false;
 				EngineLoop.Reset();
 			}
 		}

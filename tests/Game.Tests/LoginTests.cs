@@ -175,5 +175,27 @@ namespace Game.Tests
 				}
 			}
 		}
+
+		// The login choice closed and opened again before its close has played (PanelManager.OpenPanel): it opens again.
+		[Fact]
+		public void APanelReopenedWhileClosingOpensAgain()
+		{
+			InProcess.Begin();
+			try
+			{
+				Host.HostScene.Build();
+				Host.Program.Settle(1f);
+				UnityEngine.Animator choice = PanelManager.Instance.currentPanel.animator;
+				PanelManager.Instance.CloseCurrentPanel();
+				UnityEngine.EngineLoop.Frame();
+				PanelManager.Instance.OpenPanel(choice);
+				Host.Program.Settle(1f);
+				Assert.Equal(1f, PanelManager.Instance.currentPanel.canvasGroup.alpha);
+			}
+			finally
+			{
+				UnityEngine.EngineLoop.Reset();
+			}
+		}
 	}
 }

@@ -152,7 +152,44 @@ namespace Game.Tests
 			Assert.Contains("text ticketText: 2,550", last);
 			Assert.Contains("text userName: Test User", last);
 			Assert.Contains("text balance: $ 0.10", HostRun.Last(app.Run("wait 3", "click walletButton")));
+
+			// Sam left the app and is invited again with Ana; both install: Sam counts no more (the server refuses him), Ana earns one bonus.
+			HostRun ana = NewApp(server);
+			ana.Run("wait 2", "click loginFacebookButton");
+			string anaId = (string)JObject.Parse(File.ReadAllText(Path.Combine(ana.Data, "Facebook", "session.json")))["id"];
+			string both = "[{\"id\":\"" + anaId + "\",\"name\":\"Ana Diaz\",\"installed\":false},{\"id\":\"" + friendId + "\",\"name\":\"Sam Lee\",\"installed\":false}]";
+			File.WriteAllText(friends, both);
+			app.Run("wait 3", "click freeButton", "click invite50Button");
+			File.WriteAllText(friends, both.Replace("false", "true"));
+			output = app.Run("wait 6", "click positiveButton");
+			Assert.Contains("<color=#ffcc00>1</color> friends joined with your code! You earned <color=#ffcc00>2,500 tickets", After(output, "wait 6"));
+			Assert.Contains("text ticketText: 5,050", HostRun.Last(output));
 			server.Stop();
+		}
+
+		// The bank changed by another app of the platform (PlatformSharedDataManager on resume): the bank's meter shows the
+		// new amount with its stacks of tickets.
+		[Fact]
+		public void BankMeterFollowsABankChangedElsewhere()
+		{
+			InProcess.Begin();
+			try
+			{
+				Host.HostScene.Build();
+				Host.Program.Settle(1f);
+				Bank bank = UnityEngine.GameObject.Find("MidgroundCanvas").GetComponentInChildren<Bank>(true);
+				bank.gameObject.SetActive(true);
+				PlayerProfile.BankTickets = TALNETRO.Encryption.Encrypt(Constants.UNIQUE_CODE, Constants.PASSCODE, 60000L);
+				PlatformSharedDataManager.Instance.BankTicketsNeedUpdate = true;
+				UnityEngine.EngineLoop.Frame();
+				Assert.Equal("60,000", bank.BankContent.TicketAmount.text);
+				Assert.True(bank.BankContent.transform.Find("Tickets/Tickets2").gameObject.activeSelf);
+			}
+			finally
+			{
+				PlayerProfile.ResetParams();
+				UnityEngine.EngineLoop.Reset();
+			}
 		}
 
 		[Fact]

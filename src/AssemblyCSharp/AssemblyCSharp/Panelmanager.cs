@@ -312,7 +312,12 @@ public class PanelManager : MonoBehaviour
         StopAllCoroutines();
 
         if (_open == anim)
-            return;
+        {
+            if (anim.GetBool(_openParameterId))
+                return;
+            //reopened while closing: its close was stopped above, so open it again
+            _open = null;
+        }
 
         Animator newPanelAnimator = anim;
         newPanelAnimator.gameObject.SetActive(true);

@@ -155,7 +155,7 @@ public class FreePanelContent : MonoBehaviour
             }
         }
 
-        float newHeight = itemHeight * _children + _layout.spacing * (_children - 1);
+        float newHeight = itemHeight * _children + _layout.spacing * Mathf.Max(_children - 1, 0);
         _rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newHeight);
     }
 }

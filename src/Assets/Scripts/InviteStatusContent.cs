@@ -80,7 +80,7 @@ public class InviteStatusContent : MonoBehaviour
                 else if (amount >= 10000000 && amount < 100000000)
                     ticketAmount.text = amount.ToString().Substring(0, 2) + "." + amount.ToString().Substring(2, 1) + "M";
                 else if (amount >= 100000000)
-                    ticketAmount.text = amount.ToString().Substring(0, 3) + "M";
+                    ticketAmount.text = (amount / 1000000).ToString() + "M";
                 else
                     ticketAmount.text = TALNETRO.Conversion.AddCommas(amount);
             }

@@ -48,7 +48,7 @@ public class GuestEmailRegister : Panel
     {
         if (_isConnect)
         {
-            PanelManager.Instance.CloseCurrentPanel(_animator, RegisterEmail);
+            PanelManager.Instance.CloseCurrentPanel(_animator);
             if (!NetworkCommunication.Instance.registered)
             {
                 LoginManager.Instance.LoginApp(SetEmail, false);

@@ -111,7 +111,7 @@ public class LanguagePanel : Panel
                 _allButtons[index].onClick.AddListener(()=>
                 {
                     ForegroundManager.Instance.PlayTouchEffectForwardSound();
-                    LocalizationManager.Instance.ChangeLanguage(LocalizationManager.Instance.GetAvailableLanguage[index].languageCode);
+                    LocalizationManager.Instance.ChangeLanguage(LocalizationManager.Instance.GetAvailableLanguage != null ? LocalizationManager.Instance.GetAvailableLanguage[index].languageCode : LanguageManager.Instance.GetSupportedSystemLanguage().languageCode);
                 });
             }
         }

@@ -52,7 +52,7 @@ public class EmailRegister : Panel
 
 		if (_isConnect)
 		{
-			PanelManager.Instance.CloseCurrentPanel(_animator, RegisterEmail);
+			PanelManager.Instance.CloseCurrentPanel(_animator);
 
 			if (!NetworkCommunication.Instance.registered)
 			{

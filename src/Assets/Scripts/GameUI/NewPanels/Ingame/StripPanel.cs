@@ -46,6 +46,7 @@ public class StripPanel : MonoBehaviour {
 	long _people;
 	long _tickets;
 	int _failedCount = 0;
+	IEnumerator _countdown;
 
 	void OnEnable () {
 		NetworkCommunication.OnUserInfoSucceed += HandleOnUserInfoSucceed;
@@ -524,7 +525,7 @@ public class StripPanel : MonoBehaviour {
 		if (PlayerPrefs.GetInt ("BigTimeFacebookUser", 0) == 1) {
 			FacebookManager.Instance.CheckInstalledFriends ((string[] fbids) => {
 				if (fbids != null && fbids.Length > 0) {
-					StartCoroutine (WaitForReferral (fbids, people, tickets));
+					TimeManager.Instance.AddTimer (WaitForReferral (fbids, people, tickets));
 				} else {
 					ShowRefTickets (people, tickets);
 				}
@@ -556,6 +557,7 @@ public class StripPanel : MonoBehaviour {
 
 			if (_friendsInstallUpdate <= 0) {
 				NetworkCommunication.OnEnterRefCode -= HandleOnEnterRefCode;
+				_count -= _failedCount;
 				long peopleCount = _people + _count;
 				long fbTickets = (long)_count * (long)Constants.INVITE_TICKET_AMOUNT;
 				NetworkCommunication.Instance.AddCredit ("Referral", "user_referral", _count);
@@ -818,8 +820,11 @@ public class StripPanel : MonoBehaviour {
 		if (Constants.IS_FIRST_TIME_TUTORIAL) {
 		} else {
 			if (_isOnline) {
-				StopAllCoroutines ();
-				StartCoroutine (WaitForCountdown (ticket));
+				if (_countdown != null) {
+					StopCoroutine (_countdown);
+				}
+				_countdown = WaitForCountdown (ticket);
+				StartCoroutine (_countdown);
 			}
 		}
 	}

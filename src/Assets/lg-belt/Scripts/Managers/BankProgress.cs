@@ -183,7 +183,7 @@ public class BankProgress : MonoBehaviour {
 
             if(ticketAmountNum != x)
             {
-                TicketAmount.text = Conversion.AddCommas(x);
+                UpdateProgress(x);
             }
 
                    PlatformSharedDataManager.Instance.BankTicketsNeedUpdate = false;
