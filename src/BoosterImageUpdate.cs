@@ -69,7 +69,6 @@ public class BoosterImageUpdate : MonoBehaviour
                 {
                     boosterTime.text = "0:00";
                 }
-                boosterImage.SetNativeSize();
                 if (boosterFrendal == null)
                 {
                     boosterImage.gameObject.SetActive(false);
@@ -82,6 +81,7 @@ public class BoosterImageUpdate : MonoBehaviour
                     }
                     boosterImage.sprite = boosterFrendal;
                 }
+                boosterImage.SetNativeSize();
                 
                 if (inactiveBooster != null)
                 {

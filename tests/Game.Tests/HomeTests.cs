@@ -134,6 +134,37 @@ namespace Game.Tests
 			Assert.Contains("text like: 1", HostRun.Last(output));
 		}
 
+		// The charity pages before the charity data has loaded (the scene built in-process, the pages opened as PanelManager
+		// opens them): a charity button opens the pager, whose back button returns, and nothing throws.
+		[Fact]
+		public void CharityPagesWorkBeforeTheirDataLoads()
+		{
+			InProcess.Begin();
+			TextWriter stderr = Console.Error;
+			StringWriter log = new StringWriter();
+			Console.SetError(log);
+			try
+			{
+				Constants.CHARITY_DATA = null;
+				Host.HostScene.Build();
+				Host.Program.Settle(2f);
+				PanelManager.Instance.OpenPanel(PANEL.CHARITY_PICK);
+				Host.Program.Settle(1f);
+				Assert.Null(Host.Program.Run("click charity1"));
+				Host.Program.Settle(1f);
+				Assert.Equal(PANEL.CHARTIY_SCROLL, PanelManager.Instance.type);
+				Assert.Null(Host.Program.Run("click CharityScroll/backButton"));
+				Host.Program.Settle(1f);
+				Assert.Equal(PANEL.CHARITY_PICK, PanelManager.Instance.type);
+				Assert.DoesNotContain("EXCEPTION", log.ToString());
+			}
+			finally
+			{
+				Console.SetError(stderr);
+				EngineLoop.Reset();
+			}
+		}
+
 		// The draw's top ticket holder (riley, 25,000 tickets) finds the server's messages (SOCIAL_TEXT) at the next start:
 		// a plain one shows its popup; the reward one credits its tickets (ADD_CREDIT "rewards") and the strip shows them.
 		[Fact]

@@ -56,10 +56,10 @@ public class Bank : Panel {
 
 	void OnBankDeposit(bool success) {
 		if(success) {
-			long amount = Encryption.DecryptLong(KEY, IV, PlayerProfile.DrawPoints);
 			Vector3 start = _uiCamera.WorldToScreenPoint(ticketPosition.position);
 
 			ForegroundManager.Instance.PlayFlyTicketToBank(start, ()=>{
+				long amount = Encryption.DecryptLong(KEY, IV, PlayerProfile.DrawPoints);
 				long depositValue = Encryption.DecryptLong(KEY, IV, _amount);
 				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplayNoParticle(-depositValue, ignoreBoosters: true);
 				BankContent.UpdateBankTickets(true, _amount, false);
@@ -78,10 +78,10 @@ public class Bank : Panel {
 
 	void OnBankWithdraw(bool success) {
 		if(success) {
-			long amount = Encryption.DecryptLong(KEY, IV, PlayerProfile.DrawPoints);
 			Vector3 start = _uiCamera.WorldToScreenPoint(ticketPosition.position);			
 
 			ForegroundManager.Instance.PlayFlyTicketToStripBar(new Vector3[]{start}, ()=>{
+				long amount = Encryption.DecryptLong(KEY, IV, PlayerProfile.DrawPoints);
 				long withdrawValue = Encryption.DecryptLong(KEY, IV, _amount);
 				ForegroundManager.Instance.stripPanel.AddVisualTicketDisplay(withdrawValue, ignoreBoosters: true);
 				BankContent.UpdateBankTickets(false, _amount, true);

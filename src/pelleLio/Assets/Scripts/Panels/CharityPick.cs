@@ -49,7 +49,7 @@ public class CharityPick : Panel {
 
 	void ClearObject() {
 		if(_charObjects != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<_charObjects.Length; ++i) {
 				_charObjects[i].Cleanup();
 			}
 		}
@@ -98,7 +98,7 @@ public class CharityPick : Panel {
 		backButton.onClick.AddListener(ClickBack);
 
 		if(_charObjects != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<_charObjects.Length; ++i) {
 				_charObjects[i].AddListeners(this);
 			}
 		}
@@ -108,7 +108,7 @@ public class CharityPick : Panel {
 		backButton.onClick.RemoveAllListeners();
 
 		if(_charObjects != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<_charObjects.Length; ++i) {
 				_charObjects[i].RemoveAllListeners();
 			}
 		}

@@ -23,7 +23,7 @@ public class CharityScroll : Panel {
 		base.OnEnabled();
 
 		if(scrollRectSnap != null) {
-			scrollRectSnap.SetDot(Constants.CHARITY_DATA.Length);
+			scrollRectSnap.SetDot(Constants.CHARITY_DATA != null ? Constants.CHARITY_DATA.Length : 0);
 
 			scrollRectSnap.Init();
 
@@ -35,7 +35,7 @@ public class CharityScroll : Panel {
 			charities = GetComponentsInChildren<CharityInfoObject>(true);
 		}
 
-		if(charities != null) {
+		if(charities != null && Constants.CHARITY_DATA != null) {
 			float totalWidth = MAX_WIDTH * Constants.CHARITY_DATA.Length + horizontalGroup.spacing * (Constants.CHARITY_DATA.Length-1);
 
 			_rectTrans = horizontalGroup.GetComponent<RectTransform>();
@@ -51,7 +51,7 @@ public class CharityScroll : Panel {
 
 	void OnChangePage() {
 		if(charities != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<charities.Length; ++i) {
 				charities[i].SetTextScoll(true);
 			}
 		}
@@ -92,7 +92,7 @@ public class CharityScroll : Panel {
 
 	void ClearObject() {
 		if(charities != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<charities.Length; ++i) {
 				charities[i].Cleanup();
 			}
 		}
@@ -118,9 +118,8 @@ public class CharityScroll : Panel {
 
 			if(Constants.CHARITY_DATA != null) {
 				SetObject();
+				_count++;
 			}
-
-			_count++;
 		} else {
 			_count++;
 
@@ -135,7 +134,7 @@ public class CharityScroll : Panel {
 		backButton.onClick.AddListener(ClickBack);
 
 		if(charities != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<charities.Length; ++i) {
 				charities[i].AddListeners();
 			}
 		}
@@ -145,7 +144,7 @@ public class CharityScroll : Panel {
 		backButton.onClick.RemoveAllListeners();
 
 		if(charities != null) {
-			for(int i=0; i<Constants.CHARITY_DATA.Length; ++i) {
+			for(int i=0; i<charities.Length; ++i) {
 				charities[i].RemoveAllListeners();
 			}
 		}

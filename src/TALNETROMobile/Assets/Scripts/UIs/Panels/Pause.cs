@@ -71,13 +71,13 @@ public class Pause : Panel
 	
 	private void CheckBooster()
 	{
+		boosterSuper.SetActive(false);
+		boosterMega.SetActive(false);
+		boosterEpic.SetActive(false);
+		
 		if (BoosterManager.Instance.ActiveBooster != null)
 		{
 			_currentBooster = BoosterManager.Instance.ActiveBooster.Type;
-			
-			boosterSuper.SetActive(false);
-			boosterMega.SetActive(false);
-			boosterEpic.SetActive(false);
 			
 			switch (_currentBooster)
 			{

@@ -132,6 +132,7 @@ public class Winners : Panel
 	private void OnWinnersFailed()
 	{
 		ForegroundManager.Instance.HideLoader();
+		_page = Mathf.Max(0, _page - 1);
 		emptyText.gameObject.SetActive(_winners.Count == 0);
 	}
 	#endregion
@@ -166,6 +167,7 @@ public class Winners : Panel
 			yield return www;
 			
 			Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+			www.Dispose();
 			if (texture == null)
 			{
 				texture = new Texture2D(1, 1);
