@@ -82,7 +82,10 @@ namespace Host
 				Slider slider = FindActive<Slider>(name, null);
 				if (slider == null)
 					return "no active slider: " + name;
-				slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+				float slid;
+				if (!float.TryParse(value, CultureInfo.InvariantCulture, out slid))
+					return "not a number: " + value;
+				slider.value = slid;
 				return null;
 			case "tap":
 				if (name.Length == 0)
@@ -93,7 +96,10 @@ namespace Host
 				MonoBehaviour touched = FindActive<MonoBehaviour>(name, m => m is IPointerDownHandler || m is IPointerUpHandler);
 				if (touched == null)
 					return "no active object that takes touches: " + name;
-				for (int i = value.Length == 0 ? 1 : int.Parse(value); i > 0; i--)
+				int count = 1;
+				if (value.Length > 0 && !int.TryParse(value, out count))
+					return "not a count: " + value;
+				for (int i = count; i > 0; i--)
 				{
 					PointerEventData touch = new PointerEventData(EventSystem.current);
 					if (touched is IPointerDownHandler)
@@ -104,7 +110,10 @@ namespace Host
 				}
 				return null;
 			case "wait":
-				EngineLoop.RunFor(float.Parse(name, CultureInfo.InvariantCulture));
+				float seconds;
+				if (!float.TryParse(name, CultureInfo.InvariantCulture, out seconds))
+					return "not a number of seconds: " + name;
+				EngineLoop.RunFor(seconds);
 				return null;
 			case "pause":
 				EngineLoop.SendApplicationPause(true);

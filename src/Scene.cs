@@ -159,6 +159,7 @@ public abstract class Scene : MonoBehaviour
     {
         NetworkCommunication.OnGetProductInfo -= ReceivedProductInfo;
         NetworkCommunication.OnCheckVersion -= VersionCheckComplete;
+        NetworkCommunication.OnGetBundleVersion -= GetAssetBundle;
     }
     #endregion
 

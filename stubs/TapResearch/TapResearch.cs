@@ -8,6 +8,7 @@ public static class TapResearch
 	public static TRSurveyModalDelegate OnSurveyModalOpened;
 	public static TRSurveyModalDelegate OnSurveyModalDismissed;
 	public static TRSurveyModalDelegate OnSurveyAvailable;
+	public static TRSurveyModalDelegate OnSurveyNotAvailable;
 
 	static string _apiToken = string.Empty;
 

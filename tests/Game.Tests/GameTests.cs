@@ -189,6 +189,32 @@ namespace Game.Tests
 			EngineLoop.Reset();
 		}
 
+		// The game's foreground fade ends on its target, and its panel counts as hidden, though child images sit there already.
+		[Fact]
+		public void ForegroundFadeEndsWhenChildImagesAreAlreadyAtTheTarget()
+		{
+			InProcess.Begin();
+			try
+			{
+				GameObject fade = new GameObject("GameForegroundFade");
+				fade.AddComponent<UnityEngine.UI.Image>();
+				foreach (float alpha in new[] { 1f, 0f, 0f })
+				{
+					GameObject child = new GameObject("Shade");
+					child.transform.SetParent(fade.transform);
+					child.AddComponent<UnityEngine.UI.Image>().SetAlpha(alpha);
+				}
+				GameFadeAnimation animation = fade.AddComponent<GameFadeAnimation>();
+				animation.FadeOut();
+				EngineLoop.RunFor(2f);
+				Assert.True(animation.IsHidden());
+			}
+			finally
+			{
+				EngineLoop.Reset();
+			}
+		}
+
 		// Blocks lose 0.1 of their 3.5 width per difficulty, down to 1 (the collider is 0.01 smaller); tall (1.44) and thin (0.48)
 		// blocks, and ticket pickups in place of blocks, come only once the tutorial is complete.
 		[Fact]

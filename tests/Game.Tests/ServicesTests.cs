@@ -65,6 +65,12 @@ namespace Game.Tests
 			Assert.False(File.Exists(Path.Combine(last.Data, "cache", "ad1.mp4")));
 			Assert.DoesNotContain("\"1,0|2,0\"", Prefs(last));
 			Assert.DoesNotContain("\"1,2|2,1\"", Prefs(last));
+
+			// the saved list in another order than the server's ads: the chosen id's ad plays
+			HostRun swapped = Device(Pref("waddblist", "1,2|2,1") + Pref("wadcurlist", "2,1|1,0"));
+			swapped.Run(HostRun.GuestToGameSelection());
+			Assert.True(File.Exists(Path.Combine(swapped.Data, "cache", "ad2.mp4")));
+			Assert.False(File.Exists(Path.Combine(swapped.Data, "cache", "ad1.mp4")));
 		}
 
 		[Fact]

@@ -206,8 +206,9 @@ public class NativeManager : MonoBehaviour {
 		public void PlayTalnetroVideoAd(string videoPath)
 		{
 				if (Application.platform != RuntimePlatform.OSXEditor) {
-								AndroidJavaObject activity = GetAndroidActitivy();
-								_platformPlugin.Call("ShowVideoAd", activity, videoPath, 1500f);
+								using(AndroidJavaObject activity = GetAndroidActitivy()){
+										_platformPlugin.Call("ShowVideoAd", activity, videoPath, 1500f);
+								}
 				} else {
 								onTalnetroAdClose(string.Empty);
 				}
@@ -224,9 +225,10 @@ public class NativeManager : MonoBehaviour {
 
 		public static AndroidJavaObject GetAndroidActitivy()
 		{
-				AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-				AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-				return activity;
+				using(AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
+						AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+						return activity;
+				}
 		}
 
 		public void photoReturnSucceeded (string filePath)

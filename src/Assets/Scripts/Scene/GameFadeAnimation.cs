@@ -54,7 +54,7 @@ public class GameFadeAnimation : MonoBehaviour
                     {
                         if (_instant == false)
                         {
-                            rootImage.SetAlpha(rootImage.color.a - _deltaAlphaInterval);
+                            rootImage.SetAlpha(Mathf.Max(rootImage.color.a - _deltaAlphaInterval, _targetAlphaValue));
                         }
                         else
                         {
@@ -69,7 +69,7 @@ public class GameFadeAnimation : MonoBehaviour
                     {
                         if (_instant == false)
                         {
-                            rootImage.SetAlpha(rootImage.color.a + _deltaAlphaInterval);
+                            rootImage.SetAlpha(Mathf.Min(rootImage.color.a + _deltaAlphaInterval, _targetAlphaValue));
                         }
                         else
                         {
@@ -81,19 +81,27 @@ public class GameFadeAnimation : MonoBehaviour
                         }
                     }
                 }
+                else
+                {
+                    TotalDone++;
+                }
             }
 
             Image[] fadeImages = gameObject.GetComponentsInChildren<Image>();
             foreach (Image v in fadeImages)
             {
                 TotalComp++;
+                if (v == rootImage)
+                {
+                    continue;
+                }
                 if (v.color.a != _targetAlphaValue)
                 {
                     if (v.color.a > _targetAlphaValue)
                     {
                         if (_instant == false)
                         {
-                            v.SetAlpha(v.color.a - _deltaAlphaInterval);
+                            v.SetAlpha(Mathf.Max(v.color.a - _deltaAlphaInterval, _targetAlphaValue));
                         }
                         else
                         {
@@ -108,7 +116,7 @@ public class GameFadeAnimation : MonoBehaviour
                     {
                         if (_instant == false)
                         {
-                            v.SetAlpha(v.color.a + _deltaAlphaInterval);
+                            v.SetAlpha(Mathf.Min(v.color.a + _deltaAlphaInterval, _targetAlphaValue));
                         }
                         else
                         {
@@ -119,6 +127,10 @@ public class GameFadeAnimation : MonoBehaviour
                             TotalDone++;
                         }
                     }
+                }
+                else
+                {
+                    TotalDone++;
                 }
             }
 

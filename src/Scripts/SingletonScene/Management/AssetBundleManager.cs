@@ -57,6 +57,7 @@ public static class AssetBundleManager
 
 			if (!string.IsNullOrEmpty(www.error) || www.assetBundle == null)
 			{
+				www.Dispose();
 				LoaderProgress = 0f;
 				if (OnFailed != null)
 				{
@@ -66,6 +67,7 @@ public static class AssetBundleManager
 			}
 
 			_bundles[GetKey(info, version)] = www.assetBundle;
+			www.Dispose();
 		}
 
 		LoaderProgress = 1f;

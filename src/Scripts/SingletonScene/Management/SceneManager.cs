@@ -1501,7 +1501,7 @@ public class SceneManager : MonoBehaviour
 
             if (_assetBundle == null)
             {
-                StartCoroutine(DownloadProgress());
+                StartCoroutine("DownloadProgress");
             }
 
             _isBundleLoading = true;
@@ -1532,7 +1532,7 @@ public class SceneManager : MonoBehaviour
                             Instance.SwitchScene(SCENE.MAIN);
                         });
                 }
-                else
+                else if (_toScene != SCENE.DAILY)
                 {
                     LoadMiniGameAssetBundle();
                 }
@@ -1651,7 +1651,8 @@ public class SceneManager : MonoBehaviour
 
     void FailedLoadBundle()
     {
-        StopCoroutine(DownloadProgress());
+        AssetBundleManager.OnFailed -= FailedLoadBundle;
+        StopCoroutine("DownloadProgress");
 
         _isBundleLoading = false;
         _isWaitTime = false;
@@ -1680,7 +1681,7 @@ public class SceneManager : MonoBehaviour
 
                     if (_assetBundle == null)
                     {
-                        StartCoroutine(DownloadProgress());
+                        StartCoroutine("DownloadProgress");
                     }
 
                     _isBundleLoading = true;

@@ -1257,7 +1257,8 @@ public class PlatformPanelManager : MonoBehaviour {
 	}
 
 	void FailedLoadBundle () {
-		StopCoroutine(DownloadProgress());
+		AssetBundleManager.OnFailed -= FailedLoadBundle;
+		StopCoroutine("DownloadProgress");
 		_isBundleLoading = false;
 		UnloadAssetBundle(true);
 		Resources.UnloadUnusedAssets();
@@ -1278,7 +1279,7 @@ public class PlatformPanelManager : MonoBehaviour {
 			                                         _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
 			                                         AssetBundleManager.OnFailed += FailedLoadBundle;
 			                                         if (_assetBundle == null) {
-				                                         StartCoroutine(DownloadProgress());
+				                                         StartCoroutine("DownloadProgress");
 			                                         }
 			                                         _isBundleLoading = true;
 		                                         },

@@ -224,6 +224,7 @@ public class FacebookManager : MonoBehaviour
             if(_leaderCallback != null)
             {
                 _leaderCallback.Invoke();
+                _leaderCallback = null;
             }
             else
             {
@@ -689,7 +690,7 @@ public class FacebookManager : MonoBehaviour
                     {
                         for (int i = 0; i < deleteFriends.Count; i++)
                         {
-                            if (updateFriends.IndexOf(deleteFriends[i]) == -1)
+                            if (("," + updateFriends).IndexOf("," + deleteFriends[i] + ",") == -1)
                             {
                                 updateFriends += deleteFriends[i] + ",";
                             }

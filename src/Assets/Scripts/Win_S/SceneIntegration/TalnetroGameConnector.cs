@@ -25,10 +25,10 @@ public class TalnetroGameConnector : MonoBehaviour
 
     public void SetDelegates(Scene.OnStartGame onStartGame, Scene.OnRestart onRestart, Scene.OnPause onPause, Scene.OnQuitGame onQuitGame)
     {
-        Scene.onRestart += _onRestart;
-        Scene.onPause += _onPause;
-        Scene.onStartGame += _onStartGame;
-        Scene.onQuitGame += _onQuitGame;
+        Scene.onRestart += onRestart;
+        Scene.onPause += onPause;
+        Scene.onStartGame += onStartGame;
+        Scene.onQuitGame += onQuitGame;
         Scene.onLevelList += _onLevelList;
         Scene.onRetryLevel += _onRetryLevel;
         Scene.onNextLevel += _onNextLevel;

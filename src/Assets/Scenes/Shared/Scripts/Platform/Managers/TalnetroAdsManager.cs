@@ -195,13 +195,14 @@ public class TalnetroAdsManager : MonoBehaviour {
 
 			if( adDataList.Count > 0 )
 			{
+				_adsDataList.AddRange(new TalnetroAdData[_adsIDList.Count]);
 				for(int i = 0; i < adDataList.Count; i ++)
 				{
 					int index = _adsIDList.IndexOf(adDataList[i].adId);
 					if(  index != -1 && _adsIDList.Count > index )
 					{
 						TalnetroAdData adData = new TalnetroAdData( _adsIDList[index], adDataList[i].adLink, adDataList[i].iOSID, adDataList[i].androidID, _adsPriorityList[index], adDataList[i].name );
-						_adsDataList.Add(adData);
+						_adsDataList[index] = adData;
 					}
 				}
 			}			
@@ -228,7 +229,7 @@ public class TalnetroAdsManager : MonoBehaviour {
 		{
 			for(int i = 0; i < _adsPriorityList.Count; i ++)
 			{
-				if( _adsPriorityList[i] <= 0 )
+				if( _adsPriorityList[i] <= 0 || _adsDataList[i] == null )
 				{
 					continue;
 				}
@@ -506,7 +507,7 @@ public class TalnetroAdsManager : MonoBehaviour {
 			
 			if( adData.adLink != string.Empty )
 			{
-				AppstoreHandler.Instance.openAppInStore(adData.androidID);
+				AppstoreHandler.Instance.openAppInStore(Application.platform == RuntimePlatform.IPhonePlayer ? adData.iOSID : adData.androidID);
 				return;
 			}			
 		}

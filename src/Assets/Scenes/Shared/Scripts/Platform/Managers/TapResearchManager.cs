@@ -37,7 +37,7 @@ public class TapResearchManager : MonoBehaviour
 			TapResearch.OnSurveyModalOpened = new TapResearch.TRSurveyModalDelegate(OnSurveyModalOpened);
 			TapResearch.OnSurveyModalDismissed = new TapResearch.TRSurveyModalDelegate(OnSurveyModalDismissed);
 			TapResearch.OnSurveyAvailable = new TapResearch.TRSurveyModalDelegate(OnSurveyAvailable);
-			TapResearch.OnSurveyAvailable = new TapResearch.TRSurveyModalDelegate(OnSurveyNotAvailable);
+			TapResearch.OnSurveyNotAvailable = new TapResearch.TRSurveyModalDelegate(OnSurveyNotAvailable);
 			TapResearch.Configure(apiToken);
 			DontDestroyOnLoad(this.gameObject);
 		}
@@ -60,7 +60,8 @@ public class TapResearchManager : MonoBehaviour
 
 		if( PlayerPrefs.GetInt( "uvtr", 0) == 1 )
 		{
-			string encrpyQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", quantity);
+			int pendingQuantity = TALNETRO.Encryption.DecryptInt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", PlayerPrefs.GetString("trpr", string.Empty));
+			string encrpyQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", pendingQuantity + quantity);
 			PlayerPrefs.SetString("trpr", encrpyQuantity);
 		}
 	}	
