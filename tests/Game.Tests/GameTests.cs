@@ -162,6 +162,54 @@ namespace Game.Tests
 			Assert.DoesNotContain("tipText", both);
 		}
 
+		// The round's sounds (AudioManager, clips of 1 s): a replay reports to its own callback, and stopping the music
+		// leaves it going; pitch and a plain play after a loop hold; a sound added through PlayAndAddSound counts as
+		// playing (and, once done, leaves no dead source before a later play); clearing one type of the queue plays the next
+		// sound; a music volume set before the play stays after an update.
+		[Fact]
+		public void SoundsKeepTheirCallbacksPitchLoopAndQueue()
+		{
+			InProcess.Begin();
+			try
+			{
+				foreach (string clip in new[] { "a", "b", "c", "d", "m" })
+					AudioManager.Instance.loadedSounds.Add(AudioClip.Create(clip, 44100, 1, 44100, false));
+				List<string> done = new List<string>();
+				AudioManager.Play("SFX/a", SoundType.SFX, 1f, () => done.Add("a1"));
+				AudioManager.PlayLoop("c", SoundType.SFX);
+				EngineLoop.RunFor(1.1f);
+				AudioManager.Play("SFX/a", SoundType.SFX, 1f, () => done.Add("a2"));
+				AudioManager.Play("SFX/b", SoundType.SFX, pitch: 2f);
+				AudioManager.Play("c", SoundType.SFX);
+				AudioManager.PlayAndAddSound("d", SoundType.SFX);
+				Assert.True(AudioManager.IsPlaying("d", SoundType.SFX));
+				AudioManager.MusicVolume = 0.5f;
+				AudioManager.PlayLoop("m", SoundType.MUSIC, 0.5f);
+				AudioManager.UpdateVolumes();
+				Assert.Equal(0.25f, Array.Find(AudioManager.Instance.gameObject.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "m").volume);
+				AudioManager.StopSoundOfType(SoundType.MUSIC);
+				EngineLoop.RunFor(0.6f);
+				Assert.False(AudioManager.IsPlaying("b", SoundType.SFX));
+				EngineLoop.RunFor(0.5f);
+				Assert.Equal(new[] { "a1", "a2" }, done);
+				Assert.False(AudioManager.IsPlaying("c", SoundType.SFX));
+				Assert.Equal(1f, AudioManager.Play("m", SoundType.SFX));
+
+				AudioManager.Enqueue("a", SoundType.SFX);
+				AudioManager.Enqueue("b", SoundType.VO, 1f, () => done.Add("b"));
+				AudioManager.PlayQueuedSounds();
+				AudioManager.StopAndClearQueueByType(SoundType.SFX);
+				Assert.True(AudioManager.IsPlaying("b", SoundType.VO));
+				EngineLoop.RunFor(1.1f);
+				Assert.Equal("b", done[done.Count - 1]);
+			}
+			finally
+			{
+				AudioManager.MusicVolume = 1f;
+				EngineLoop.Reset();
+			}
+		}
+
 		// PlatformPanelManager's challenge number: Let's Leap's first at 15, then every 25 more; none after five;
 		// the times done count up to 5 per game.
 		[Fact]

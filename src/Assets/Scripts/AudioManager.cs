@@ -125,6 +125,7 @@ public class AudioManager : MonoBehaviour
 	public static void UnMute()
 	{
 		Debug.Log("UNMUTE");
+		if (_masterVolume > 0f) return;
 		if (_masterVolumeOld <= 0f) _masterVolumeOld = 1f;
 
 		_masterVolume = _masterVolumeOld;
@@ -242,8 +243,6 @@ public class AudioManager : MonoBehaviour
                 }
             }
         }
-
-        Instance.IsPaused = true;
     }
 
     public static void Pause()
@@ -304,8 +303,6 @@ public class AudioManager : MonoBehaviour
                 }
             }
         }
-
-        Instance.IsPaused = false;
     }
 
     public static void Resume()
@@ -346,7 +343,7 @@ public class AudioManager : MonoBehaviour
 			for (int i = 0; i < Instance.soundPools.Count; i++)
 			{
 				if (Instance.soundPools[i] == null || Instance.soundPools[i].audioSource == null || Instance.soundPools[i].audioSource.clip == null) continue;
-				if (Instance.soundPools[i].audioSource.clip.name == filename && Instance.soundPools[i].audioSource.isPlaying && Instance.soundPools[i].soundType == type)
+				if (Instance.soundPools[i].audioSource.clip.name == filename.Split('/').Last() && Instance.soundPools[i].audioSource.isPlaying && Instance.soundPools[i].soundType == type)
 				{
                     return true;
 				}
@@ -358,7 +355,7 @@ public class AudioManager : MonoBehaviour
 			for (int i = 0; i < Instance.audioQueue.Count; i++)
 			{
 				if (Instance.audioQueue[i] == null || Instance.audioQueue[i].audioSource == null || Instance.audioQueue[i].audioSource.clip == null) continue;
-				if (Instance.audioQueue[i].audioSource.clip.name == filename && Instance.audioQueue[i].audioSource.isPlaying && Instance.audioQueue[i].soundType == type)
+				if (Instance.audioQueue[i].audioSource.clip.name == filename.Split('/').Last() && Instance.audioQueue[i].audioSource.isPlaying && Instance.audioQueue[i].soundType == type)
 				{
 					  return true;
 				}
@@ -428,9 +425,9 @@ public class AudioManager : MonoBehaviour
 
 	public static void StopAndClearSoundPools()
 	{
-		Instance.StopAllCoroutines();
 		foreach (Sound sound in Instance.soundPools)
 		{
+			sound.onDonePlaying = null;
 			if (sound.audioSource != null)
 			{
 				sound.audioSource.Stop();
@@ -441,11 +438,11 @@ public class AudioManager : MonoBehaviour
 
 	public static void StopSoundOfType(SoundType type)
 	{
-		Instance.StopAllCoroutines();
 		foreach (Sound sound in Instance.soundPools)
 		{
 			if (sound.soundType == type)
 			{
+				sound.onDonePlaying = null;
 				if (sound.audioSource != null)
 				{
 					sound.audioSource.Stop();
@@ -457,11 +454,11 @@ public class AudioManager : MonoBehaviour
 
 	public static void StopSound(string filename)
 	{
-		Instance.StopAllCoroutines();
 		foreach (Sound sound in Instance.soundPools)
 		{
-			if (sound.audioSource != null && sound.audioSource.clip != null && sound.audioSource.clip.name == filename)
+			if (sound.audioSource != null && sound.audioSource.clip != null && sound.audioSource.clip.name == filename.Split('/').Last())
 			{
+				sound.onDonePlaying = null;
 				sound.audioSource.Stop();
 			}
 		}
@@ -532,7 +529,8 @@ public class AudioManager : MonoBehaviour
 				break;
 		}
 
-		Sound sound = new Sound(audioSource, soundType, audioSource.volume, onDonePlaying);
+		Sound sound = new Sound(audioSource, soundType, volumeModifier, onDonePlaying);
+		Instance.soundPools.Add(sound);
 		Instance.StartCoroutine(Instance.WaitForDonePlayingRemoveSound(sound, ignoreTimescaleForCallback));
 
 		if (fadeIn)
@@ -574,6 +572,8 @@ public class AudioManager : MonoBehaviour
 
 				if (s.audioSource.clip.name == lastFileName && s.soundType == soundType)
 				{
+					s.onDonePlaying = onDonePlaying;
+					s.audioSource.loop = false;
 					if (s.audioSource.isPlaying && soundType == SoundType.MUSIC)
 					{
 						Instance.StartCoroutine(Instance.WaitForDonePlaying(s, ignoreTimescaleForCallback));
@@ -633,7 +633,7 @@ public class AudioManager : MonoBehaviour
 				break;
 		}
 
-		Sound sound = new Sound(audioSource, soundType, audioSource.volume, onDonePlaying);
+		Sound sound = new Sound(audioSource, soundType, volumeModifier, onDonePlaying);
 		Instance.soundPools.Add(sound);
 		Instance.StartCoroutine(Instance.WaitForDonePlaying(Instance.soundPools.Last(), ignoreTimescaleForCallback));
 
@@ -651,6 +651,7 @@ public class AudioManager : MonoBehaviour
 
 		if (audioSource != null && audioSource.clip != null)
 		{
+			audioSource.pitch = pitch;
 			audioSource.Play();
 			return audioSource.clip.length;
 		}
@@ -728,7 +729,7 @@ public class AudioManager : MonoBehaviour
 				break;
 		}
 
-		Sound sound = new Sound(audioSource, soundType, audioSource.volume, null);
+		Sound sound = new Sound(audioSource, soundType, volumeModifier, null);
 		Instance.soundPools.Add(sound);
 
 		if (fadeIn)
@@ -786,6 +787,7 @@ public class AudioManager : MonoBehaviour
 		}
 
 		Destroy(sound.audioSource);
+		Instance.soundPools.Remove(sound);
 
 		if (sound.onDonePlaying != null)
 		{
@@ -843,6 +845,7 @@ public class AudioManager : MonoBehaviour
 		Instance.StopCoroutine("WaitForFinishedPlaying");
 		if (Instance.audioQueue.Count <= 0) return;
 
+		bool wasPlaying = Instance.audioQueue[0].audioSource.isPlaying;
 		foreach (var sound in Instance.audioQueue)
 		{
 			if (sound.soundType == type)
@@ -855,6 +858,7 @@ public class AudioManager : MonoBehaviour
 			}
 		}
 		Instance.audioQueue.RemoveAll(item => item.audioSource.clip == null);
+		if (wasPlaying) PlayQueuedSounds();
 	}
 
 	public static void StopAndClearQueue()
@@ -872,7 +876,7 @@ public class AudioManager : MonoBehaviour
 
 	private IEnumerator WaitForFinishedPlaying()
 	{
-		while ((Instance.audioQueue.Count > 0 && Instance.audioQueue[0].audioSource.isPlaying) || IsPaused)
+		while ((Instance.audioQueue.Count > 0 && (Instance.audioQueue[0].audioSource.isPlaying || Instance.audioQueue[0].isPause)) || IsPaused)
 		{
 			yield return null;
 		}
@@ -898,7 +902,7 @@ public class AudioManager : MonoBehaviour
         {
             while (sound.volumeModifier < 1f)
             {
-                count += Time.fixedDeltaTime;
+                count += Time.deltaTime;
                 sound.volumeModifier = count / time;
                 sound.UpdateVolume();
                 yield return null;
@@ -921,7 +925,7 @@ public class AudioManager : MonoBehaviour
 		{
 			while (sound.volumeModifier > 0f)
 			{
-				count -= Time.fixedDeltaTime;
+				count -= Time.deltaTime;
 				sound.volumeModifier = count / time;
 				sound.UpdateVolume();
 				yield return null;
