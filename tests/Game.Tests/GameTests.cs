@@ -117,6 +117,59 @@ namespace Game.Tests
 			Assert.Contains("text totalTicket: 11", screens[n - 1]);
 		}
 
+		// The in-game HUD (enabled during a round): added tickets show in its counter, which pops open, and the ticket particle plays.
+		[Fact]
+		public void InGameTicketsPopTheCounterAndPlayTheParticle()
+		{
+			InProcess.Begin();
+			try
+			{
+				new GameObject("ParticleCamera").AddComponent<Camera>();
+				Host.HostScene.BuildForeground().SetActive(true);
+				InGameUI ui = ForegroundManager.Instance.ingameUI;
+				ui.gameObject.SetActive(true);
+				ui.AddVisualTicketDisplay(10, true);
+				Assert.Equal("10", ui.ticketText.text);
+				Assert.True(ui.ticketAnimator.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+				Assert.True(ForegroundManager.Instance.ticketParticleTop.gameObject.activeSelf);
+			}
+			finally
+			{
+				EngineLoop.Reset();
+			}
+		}
+
+		// The level bar set up at the start of a level (no XP yet), then XP gained on the same level: no level-up is raised.
+		[Fact]
+		public void TheLevelBarRaisesNoLevelUpWithinALevel()
+		{
+			InProcess.Begin();
+			LevelInfo level = PlayerProfile.Level;
+			string points = PlayerProfile.LifeTimePoints;
+			List<bool> raised = new List<bool>();
+			LevelSlider.OnLevelUp listener = up => raised.Add(up);
+			try
+			{
+				Func<long, string> enc = v => TALNETRO.Encryption.Encrypt("k", "s", v);
+				PlayerProfile.Level = new LevelInfo { Number = enc(1), StartXp = enc(0), EndXp = enc(1000) };
+				PlayerProfile.LifeTimePoints = enc(0);
+				LevelSlider slider = new GameObject("LevelSlider").AddComponent<LevelSlider>();
+				slider.Init();
+				LevelSlider.onLevelUp += listener;
+				PlayerProfile.LifeTimePoints = enc(300);
+				slider.UpdateLevelBar();
+				Assert.True(InProcess.RunUntil(() => raised.Count > 0));
+				Assert.Equal(new[] { false }, raised);
+			}
+			finally
+			{
+				LevelSlider.onLevelUp -= listener;
+				PlayerProfile.Level = level;
+				PlayerProfile.LifeTimePoints = points;
+				EngineLoop.Reset();
+			}
+		}
+
 		static string[] EmailLogin(string email, string password, params string[] then)
 		{
 			return HostRun.EmailLogin(email, password, HostRun.Then(new[] { "click playGameButton", "wait 3" }, then));

@@ -31,6 +31,7 @@ public class CameraFollow : MonoBehaviour {
             
                 if(checkYposOnce) {
                     checkYposOnce = false;
+                    yPos = target.position.y;
                 }
 
                 transform.localPosition = Vector3.Lerp(transform.localPosition, new Vector3(0, yPos, -10), t);

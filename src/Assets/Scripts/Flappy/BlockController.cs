@@ -56,7 +56,7 @@ public class BlockController : PooledBehaviour {
 				size.y = TALL_HEIGHT;
 				size.x += TALL_WIDTH_DIFF;
 			}
-			else if (UnityEngine.Random.value <= 0.07f)
+			else if (UnityEngine.Random.value <= THIN_CHANCE)
 			{
 				size.y = THIN_HEIGHT;
 				size.x += THIN_WIDTH_DIFF;
@@ -203,6 +203,7 @@ public class BlockController : PooledBehaviour {
 		if (moveTween != null)
 			moveTween.Play();
 		rigidbody2D.constraints = RigidbodyConstraints2D.None;
+		rigidbody2D.freezeRotation = moveTween != null && moveTween.IsPlaying();
 		rigidbody2D.velocity = pauseVel;
 		rigidbody2D.angularVelocity = pauseAngular;
 	}

@@ -96,12 +96,12 @@ public class GameUIController : MonoBehaviour
         {
             if (_fadeOut)
             {
-                _timeToFade -= _deltaTime;
+                _timeToFade -= Time.deltaTime;
                 if (_timeToFade > 0)
                 {
-                    BlurEffect.BlurIterations -= (int)_deltaBlurIterationInterval;
-                    BlurEffect.BlurSize -= _deltaBlurSizeInterval;
-                    BlurEffect.Downsample -= (int)_deltaDownSampleInterval;
+                    BlurEffect.BlurIterations = Mathf.RoundToInt(_deltaBlurIterationInterval * _timeToFade / _deltaTime);
+                    BlurEffect.BlurSize = _deltaBlurSizeInterval * _timeToFade / _deltaTime;
+                    BlurEffect.Downsample = Mathf.RoundToInt(_deltaDownSampleInterval * _timeToFade / _deltaTime);
                 }
                 else
                 {
@@ -117,12 +117,12 @@ public class GameUIController : MonoBehaviour
             }
             else if (_fadeIn)
             {
-                _timeToFade -= _deltaTime;
+                _timeToFade -= Time.deltaTime;
                 if (_timeToFade > 0)
                 {
-                    BlurEffect.BlurIterations += (int)_deltaBlurIterationInterval;
-                    BlurEffect.BlurSize += _deltaBlurSizeInterval;
-                    BlurEffect.Downsample += (int)_deltaDownSampleInterval;
+                    BlurEffect.BlurIterations = Mathf.RoundToInt(_blurIterations - _deltaBlurIterationInterval * _timeToFade / _deltaTime);
+                    BlurEffect.BlurSize = _blurSize - _deltaBlurSizeInterval * _timeToFade / _deltaTime;
+                    BlurEffect.Downsample = Mathf.RoundToInt(_blurDownsample - _deltaDownSampleInterval * _timeToFade / _deltaTime);
                 }
                 else
                 {

@@ -66,6 +66,7 @@ public abstract class InGameBar : MonoBehaviour
 
         _canvasGroup.alpha = 0.0f;
         _fadeDeltaTime = 0;
+        _isFadeOut = false;
         _isFading = true;
         _isUpdating = true;
     }

@@ -24,7 +24,7 @@ public class InGameUI : BoosterImageUpdate
     {
         get
         {
-            return (Convert.ToInt32(_debugInGameTicket) < _inGameTicket) ? Convert.ToInt32(_debugInGameTicket) : _inGameTicket;
+            return (Convert.ToInt64(_debugInGameTicket) < _inGameTicket) ? Convert.ToInt64(_debugInGameTicket) : _inGameTicket;
         }
     }
 
@@ -47,7 +47,7 @@ public class InGameUI : BoosterImageUpdate
 
     private long GetInGameTicket()
     {
-        return (Convert.ToInt32(_debugInGameTicket) < _inGameTicket) ? Convert.ToInt32(_debugInGameTicket) : _inGameTicket;
+        return (Convert.ToInt64(_debugInGameTicket) < _inGameTicket) ? Convert.ToInt64(_debugInGameTicket) : _inGameTicket;
     }
 
     public void RemoveBooseterParticle()
@@ -191,7 +191,7 @@ public class InGameUI : BoosterImageUpdate
 
     private void PlayEffect()
     {
-        if (!_isEnabled)
+        if (_isEnabled)
         {
             if (_particleTicket != null)
             {
@@ -268,7 +268,7 @@ public class InGameUI : BoosterImageUpdate
             amt *= _boosterInfluence;
         }
         _inGameTicket += amt;
-        _debugInGameTicket = string.Empty + (Convert.ToInt32(_debugInGameTicket) + amt);
+        _debugInGameTicket = string.Empty + (Convert.ToInt64(_debugInGameTicket) + amt);
     }
 
     private IEnumerator WaitForParticle(AutoActiveParticle particle, System.Action<bool> callback = null, bool value = false)

@@ -73,6 +73,10 @@ public class LevelSlider : MonoBehaviour
                 particle.Play(true);
                 StartCoroutine(WaitForParticle());
             }
+            else
+            {
+                DisableLevel();
+            }
         }
     }
 
@@ -119,7 +123,7 @@ public class LevelSlider : MonoBehaviour
     public void Init()
     {
         var currentXP = PlayerProfile.GetXpPercent();
-        if (currentXP > 0)
+        if (currentXP >= 0)
         {
             _currentExperience = currentXP;
             baseSlider.value = _currentExperience;

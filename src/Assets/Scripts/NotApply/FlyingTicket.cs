@@ -65,7 +65,7 @@ public class FlyingTicket : MonoBehaviour
                     _count = Mathf.Min(_count + 1, _curvePoints.Count - 1);
                 }
                 transform.localPosition = Vector3.MoveTowards(transform.localPosition, _curvePoints[_count],
-                    Time.fixedDeltaTime * segment * _timeScale * SPEED * _timeScale * _timeScale);
+                    Time.fixedDeltaTime * segment * SPEED * _timeScale);
             }
             else
             {
@@ -289,10 +289,10 @@ public class FlyingTicket : MonoBehaviour
         _curvePoints = new List<Vector3>();
         _curvePoints.Add(p2);
 
-        for (int i = MIN_SEGMENT; i <= segment; i++)
+        for (int i = 1; i <= segment; i++)
         {
             float t = i / (float)segment;
-            p2 = Utilities.CalculateBezierPoint(t, p1, mid, end);
+            p2 = Utilities.CalculateBezierPoint(t, start, mid, end);
             p1 = p2;
             _curvePoints.Add(p2);
         }

@@ -548,7 +548,7 @@ public class TalnetroMiniGameManager : MonoBehaviour {
 
     protected void AwardTicketEvent(string eventName, Vector3 tilePosition = new Vector3(), bool showTickets = false) {
         if (_talnetroGameConnector != null) {
-            _talnetroGameConnector.AddEventToScoreWithPosition(eventName, tilePosition);
+            _talnetroGameConnector.AddEventToScoreWithPosition(eventName, tilePosition, showTickets);
         }
     }
 

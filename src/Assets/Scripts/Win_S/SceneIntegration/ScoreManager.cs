@@ -85,7 +85,10 @@ public class ScoreManager
 	public void QueueGameTickets(string eventId, Vector3 startPosition, bool showTickets, bool ignoreBoosters)
 	{
 		QueueCredit(CurrentGameId, eventId);
-		ForegroundManager.Instance.ingameUI.AddVisualTicketDisplay(GetTicketValue(eventId), new Vector3[] { startPosition }, ignoreBoosters);
+		if (showTickets)
+		{
+			ForegroundManager.Instance.ingameUI.AddVisualTicketDisplay(GetTicketValue(eventId), new Vector3[] { startPosition }, ignoreBoosters);
+		}
 	}
 
 	public long GetQueuedScore(string gameId, string eventId)
