@@ -338,12 +338,13 @@ public class AudioManager : MonoBehaviour
 
     public static bool IsPlaying(string filename, SoundType type)
 	{
+		string lastFileName = filename.Split('/').Last();
 		if (Instance.soundPools.Count > 0)
 		{
 			for (int i = 0; i < Instance.soundPools.Count; i++)
 			{
 				if (Instance.soundPools[i] == null || Instance.soundPools[i].audioSource == null || Instance.soundPools[i].audioSource.clip == null) continue;
-				if (Instance.soundPools[i].audioSource.clip.name == filename.Split('/').Last() && Instance.soundPools[i].audioSource.isPlaying && Instance.soundPools[i].soundType == type)
+				if (Instance.soundPools[i].audioSource.clip.name == lastFileName && Instance.soundPools[i].audioSource.isPlaying && Instance.soundPools[i].soundType == type)
 				{
                     return true;
 				}
@@ -355,7 +356,7 @@ public class AudioManager : MonoBehaviour
 			for (int i = 0; i < Instance.audioQueue.Count; i++)
 			{
 				if (Instance.audioQueue[i] == null || Instance.audioQueue[i].audioSource == null || Instance.audioQueue[i].audioSource.clip == null) continue;
-				if (Instance.audioQueue[i].audioSource.clip.name == filename.Split('/').Last() && Instance.audioQueue[i].audioSource.isPlaying && Instance.audioQueue[i].soundType == type)
+				if (Instance.audioQueue[i].audioSource.clip.name == lastFileName && Instance.audioQueue[i].audioSource.isPlaying && Instance.audioQueue[i].soundType == type)
 				{
 					  return true;
 				}
@@ -454,9 +455,10 @@ public class AudioManager : MonoBehaviour
 
 	public static void StopSound(string filename)
 	{
+		string lastFileName = filename.Split('/').Last();
 		foreach (Sound sound in Instance.soundPools)
 		{
-			if (sound.audioSource != null && sound.audioSource.clip != null && sound.audioSource.clip.name == filename.Split('/').Last())
+			if (sound.audioSource != null && sound.audioSource.clip != null && sound.audioSource.clip.name == lastFileName)
 			{
 				sound.onDonePlaying = null;
 				sound.audioSource.Stop();
