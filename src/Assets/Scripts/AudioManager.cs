@@ -41,8 +41,8 @@ public class AudioManager : MonoBehaviour
 				_instance = FindObjectOfType(typeof(AudioManager)) as AudioManager;
 				if (_instance == null)
 				{
-					GameObject gameObject2 = new GameObject("AudioManager");
-					_instance = gameObject2.AddComponent<AudioManager>();
+					GameObject audioManagerObject = new GameObject("AudioManager");
+					_instance = audioManagerObject.AddComponent<AudioManager>();
 				}
 			}
 			return _instance;
