@@ -94,7 +94,7 @@ public class BackgroundManager : Singleton<BackgroundManager>
 	public void UpdateOverlay()
 	{
 		var index = (overlayC + 1) % overlays.Length;
-		var t = (PlayerController.Instance.transform.position.y - PlayerController.Instance.lastOverlayChange.y) / 6.65f;
+		var t = (PlayerController.Instance.transform.position.y - PlayerController.Instance.lastOverlayChange.y) / PlayerController.OVERLAY_CHANGE;
 		Color overlayColour = Color.Lerp(overlays[overlayC], overlays[index], t);
 		overlayColour.a = 0.65f;
 		overlay.color = overlayColour;
