@@ -463,14 +463,14 @@ public class GameSelection : Panel
 
     bool CheckInviteFriend()
     {
-        int numOfCharities = 50;
-        int numOfTickets = Constants.INVITE_TICKET_AMOUNT * numOfCharities;
-        float amount = Constants.CASH_DATA.CashConstantAmount * numOfCharities;
+        int friendCount = 50;
+        int numOfTickets = Constants.INVITE_TICKET_AMOUNT * friendCount;
+        float amount = Constants.CASH_DATA.CashConstantAmount * friendCount;
 
         string headerStr = "Would you like {0} free tickets and ${1}?".Replace("{0}", Conversion.AddCommas(numOfTickets));
         headerStr = headerStr.Replace("{1}", amount.ToString());
 
-        string numFriends = numOfCharities == 1 ? numOfCharities + " friend" : numOfCharities + " friends";
+        string numFriends = friendCount == 1 ? friendCount + " friend" : friendCount + " friends";
         string phrase = "Invite {0} - For every friend who joins get {1} tickets and ${2}!".Replace("{0}", numFriends);
         phrase = phrase.Replace("{1}", Conversion.AddCommas(Constants.INVITE_TICKET_AMOUNT));
         string amountStr = string.Format("{0:0.00}", Constants.CASH_DATA.CashConstantAmount);
