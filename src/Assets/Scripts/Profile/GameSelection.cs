@@ -285,7 +285,7 @@ public class GameSelection : Panel
         else
         {
             Constants.COUNT_SOCIALTEXT++;
-            if (Constants.COUNT_SOCIALTEXT >= 15)
+            if (Constants.COUNT_SOCIALTEXT >= Constants.UPDATE_SOCIALTEXT_LIMIT)
             {
                 Constants.COUNT_SOCIALTEXT = 0;
             }
