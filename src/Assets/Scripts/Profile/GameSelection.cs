@@ -434,13 +434,13 @@ public class GameSelection : Panel
 
             if (lastSawPopup == 0)
             {
-                if (currLevel == 2 && xpPercent >= 0.5f)
+                if (currLevel == Constants.LV_NUMBER && xpPercent >= Constants.LV_PERCENT)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawReviewPopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage("Love Big Time?", "Give us a great review in the app store!", 0);
                     return true;
                 }
-                else if (currLevel > 2)
+                else if (currLevel > Constants.LV_NUMBER)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawReviewPopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage("Love Big Time?", "Give us a great review in the app store!", 0);
@@ -449,8 +449,8 @@ public class GameSelection : Panel
             }
             else
             {
-                var currRange = lastSawPopup + 2;
-                if (currLevel >= currRange && xpPercent >= 0.5f)
+                var currRange = lastSawPopup + Constants.LV_INCREASE;
+                if (currLevel >= currRange && xpPercent >= Constants.LV_PERCENT)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawReviewPopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage("Love Big Time?", "Give us a great review in the app store!", 0);
@@ -485,13 +485,13 @@ public class GameSelection : Panel
 
             if (lastSawPopup == 0)
             {
-                if (currLevel == 3 && xpPercent >= 0.5f)
+                if (currLevel == Constants.LV_INVITE_NUM && xpPercent >= Constants.LV_PERCENT)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawInvitePopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage(headerStr, phrase, 1);
                     return true;
                 }
-                else if (currLevel > 3)
+                else if (currLevel > Constants.LV_INVITE_NUM)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawInvitePopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage(headerStr, phrase, 1);
@@ -500,8 +500,8 @@ public class GameSelection : Panel
             }
             else
             {
-                var currRange = lastSawPopup + 2;
-                if (currLevel >= currRange && xpPercent >= 0.5f)
+                var currRange = lastSawPopup + Constants.LV_INCREASE;
+                if (currLevel >= currRange && xpPercent >= Constants.LV_PERCENT)
                 {
                     PlayerPrefs.SetInt("BigTimeUserSawInvitePopup", (int)currLevel);
                     NativeManager.Instance.AlertMessage(headerStr, phrase, 1);
