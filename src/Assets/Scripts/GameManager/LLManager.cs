@@ -16,20 +16,20 @@ public class LLManager : Singleton<LLManager>
     
     private void Awake()
     {
-        Messenger.AddListener<TALNETRO.QualitySetting>("OnSetQuality", OnSetQuality);
+        Messenger.AddListener<QualitySetting>("OnSetQuality", OnSetQuality);
     }
 
-    private void OnSetQuality(TALNETRO.QualitySetting setting)
+    private void OnSetQuality(QualitySetting setting)
     {
         switch (setting)
         {
-            case TALNETRO.QualitySetting.HIGH:
+            case QualitySetting.HIGH:
                 QualitySettings.antiAliasing = 2;
                 break;
-            case TALNETRO.QualitySetting.MEDIUM:
+            case QualitySetting.MEDIUM:
                 QualitySettings.antiAliasing = 1;
                 break;
-            case TALNETRO.QualitySetting.LOW:
+            case QualitySetting.LOW:
                 QualitySettings.antiAliasing = 0;
                 break;
         }
