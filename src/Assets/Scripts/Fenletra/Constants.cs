@@ -176,7 +176,7 @@ public static class Constants
 
     public static void SetDollarPerInvite(float dollar)
     {
-        _dollarEncription = TALNETRO.Encryption.Encrypt(KEY_1, KEY_2, dollar);
+        _dollarEncription = Encryption.Encrypt(KEY_1, KEY_2, dollar);
         PlayerPrefs.SetString("BigTimeReferCashAmout", _dollarEncription);
     }
 
@@ -193,7 +193,7 @@ public static class Constants
                     return 0.1f;
                 }
             }
-            return TALNETRO.Encryption.DecryptFloat(KEY_1, KEY_2, _dollarEncription);
+            return Encryption.DecryptFloat(KEY_1, KEY_2, _dollarEncription);
         }
     }
 
