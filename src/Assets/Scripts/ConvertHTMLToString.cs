@@ -42,7 +42,7 @@ public class ConvertHTMLToString
         temp = temp.Replace(UNDERLINE_TAG_START, string.Empty).Trim();
         temp = temp.Replace(UNDERLINE_TAG_END, string.Empty).Trim();
 
-        string[] order = temp.Split(new string[] { NUM_TAG_START }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] order = temp.Split(new string[] { NUM_TAG_START }, StringSplitOptions.RemoveEmptyEntries);
         Debug.Log("order.Length = " + order.Length);
         for (int i = 0; i < order.Length; i++)
         {
