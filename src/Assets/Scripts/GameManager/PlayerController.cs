@@ -257,8 +257,8 @@ public class PlayerController : Singleton<PlayerController>
         }
         DB.Character characterData = Singleton<DB.Database<DB.Character>>.Instance.Get(cIndex);
         animator = Instantiate<Animator>(characterData.Prefab, transform);
-        this.character = animator.gameObject;
-        deathBurst = this.character.transform.Find("DeathParticles").GetComponent<ParticleSystem>();
+        character = animator.gameObject;
+        deathBurst = character.transform.Find("DeathParticles").GetComponent<ParticleSystem>();
         deathBurst.transform.parent = transform;
     }
 
