@@ -226,8 +226,7 @@ public class NativeManager : MonoBehaviour {
 		public static AndroidJavaObject GetAndroidActitivy()
 		{
 				using(AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
-						AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-						return activity;
+						return jc.GetStatic<AndroidJavaObject>("currentActivity");
 				}
 		}
 
