@@ -88,7 +88,7 @@ public class InviteStatusContent : MonoBehaviour
 
         if (dollarAmount != null)
         {
-            float dollar = (float)_children * Constants.CASH_DATA.CashConstantAmount;
+            float dollar = _children * Constants.CASH_DATA.CashConstantAmount;
             dollarAmount.text = "$" + string.Format("{0:0.00}", dollar);
         }
         RefreshLayout();
