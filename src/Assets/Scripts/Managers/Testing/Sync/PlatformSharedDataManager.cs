@@ -139,24 +139,24 @@ public class PlatformSharedDataManager : MonoBehaviour
 		}
 		if (_currentUserAppData != null)
 		{
-			string value = DateTime.UtcNow.ToString("yyyy-MM-dd");
-			string value2 = DateTime.UtcNow.ToString("HH:mm:ss");
-			_currentUserAppData.LastSaveTime = string.Empty + value + " " + value2 + string.Empty;
+			string date = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			string time = DateTime.UtcNow.ToString("HH:mm:ss");
+			_currentUserAppData.LastSaveTime = string.Empty + date + " " + time + string.Empty;
 		}
 		PlatformDebugConsole.Print("*** DANA PLATFORMSHAREDDATAMANAGER SAVING!!!!");
-		string text = string.Empty;
+		string savedData = string.Empty;
 		if (_currentUserAppData != null || _sharedAppDataList != null)
 		{
-			text = text + _currentUserID + string.Empty + _masterDataSeparator;
+			savedData = savedData + _currentUserID + string.Empty + _masterDataSeparator;
 		}
 		if (_sharedAppDataList != null)
 		{
 			for (int i = 0; i < _sharedAppDataList.Count; i++)
 			{
-				text += _sharedAppDataList[i].GetCombinedDataString();
+				savedData += _sharedAppDataList[i].GetCombinedDataString();
 				if (i < _sharedAppDataList.Count - 1)
 				{
-					text += _userSeparator;
+					savedData += _userSeparator;
 				}
 				PlatformDebugConsole.Print("*** DANA saving GetSharedInformation " + _sharedAppDataList[i].GetSharedInformation());
 			}
@@ -173,7 +173,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 				_androidSharedFile.Delete();
 				streamWriter = _androidSharedFile.CreateText();
 			}
-			streamWriter.WriteLine(text);
+			streamWriter.WriteLine(savedData);
 			streamWriter.Close();
 		}
 	}
@@ -181,44 +181,44 @@ public class PlatformSharedDataManager : MonoBehaviour
 	private void loadData()
 	{
 		_foundDataForKey = false;
-		string str = null;
+		string savedData = null;
 		if (_androidSharedFile != null && _androidSharedFile.Exists)
 		{
 			StreamReader streamReader = File.OpenText(_androidKeyChainPath + "/sharedkey.txt");
-			string str2 = streamReader.ReadToEnd();
+			string fileText = streamReader.ReadToEnd();
 			streamReader.Close();
-			str = str2;
+			savedData = fileText;
 		}
-		if (str != null && str != string.Empty)
+		if (savedData != null && savedData != string.Empty)
 		{
 			_foundDataForKey = true;
-			PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager loaded data, length = " + str.Length);
-			string[] array = str.Split(_masterDataSeparator);
-			if (array.Length > 0)
+			PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager loaded data, length = " + savedData.Length);
+			string[] savedParts = savedData.Split(_masterDataSeparator);
+			if (savedParts.Length > 0)
 			{
-				_currentUserID = array[0];
+				_currentUserID = savedParts[0];
 				PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager last user who played was userID = " + _currentUserID);
-				string text = ((array.Length > 1) ? array[1] : string.Empty);
-				string[] array2 = text.Split(_userSeparator);
-				if (array2.Length > 0)
+				string usersData = ((savedParts.Length > 1) ? savedParts[1] : string.Empty);
+				string[] userEntries = usersData.Split(_userSeparator);
+				if (userEntries.Length > 0)
 				{
-					for (int i = 0; i < array2.Length; i++)
+					for (int i = 0; i < userEntries.Length; i++)
 					{
-						if (array2[i] != null)
+						if (userEntries[i] != null)
 						{
 							SharedAppData sharedAppData = new SharedAppData();
-							sharedAppData.LoadInCombinedData("1", array2[i]);
+							sharedAppData.LoadInCombinedData("1", userEntries[i]);
 							AddNewOrExistingSharedUserData(sharedAppData);
 						}
 					}
 					PlatformDebugConsole.Print("*** DANA BigTimeAppID " + PlayerPrefs.GetString("BigTimeAppID", string.Empty) + " BigTimeUserID " + PlayerPrefs.GetString("BigTimeUserID", string.Empty));
 					if (_sharedAppDataList != null && _sharedAppDataList.Count > 0)
 					{
-						for (int num = _sharedAppDataList.Count - 1; num >= 0; num--)
+						for (int i = _sharedAppDataList.Count - 1; i >= 0; i--)
 						{
-							if (_sharedAppDataList[num].AccessToken == "null" || _sharedAppDataList[num].AppID == "null" || _sharedAppDataList[num].AppToken == "null" || _sharedAppDataList[num].UserID == "null" || _sharedAppDataList[num].LastSaveTime == "null")
+							if (_sharedAppDataList[i].AccessToken == "null" || _sharedAppDataList[i].AppID == "null" || _sharedAppDataList[i].AppToken == "null" || _sharedAppDataList[i].UserID == "null" || _sharedAppDataList[i].LastSaveTime == "null")
 							{
-								_sharedAppDataList.RemoveAt(num);
+								_sharedAppDataList.RemoveAt(i);
 							}
 						}
 					}
