@@ -256,8 +256,8 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (serverUserInfo.level != string.Empty)
 			{
-				long num = Convert.ToInt64(serverUserInfo.level);
-				if (num > _currentUserAppData.LastLevel)
+				long serverLevel = Convert.ToInt64(serverUserInfo.level);
+				if (serverLevel > _currentUserAppData.LastLevel)
 				{
 					return true;
 				}
@@ -267,63 +267,63 @@ public class PlatformSharedDataManager : MonoBehaviour
 				return true;
 			}
 		}
-		string text = string.Empty;
+		string serverSaveTime = string.Empty;
 		string encryptedTime = PlayerPrefs.GetString("bt-lst", string.Empty);
 		if (encryptedTime == string.Empty)
 		{
 			return false;
 		}
-		text = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedTime);
-		PlatformDebugConsole.Print("**** DANA last server update was at " + text);
+		serverSaveTime = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedTime);
+		PlatformDebugConsole.Print("**** DANA last server update was at " + serverSaveTime);
 		PlatformDebugConsole.Print("**** DANA _currentUserAppData " + _currentUserAppData);
 		if (_currentUserAppData != null && _currentUserAppData.LastSaveTime != "null")
 		{
 			PlatformDebugConsole.Print("**** DANA last sharedkey update was at " + _currentUserAppData.LastSaveTime);
-			string[] array = _currentUserAppData.LastSaveTime.Split(' ');
-			string text2 = array[0];
-			string text3 = array[1];
-			string[] array2 = text2.Split('-');
-			int num2 = int.Parse(array2[0]);
-			int num3 = int.Parse(array2[1]);
-			int num4 = int.Parse(array2[2]);
-			string[] array3 = text.Split(' ');
-			string text4 = array3[0];
-			string text5 = array3[1];
-			string[] array4 = text4.Split('-');
-			int num5 = int.Parse(array4[0]);
-			int num6 = int.Parse(array4[1]);
-			int num7 = int.Parse(array4[2]);
-			if (num5 > num2)
+			string[] sharedDateTime = _currentUserAppData.LastSaveTime.Split(' ');
+			string sharedDate = sharedDateTime[0];
+			string sharedTime = sharedDateTime[1];
+			string[] sharedDateParts = sharedDate.Split('-');
+			int sharedYear = int.Parse(sharedDateParts[0]);
+			int sharedMonth = int.Parse(sharedDateParts[1]);
+			int sharedDay = int.Parse(sharedDateParts[2]);
+			string[] serverDateTime = serverSaveTime.Split(' ');
+			string serverDate = serverDateTime[0];
+			string serverTime = serverDateTime[1];
+			string[] serverDateParts = serverDate.Split('-');
+			int serverYear = int.Parse(serverDateParts[0]);
+			int serverMonth = int.Parse(serverDateParts[1]);
+			int serverDay = int.Parse(serverDateParts[2]);
+			if (serverYear > sharedYear)
 			{
 				return true;
 			}
-			if (num5 == num2 && num6 > num3)
+			if (serverYear == sharedYear && serverMonth > sharedMonth)
 			{
 				return true;
 			}
-			if (num5 == num2 && num6 == num3 && num7 > num4)
+			if (serverYear == sharedYear && serverMonth == sharedMonth && serverDay > sharedDay)
 			{
 				return true;
 			}
-			if (text4 == text2)
+			if (serverDate == sharedDate)
 			{
-				string[] array5 = text3.Split(':');
-				int num8 = int.Parse(array5[0]);
-				int num9 = int.Parse(array5[1]);
-				int num10 = int.Parse(array5[2]);
-				string[] array6 = text5.Split(':');
-				int num11 = int.Parse(array6[0]);
-				int num12 = int.Parse(array6[1]);
-				int num13 = int.Parse(array6[2]);
-				if (num11 > num8)
+				string[] sharedTimeParts = sharedTime.Split(':');
+				int sharedHour = int.Parse(sharedTimeParts[0]);
+				int sharedMinute = int.Parse(sharedTimeParts[1]);
+				int sharedSecond = int.Parse(sharedTimeParts[2]);
+				string[] serverTimeParts = serverTime.Split(':');
+				int serverHour = int.Parse(serverTimeParts[0]);
+				int serverMinute = int.Parse(serverTimeParts[1]);
+				int serverSecond = int.Parse(serverTimeParts[2]);
+				if (serverHour > sharedHour)
 				{
 					return true;
 				}
-				if (num11 == num8 && num12 > num9)
+				if (serverHour == sharedHour && serverMinute > sharedMinute)
 				{
 					return true;
 				}
-				if (num11 == num8 && num12 == num9 && num13 >= num10)
+				if (serverHour == sharedHour && serverMinute == sharedMinute && serverSecond >= sharedSecond)
 				{
 					return true;
 				}
