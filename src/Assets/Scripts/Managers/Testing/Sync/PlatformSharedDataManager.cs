@@ -437,13 +437,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 			{
 				AutomaticallyAssignBoosterFromCurrentUser();
 			}
-			bool flag = ((PlayerPrefs.GetInt("urcc", 0) == 1) ? true : false);
-			if (!flag)
+			bool usedReferralCode = PlayerPrefs.GetInt("urcc", 0) == 1;
+			if (!usedReferralCode)
 			{
 				string encryptedInt = PlayerPrefs.GetString("urccstr", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", 0));
-				flag = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
+				usedReferralCode = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
 			}
-			_currentUserAppData.UsedReferralCode = flag;
+			_currentUserAppData.UsedReferralCode = usedReferralCode;
 			if (_currentUserAppData.CompletedFirstTimeTutorial)
 			{
 				PlayerPrefs.SetInt("BigTimeFirstTimeTutorial", _currentUserAppData.CompletedFirstTimeTutorial ? 1 : 0);
@@ -503,13 +503,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 			{
 				AutomaticallyAssignBoosterFromCurrentUser();
 			}
-			bool flag = ((PlayerPrefs.GetInt("urcc", 0) == 1) ? true : false);
-			if (!flag)
+			bool usedReferralCode = PlayerPrefs.GetInt("urcc", 0) == 1;
+			if (!usedReferralCode)
 			{
 				string encryptedInt = PlayerPrefs.GetString("urccstr", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", 0));
-				flag = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
+				usedReferralCode = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
 			}
-			_currentUserAppData.UsedReferralCode = flag;
+			_currentUserAppData.UsedReferralCode = usedReferralCode;
 			if (_currentUserAppData.CompletedFirstTimeTutorial)
 			{
 				PlayerPrefs.SetInt("BigTimeFirstTimeTutorial", _currentUserAppData.CompletedFirstTimeTutorial ? 1 : 0);
@@ -593,25 +593,25 @@ public class PlatformSharedDataManager : MonoBehaviour
 	public bool AutomaticallyLogInCurrentUser()
 	{
 		bool result = false;
-		bool flag = true;
+		bool correctUserID = true;
 		if (_currentUserAppData != null)
 		{
 			if (_currentUserAppData.UserType == LOGIN_TYPE.FACEBOOK.ToString())
 			{
 				if (SavedFBUserID == "null")
 				{
-					flag = false;
+					correctUserID = false;
 				}
 				if (Facebook.Unity.AccessToken.CurrentAccessToken != null && Facebook.Unity.AccessToken.CurrentAccessToken.UserId != SavedFBUserID)
 				{
-					flag = false;
+					correctUserID = false;
 					PlatformDebugConsole.Print("**** DANA AccessToken.CurrentAccessToken.UserId " + Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
 				}
-				PlatformDebugConsole.Print("**** DANA correctUserID " + flag);
+				PlatformDebugConsole.Print("**** DANA correctUserID " + correctUserID);
 				PlatformDebugConsole.Print("**** DANA SavedFBUserID " + SavedFBUserID);
 			}
 		}
-		if (PlayerPrefs.GetString("BigTimeUserID", string.Empty) != string.Empty && flag)
+		if (PlayerPrefs.GetString("BigTimeUserID", string.Empty) != string.Empty && correctUserID)
 		{
 			return result;
 		}
@@ -623,7 +623,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 				PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 				PlayerPrefs.SetInt("BigTimePlayerHasAgreedToTerms", 1);
 				LoginManager.Instance.AgreementComplete = true;
-				if (PlayerPrefs.GetInt("BigTimeFacebookUser", 0) == 1 && flag)
+				if (PlayerPrefs.GetInt("BigTimeFacebookUser", 0) == 1 && correctUserID)
 				{
 					result = true;
 				}
