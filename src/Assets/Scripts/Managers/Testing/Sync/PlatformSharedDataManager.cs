@@ -771,14 +771,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 		get
 		{
 			string encryptedString = PlayerPrefs.GetString("fbui", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", "null"));
-			string result = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedString);
-			return result;
+			return TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedString);
 		}
 		set
 		{
 			PlatformDebugConsole.Print("Saving new FACEBOOK_USER_ID_KEY " + value);
-			string value2 = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", value);
-			PlayerPrefs.SetString("fbui", value2);
+			string encryptedValue = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", value);
+			PlayerPrefs.SetString("fbui", encryptedValue);
 		}
 	}
 
