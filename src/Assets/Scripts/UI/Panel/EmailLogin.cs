@@ -118,15 +118,15 @@ public class EmailLogin : Panel
 
 	private void SetEmail()
 	{
-		EmailInfo eU = new EmailInfo();
+		EmailInfo emailInfo = new EmailInfo();
 
-		eU.email = _email;
-		eU.password = MD5Core.GetHashString(_password).ToLower();
+		emailInfo.email = _email;
+		emailInfo.password = MD5Core.GetHashString(_password).ToLower();
 
 		PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 
 
-		LoginManager.Instance.LoginUser(LOGIN_TYPE.EMAIL, eU);
+		LoginManager.Instance.LoginUser(LOGIN_TYPE.EMAIL, emailInfo);
 	}
 
 

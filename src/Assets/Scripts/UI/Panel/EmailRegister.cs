@@ -119,15 +119,15 @@ public class EmailRegister : Panel
 
 	private void SetEmail()
 	{
-		EmailInfo eU = new EmailInfo();
-		eU.name = _firstName;
-		eU.lastName = _lastName;
-		eU.email = _email;
-		eU.password = MD5Core.GetHashString(_password).ToLower();
+		EmailInfo emailInfo = new EmailInfo();
+		emailInfo.name = _firstName;
+		emailInfo.lastName = _lastName;
+		emailInfo.email = _email;
+		emailInfo.password = MD5Core.GetHashString(_password).ToLower();
 
 		PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 
-		LoginManager.Instance.LoginUser(LOGIN_TYPE.REGISTER_EMAIL, eU);
+		LoginManager.Instance.LoginUser(LOGIN_TYPE.REGISTER_EMAIL, emailInfo);
 
 	}
 
