@@ -91,8 +91,8 @@ public class EmailLogin : Panel
 				}
 				else
 				{
-					Debug.Log("Failed password need more than " + 3 +" chars");
-					ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_password_invalid"), new long[1]{3L}, new string[1]{Conversion.AddCommas(3)}, null, null, TextAnchor.UpperCenter);
+					Debug.Log("Failed password need more than " + PASSWORD_MIN_CHAR +" chars");
+					ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_password_invalid"), new long[1]{PASSWORD_MIN_CHAR}, new string[1]{Conversion.AddCommas(PASSWORD_MIN_CHAR)}, null, null, TextAnchor.UpperCenter);
 				}
 				
 			}
