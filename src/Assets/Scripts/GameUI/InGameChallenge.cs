@@ -8,14 +8,14 @@ public class InGameChallenge : InGameBar
 
     public override void Initialize()
     {
-        int _challengeLeft = 0;
+        int challengeLeft = 0;
         if(ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
-            _challengeLeft = PlatformPanelManager.Instance.GetChallengeNum();
+            challengeLeft = PlatformPanelManager.Instance.GetChallengeNum();
         }
         else
         {
-            _challengeLeft = SceneManager.Instance.GetChallengeNum();
+            challengeLeft = SceneManager.Instance.GetChallengeNum();
         }
 
         string textKey;
@@ -23,7 +23,7 @@ public class InGameChallenge : InGameBar
         string[] colorCode = null;
         //Only works for challenge left for num play
 
-        if (_challengeLeft >= int.MaxValue)
+        if (challengeLeft >= int.MaxValue)
         {
             textKey = "TALNETRO.Game.Challenge2";
             replaces = new string[] { "<color=#ffcc00>", "</color>" };
@@ -56,18 +56,18 @@ public class InGameChallenge : InGameBar
 
     public override void Show()
     {
-        int _challengeLeft = 0;
+        int challengeLeft = 0;
         if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
-            _challengeLeft = PlatformPanelManager.Instance.GetChallengeNum();
+            challengeLeft = PlatformPanelManager.Instance.GetChallengeNum();
         }
         else
         {
-            _challengeLeft = SceneManager.Instance.GetChallengeNum();
+            challengeLeft = SceneManager.Instance.GetChallengeNum();
         }
 
         //Only works for challenge left for num play
-        if (_challengeLeft >= int.MaxValue)
+        if (challengeLeft >= int.MaxValue)
         {
             if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 PlatformPanelManager.Instance.ResetInGameChallenge();
