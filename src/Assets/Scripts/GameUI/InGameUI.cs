@@ -271,7 +271,7 @@ public class InGameUI : BoosterImageUpdate
         _debugInGameTicket = string.Empty + (Convert.ToInt64(_debugInGameTicket) + amt);
     }
 
-    private IEnumerator WaitForParticle(AutoActiveParticle particle, System.Action<bool> callback = null, bool value = false)
+    private IEnumerator WaitForParticle(AutoActiveParticle particle, Action<bool> callback = null, bool value = false)
     {
         while (particle.gameObject.activeSelf)
         {

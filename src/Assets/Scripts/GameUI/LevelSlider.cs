@@ -99,7 +99,7 @@ public class LevelSlider : MonoBehaviour
     private void DisableLevel()
     {
         levelText.text = PlayerProfile.LevelName;
-        long level = TALNETRO.Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
+        long level = Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
 
         if (_oldLevel < level)
         {
@@ -131,7 +131,7 @@ public class LevelSlider : MonoBehaviour
             _oldExperience = _currentExperience;
             levelText.text = PlayerProfile.LevelName;
 
-            var level = TALNETRO.Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
+            var level = Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
 
             if (!_isInit)
             {
@@ -186,7 +186,7 @@ public class LevelSlider : MonoBehaviour
             }
             else
             {
-                var level = TALNETRO.Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
+                var level = Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
                 if (_oldLevel < level)
                 {
                     levelText.text = PlayerProfile.LevelName;
@@ -212,7 +212,7 @@ public class LevelSlider : MonoBehaviour
         bgSlider.value = _currentExperience;
         _oldExperience = _currentExperience;
         levelText.text = PlayerProfile.LevelName;
-        _oldLevel = TALNETRO.Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
+        _oldLevel = Encryption.DecryptLong("PLAYERPREFS_PASS", "PLAYERPREFS_BASE_PASS", PlayerProfile.Level.Number);
 
         if (isUpdateOldExp && onLevelUp != null)
         {

@@ -73,7 +73,7 @@ public class FTTutorialPanel : Panel
 			{
 				ForegroundManager.Instance.HideLoader();
 
-				Analytics.CustomEvent("Completed Intro", new System.Collections.Generic.Dictionary<string, object>());
+				Analytics.CustomEvent("Completed Intro", new Dictionary<string, object>());
 			});
 		}
 		else

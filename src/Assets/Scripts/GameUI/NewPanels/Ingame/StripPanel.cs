@@ -745,7 +745,7 @@ public class StripPanel : MonoBehaviour {
 		Kiip.instance.shouldAutoRotate = false;
 
 		Constants.PLAYER_DATA_SET = true;
-		PlatformDebugConsole.Print(" **** ROBIN set tickets " + TALNETRO.Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, PlayerProfile.DrawPoints));
+		PlatformDebugConsole.Print(" **** ROBIN set tickets " + Encryption.DecryptLong(Constants.UNIQUE_CODE, Constants.PASSCODE, PlayerProfile.DrawPoints));
 	}
 
 	void SetRefPlayer (UserInfo data) {
