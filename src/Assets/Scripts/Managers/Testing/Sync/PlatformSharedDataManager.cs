@@ -340,8 +340,8 @@ public class PlatformSharedDataManager : MonoBehaviour
 	{
 		if (_currentUserAppData == null) return false;
 		PlatformDebugConsole.Print("**** DANA last daily received at " + _currentUserAppData.LastDayBoostReceived);
-		string value = DateTime.UtcNow.ToString("yyyy-MM-dd");
-		if (value != _currentUserAppData.LastDayBoostReceived)
+		string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+		if (today != _currentUserAppData.LastDayBoostReceived)
 		{
 			return false;
 		}
@@ -425,9 +425,9 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (_currentUserAppData.FollowedTwitter)
 			{
-				int input = (_currentUserAppData.FollowedTwitter ? 1 : 0);
-				string value = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", input);
-				PlayerPrefs.SetString("btfut", value);
+				int followedTwitter = (_currentUserAppData.FollowedTwitter ? 1 : 0);
+				string encryptedFlag = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", followedTwitter);
+				PlayerPrefs.SetString("btfut", encryptedFlag);
 			}
 			if (_currentUserAppData.LikedFacebook)
 			{
@@ -491,9 +491,9 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (_currentUserAppData.FollowedTwitter)
 			{
-				int input = (_currentUserAppData.FollowedTwitter ? 1 : 0);
-				string value = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", input);
-				PlayerPrefs.SetString("btfut", value);
+				int followedTwitter = (_currentUserAppData.FollowedTwitter ? 1 : 0);
+				string encryptedFlag = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", followedTwitter);
+				PlayerPrefs.SetString("btfut", encryptedFlag);
 			}
 			if (_currentUserAppData.LikedFacebook)
 			{
