@@ -487,8 +487,8 @@ public class FacebookManager : MonoBehaviour
         AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject pm = ca.Call<AndroidJavaObject>("getPackageManager");
         AndroidJavaObject list = pm.Call<AndroidJavaObject>("getInstalledPackages",0);
-        int num = list.Call<int>("size");
-        for (int i = 0; i < num; i++) {
+        int packageCount = list.Call<int>("size");
+        for (int i = 0; i < packageCount; i++) {
             AndroidJavaObject ai = list.Call<AndroidJavaObject>("get",i);
             string packName = ai.Get<string>("packageName");
             if (packName.CompareTo(package)==0) {
