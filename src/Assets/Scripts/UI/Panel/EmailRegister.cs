@@ -91,7 +91,7 @@ public class EmailRegister : Panel
 				else
 				{
 					Debug.Log("Failed password need more than 3 chars");
-					ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_password_invalid"), new long[1]{3L}, new string[1]{Conversion.AddCommas(3)}, null, null, TextAnchor.UpperCenter);
+					ForegroundManager.Instance.OpenPopupSpecial(POPUP.EMAIL_FAIL, Constants.GetSpecialInfo("email_password_invalid"), new long[1]{PASSWORD_MIN_CHAR}, new string[1]{Conversion.AddCommas(PASSWORD_MIN_CHAR)}, null, null, TextAnchor.UpperCenter);
 				}
 			}
 			else
@@ -119,15 +119,15 @@ public class EmailRegister : Panel
 
 	private void SetEmail()
 	{
-		EmailInfo eU = new EmailInfo();
-		eU.name = _firstName;
-		eU.lastName = _lastName;
-		eU.email = _email;
-		eU.password = MD5Core.GetHashString(_password).ToLower();
+		EmailInfo emailInfo = new EmailInfo();
+		emailInfo.name = _firstName;
+		emailInfo.lastName = _lastName;
+		emailInfo.email = _email;
+		emailInfo.password = MD5Core.GetHashString(_password).ToLower();
 
 		PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 
-		LoginManager.Instance.LoginUser(LOGIN_TYPE.REGISTER_EMAIL, eU);
+		LoginManager.Instance.LoginUser(LOGIN_TYPE.REGISTER_EMAIL, emailInfo);
 
 	}
 

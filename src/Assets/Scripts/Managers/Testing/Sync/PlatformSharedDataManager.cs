@@ -139,24 +139,24 @@ public class PlatformSharedDataManager : MonoBehaviour
 		}
 		if (_currentUserAppData != null)
 		{
-			string value = DateTime.UtcNow.ToString("yyyy-MM-dd");
-			string value2 = DateTime.UtcNow.ToString("HH:mm:ss");
-			_currentUserAppData.LastSaveTime = string.Empty + value + " " + value2 + string.Empty;
+			string date = DateTime.UtcNow.ToString("yyyy-MM-dd");
+			string time = DateTime.UtcNow.ToString("HH:mm:ss");
+			_currentUserAppData.LastSaveTime = string.Empty + date + " " + time + string.Empty;
 		}
 		PlatformDebugConsole.Print("*** DANA PLATFORMSHAREDDATAMANAGER SAVING!!!!");
-		string text = string.Empty;
+		string savedData = string.Empty;
 		if (_currentUserAppData != null || _sharedAppDataList != null)
 		{
-			text = text + _currentUserID + string.Empty + _masterDataSeparator;
+			savedData = savedData + _currentUserID + string.Empty + _masterDataSeparator;
 		}
 		if (_sharedAppDataList != null)
 		{
 			for (int i = 0; i < _sharedAppDataList.Count; i++)
 			{
-				text += _sharedAppDataList[i].GetCombinedDataString();
+				savedData += _sharedAppDataList[i].GetCombinedDataString();
 				if (i < _sharedAppDataList.Count - 1)
 				{
-					text += _userSeparator;
+					savedData += _userSeparator;
 				}
 				PlatformDebugConsole.Print("*** DANA saving GetSharedInformation " + _sharedAppDataList[i].GetSharedInformation());
 			}
@@ -173,7 +173,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 				_androidSharedFile.Delete();
 				streamWriter = _androidSharedFile.CreateText();
 			}
-			streamWriter.WriteLine(text);
+			streamWriter.WriteLine(savedData);
 			streamWriter.Close();
 		}
 	}
@@ -181,44 +181,44 @@ public class PlatformSharedDataManager : MonoBehaviour
 	private void loadData()
 	{
 		_foundDataForKey = false;
-		string str = null;
+		string savedData = null;
 		if (_androidSharedFile != null && _androidSharedFile.Exists)
 		{
 			StreamReader streamReader = File.OpenText(_androidKeyChainPath + "/sharedkey.txt");
-			string str2 = streamReader.ReadToEnd();
+			string fileText = streamReader.ReadToEnd();
 			streamReader.Close();
-			str = str2;
+			savedData = fileText;
 		}
-		if (str != null && str != string.Empty)
+		if (savedData != null && savedData != string.Empty)
 		{
 			_foundDataForKey = true;
-			PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager loaded data, length = " + str.Length);
-			string[] array = str.Split(_masterDataSeparator);
-			if (array.Length > 0)
+			PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager loaded data, length = " + savedData.Length);
+			string[] savedParts = savedData.Split(_masterDataSeparator);
+			if (savedParts.Length > 0)
 			{
-				_currentUserID = array[0];
+				_currentUserID = savedParts[0];
 				PlatformDebugConsole.Print("**** DANA PlatformSharedDataManager last user who played was userID = " + _currentUserID);
-				string text = ((array.Length > 1) ? array[1] : string.Empty);
-				string[] array2 = text.Split(_userSeparator);
-				if (array2.Length > 0)
+				string usersData = ((savedParts.Length > 1) ? savedParts[1] : string.Empty);
+				string[] userEntries = usersData.Split(_userSeparator);
+				if (userEntries.Length > 0)
 				{
-					for (int i = 0; i < array2.Length; i++)
+					for (int i = 0; i < userEntries.Length; i++)
 					{
-						if (array2[i] != null)
+						if (userEntries[i] != null)
 						{
 							SharedAppData sharedAppData = new SharedAppData();
-							sharedAppData.LoadInCombinedData("1", array2[i]);
+							sharedAppData.LoadInCombinedData("1", userEntries[i]);
 							AddNewOrExistingSharedUserData(sharedAppData);
 						}
 					}
 					PlatformDebugConsole.Print("*** DANA BigTimeAppID " + PlayerPrefs.GetString("BigTimeAppID", string.Empty) + " BigTimeUserID " + PlayerPrefs.GetString("BigTimeUserID", string.Empty));
 					if (_sharedAppDataList != null && _sharedAppDataList.Count > 0)
 					{
-						for (int num = _sharedAppDataList.Count - 1; num >= 0; num--)
+						for (int i = _sharedAppDataList.Count - 1; i >= 0; i--)
 						{
-							if (_sharedAppDataList[num].AccessToken == "null" || _sharedAppDataList[num].AppID == "null" || _sharedAppDataList[num].AppToken == "null" || _sharedAppDataList[num].UserID == "null" || _sharedAppDataList[num].LastSaveTime == "null")
+							if (_sharedAppDataList[i].AccessToken == "null" || _sharedAppDataList[i].AppID == "null" || _sharedAppDataList[i].AppToken == "null" || _sharedAppDataList[i].UserID == "null" || _sharedAppDataList[i].LastSaveTime == "null")
 							{
-								_sharedAppDataList.RemoveAt(num);
+								_sharedAppDataList.RemoveAt(i);
 							}
 						}
 					}
@@ -256,8 +256,8 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (serverUserInfo.level != string.Empty)
 			{
-				long num = Convert.ToInt64(serverUserInfo.level);
-				if (num > _currentUserAppData.LastLevel)
+				long serverLevel = Convert.ToInt64(serverUserInfo.level);
+				if (serverLevel > _currentUserAppData.LastLevel)
 				{
 					return true;
 				}
@@ -267,63 +267,63 @@ public class PlatformSharedDataManager : MonoBehaviour
 				return true;
 			}
 		}
-		string text = string.Empty;
+		string serverSaveTime = string.Empty;
 		string encryptedTime = PlayerPrefs.GetString("bt-lst", string.Empty);
 		if (encryptedTime == string.Empty)
 		{
 			return false;
 		}
-		text = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedTime);
-		PlatformDebugConsole.Print("**** DANA last server update was at " + text);
+		serverSaveTime = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedTime);
+		PlatformDebugConsole.Print("**** DANA last server update was at " + serverSaveTime);
 		PlatformDebugConsole.Print("**** DANA _currentUserAppData " + _currentUserAppData);
 		if (_currentUserAppData != null && _currentUserAppData.LastSaveTime != "null")
 		{
 			PlatformDebugConsole.Print("**** DANA last sharedkey update was at " + _currentUserAppData.LastSaveTime);
-			string[] array = _currentUserAppData.LastSaveTime.Split(' ');
-			string text2 = array[0];
-			string text3 = array[1];
-			string[] array2 = text2.Split('-');
-			int num2 = int.Parse(array2[0]);
-			int num3 = int.Parse(array2[1]);
-			int num4 = int.Parse(array2[2]);
-			string[] array3 = text.Split(' ');
-			string text4 = array3[0];
-			string text5 = array3[1];
-			string[] array4 = text4.Split('-');
-			int num5 = int.Parse(array4[0]);
-			int num6 = int.Parse(array4[1]);
-			int num7 = int.Parse(array4[2]);
-			if (num5 > num2)
+			string[] sharedDateTime = _currentUserAppData.LastSaveTime.Split(' ');
+			string sharedDate = sharedDateTime[0];
+			string sharedTime = sharedDateTime[1];
+			string[] sharedDateParts = sharedDate.Split('-');
+			int sharedYear = int.Parse(sharedDateParts[0]);
+			int sharedMonth = int.Parse(sharedDateParts[1]);
+			int sharedDay = int.Parse(sharedDateParts[2]);
+			string[] serverDateTime = serverSaveTime.Split(' ');
+			string serverDate = serverDateTime[0];
+			string serverTime = serverDateTime[1];
+			string[] serverDateParts = serverDate.Split('-');
+			int serverYear = int.Parse(serverDateParts[0]);
+			int serverMonth = int.Parse(serverDateParts[1]);
+			int serverDay = int.Parse(serverDateParts[2]);
+			if (serverYear > sharedYear)
 			{
 				return true;
 			}
-			if (num5 == num2 && num6 > num3)
+			if (serverYear == sharedYear && serverMonth > sharedMonth)
 			{
 				return true;
 			}
-			if (num5 == num2 && num6 == num3 && num7 > num4)
+			if (serverYear == sharedYear && serverMonth == sharedMonth && serverDay > sharedDay)
 			{
 				return true;
 			}
-			if (text4 == text2)
+			if (serverDate == sharedDate)
 			{
-				string[] array5 = text3.Split(':');
-				int num8 = int.Parse(array5[0]);
-				int num9 = int.Parse(array5[1]);
-				int num10 = int.Parse(array5[2]);
-				string[] array6 = text5.Split(':');
-				int num11 = int.Parse(array6[0]);
-				int num12 = int.Parse(array6[1]);
-				int num13 = int.Parse(array6[2]);
-				if (num11 > num8)
+				string[] sharedTimeParts = sharedTime.Split(':');
+				int sharedHour = int.Parse(sharedTimeParts[0]);
+				int sharedMinute = int.Parse(sharedTimeParts[1]);
+				int sharedSecond = int.Parse(sharedTimeParts[2]);
+				string[] serverTimeParts = serverTime.Split(':');
+				int serverHour = int.Parse(serverTimeParts[0]);
+				int serverMinute = int.Parse(serverTimeParts[1]);
+				int serverSecond = int.Parse(serverTimeParts[2]);
+				if (serverHour > sharedHour)
 				{
 					return true;
 				}
-				if (num11 == num8 && num12 > num9)
+				if (serverHour == sharedHour && serverMinute > sharedMinute)
 				{
 					return true;
 				}
-				if (num11 == num8 && num12 == num9 && num13 >= num10)
+				if (serverHour == sharedHour && serverMinute == sharedMinute && serverSecond >= sharedSecond)
 				{
 					return true;
 				}
@@ -340,8 +340,8 @@ public class PlatformSharedDataManager : MonoBehaviour
 	{
 		if (_currentUserAppData == null) return false;
 		PlatformDebugConsole.Print("**** DANA last daily received at " + _currentUserAppData.LastDayBoostReceived);
-		string value = DateTime.UtcNow.ToString("yyyy-MM-dd");
-		if (value != _currentUserAppData.LastDayBoostReceived)
+		string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+		if (today != _currentUserAppData.LastDayBoostReceived)
 		{
 			return false;
 		}
@@ -425,9 +425,9 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (_currentUserAppData.FollowedTwitter)
 			{
-				int input = (_currentUserAppData.FollowedTwitter ? 1 : 0);
-				string value = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", input);
-				PlayerPrefs.SetString("btfut", value);
+				int followedTwitter = (_currentUserAppData.FollowedTwitter ? 1 : 0);
+				string encryptedFlag = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", followedTwitter);
+				PlayerPrefs.SetString("btfut", encryptedFlag);
 			}
 			if (_currentUserAppData.LikedFacebook)
 			{
@@ -437,13 +437,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 			{
 				AutomaticallyAssignBoosterFromCurrentUser();
 			}
-			bool flag = ((PlayerPrefs.GetInt("urcc", 0) == 1) ? true : false);
-			if (!flag)
+			bool usedReferralCode = PlayerPrefs.GetInt("urcc", 0) == 1;
+			if (!usedReferralCode)
 			{
 				string encryptedInt = PlayerPrefs.GetString("urccstr", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", 0));
-				flag = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
+				usedReferralCode = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
 			}
-			_currentUserAppData.UsedReferralCode = flag;
+			_currentUserAppData.UsedReferralCode = usedReferralCode;
 			if (_currentUserAppData.CompletedFirstTimeTutorial)
 			{
 				PlayerPrefs.SetInt("BigTimeFirstTimeTutorial", _currentUserAppData.CompletedFirstTimeTutorial ? 1 : 0);
@@ -491,9 +491,9 @@ public class PlatformSharedDataManager : MonoBehaviour
 		{
 			if (_currentUserAppData.FollowedTwitter)
 			{
-				int input = (_currentUserAppData.FollowedTwitter ? 1 : 0);
-				string value = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", input);
-				PlayerPrefs.SetString("btfut", value);
+				int followedTwitter = (_currentUserAppData.FollowedTwitter ? 1 : 0);
+				string encryptedFlag = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "TWITTER_FLAG_SALT", followedTwitter);
+				PlayerPrefs.SetString("btfut", encryptedFlag);
 			}
 			if (_currentUserAppData.LikedFacebook)
 			{
@@ -503,13 +503,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 			{
 				AutomaticallyAssignBoosterFromCurrentUser();
 			}
-			bool flag = ((PlayerPrefs.GetInt("urcc", 0) == 1) ? true : false);
-			if (!flag)
+			bool usedReferralCode = PlayerPrefs.GetInt("urcc", 0) == 1;
+			if (!usedReferralCode)
 			{
 				string encryptedInt = PlayerPrefs.GetString("urccstr", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", 0));
-				flag = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
+				usedReferralCode = TALNETRO.Encryption.DecryptInt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedInt) == 1;
 			}
-			_currentUserAppData.UsedReferralCode = flag;
+			_currentUserAppData.UsedReferralCode = usedReferralCode;
 			if (_currentUserAppData.CompletedFirstTimeTutorial)
 			{
 				PlayerPrefs.SetInt("BigTimeFirstTimeTutorial", _currentUserAppData.CompletedFirstTimeTutorial ? 1 : 0);
@@ -593,25 +593,25 @@ public class PlatformSharedDataManager : MonoBehaviour
 	public bool AutomaticallyLogInCurrentUser()
 	{
 		bool result = false;
-		bool flag = true;
+		bool correctUserID = true;
 		if (_currentUserAppData != null)
 		{
 			if (_currentUserAppData.UserType == LOGIN_TYPE.FACEBOOK.ToString())
 			{
 				if (SavedFBUserID == "null")
 				{
-					flag = false;
+					correctUserID = false;
 				}
 				if (Facebook.Unity.AccessToken.CurrentAccessToken != null && Facebook.Unity.AccessToken.CurrentAccessToken.UserId != SavedFBUserID)
 				{
-					flag = false;
+					correctUserID = false;
 					PlatformDebugConsole.Print("**** DANA AccessToken.CurrentAccessToken.UserId " + Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
 				}
-				PlatformDebugConsole.Print("**** DANA correctUserID " + flag);
+				PlatformDebugConsole.Print("**** DANA correctUserID " + correctUserID);
 				PlatformDebugConsole.Print("**** DANA SavedFBUserID " + SavedFBUserID);
 			}
 		}
-		if (PlayerPrefs.GetString("BigTimeUserID", string.Empty) != string.Empty && flag)
+		if (PlayerPrefs.GetString("BigTimeUserID", string.Empty) != string.Empty && correctUserID)
 		{
 			return result;
 		}
@@ -623,7 +623,7 @@ public class PlatformSharedDataManager : MonoBehaviour
 				PlayerPrefs.SetString("BigTimeGuestID", string.Empty);
 				PlayerPrefs.SetInt("BigTimePlayerHasAgreedToTerms", 1);
 				LoginManager.Instance.AgreementComplete = true;
-				if (PlayerPrefs.GetInt("BigTimeFacebookUser", 0) == 1 && flag)
+				if (PlayerPrefs.GetInt("BigTimeFacebookUser", 0) == 1 && correctUserID)
 				{
 					result = true;
 				}
@@ -771,14 +771,13 @@ public class PlatformSharedDataManager : MonoBehaviour
 		get
 		{
 			string encryptedString = PlayerPrefs.GetString("fbui", TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", "null"));
-			string result = TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedString);
-			return result;
+			return TALNETRO.Encryption.Decrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", encryptedString);
 		}
 		set
 		{
 			PlatformDebugConsole.Print("Saving new FACEBOOK_USER_ID_KEY " + value);
-			string value2 = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", value);
-			PlayerPrefs.SetString("fbui", value2);
+			string encryptedValue = TALNETRO.Encryption.Encrypt("ENCRYPTION_PASSWORD", "ENCRYPTION_SALT", value);
+			PlayerPrefs.SetString("fbui", encryptedValue);
 		}
 	}
 
