@@ -53,7 +53,7 @@ namespace LanlaTix
 				}
 
 				private void FailedRequest(){
-					switch (this._responseCode) {
+					switch (_responseCode) {
 				case 7:
 					//email inused
 					ForegroundManager.Instance.OpenPopupSimple (POPUP.SIMPLE_DIALOG, Constants.GetSimpleInfo ("err_facebook_already_existed"),
