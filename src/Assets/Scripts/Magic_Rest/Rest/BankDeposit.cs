@@ -20,10 +20,10 @@ namespace LanlaTix
 
 				protected override void Initialize()
 				{
-						string _amountValue = Encryption.DecryptLong("<ENCODE_KEY>", "<ENCODE_PASSWORD>", _amount).ToString();
-						string md5 = (MD5Core.GetHashString("Bank_Deposit" + _md5Salt + _userId + "Bank" + _amountValue)).ToLower();
+						string amountValue = Encryption.DecryptLong("<ENCODE_KEY>", "<ENCODE_PASSWORD>", _amount).ToString();
+						string md5 = (MD5Core.GetHashString("Bank_Deposit" + _md5Salt + _userId + "Bank" + amountValue)).ToLower();
 						AddField("token", _userToken);
-						AddField("amount", _amountValue);
+						AddField("amount", amountValue);
 						AddField("eventName", "Bank_Deposit");
 						AddField("productName", "talnetro-games-19");
 						AddField("gameName", "Bank");
