@@ -45,21 +45,21 @@ public class BankProgress : MonoBehaviour {
 
 	public void UpdateBankTickets(bool showParticle, string amount, bool isSubtract = false)
 	{
-		long x = 0;
+		long bankTickets = 0;
 		if(isSubtract == false)
 		{
-			x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
+			bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
 				+ Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", amount);
 		}
 		else
 		{
-			x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
+			bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
 				- Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", amount);
 		}				
 
-		PlayerProfile.BankTickets = Encryption.Encrypt("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", x);
+		PlayerProfile.BankTickets = Encryption.Encrypt("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", bankTickets);
 
-		UpdateProgress(x);
+		UpdateProgress(bankTickets);
 
 		if(showParticle == true)
 		{
@@ -179,11 +179,11 @@ public class BankProgress : MonoBehaviour {
     {
         if(PlatformSharedDataManager.Instance.BankTicketsNeedUpdate == true)
         {
-            long x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets);
+            long bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets);
 
-            if(ticketAmountNum != x)
+            if(ticketAmountNum != bankTickets)
             {
-                UpdateProgress(x);
+                UpdateProgress(bankTickets);
             }
 
                    PlatformSharedDataManager.Instance.BankTicketsNeedUpdate = false;
