@@ -46,7 +46,7 @@ public class BankProgress : MonoBehaviour {
 	public void UpdateBankTickets(bool showParticle, string amount, bool isSubtract = false)
 	{
 		long bankTickets = 0;
-		if(isSubtract == false)
+		if(!isSubtract)
 		{
 			bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
 				+ Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", amount);
@@ -61,7 +61,7 @@ public class BankProgress : MonoBehaviour {
 
 		UpdateProgress(bankTickets);
 
-		if(showParticle == true)
+		if(showParticle)
 		{
 			PlayEffect();
 		}
@@ -177,7 +177,7 @@ public class BankProgress : MonoBehaviour {
 
     void Update()
     {
-        if(PlatformSharedDataManager.Instance.BankTicketsNeedUpdate == true)
+        if(PlatformSharedDataManager.Instance.BankTicketsNeedUpdate)
         {
             long bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets);
 

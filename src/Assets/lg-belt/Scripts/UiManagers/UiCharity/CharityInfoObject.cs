@@ -44,7 +44,7 @@ public class CharityInfoObject : ImageLoader
 		if(supportCharity == string.Empty || supportCharity != _fullName.ToLower())
 		{
 			// Change BGM
-			if(AudioManager.IsPlaying ("Winner Page BGM Loop NORM", SoundType.MUSIC) == false)
+			if(!AudioManager.IsPlaying ("Winner Page BGM Loop NORM", SoundType.MUSIC))
 			{
 				AudioManager.StopSoundOfType(SoundType.MUSIC);
 				AudioManager.PlayLoop("Audio/BGM/Shell/Winner Page BGM Loop NORM", SoundType.MUSIC, 0.5f, false, 2);
