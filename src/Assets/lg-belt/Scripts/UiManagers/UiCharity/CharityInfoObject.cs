@@ -112,7 +112,7 @@ public class CharityInfoObject : ImageLoader
 
 		if( Constants.MAX_CHARITY_TICKETS > 0)
 		{
-			 slider.value = (float)percent/100f;
+			 slider.value = percent/100f;
 		     ticketText.text =percent.ToString() + "%";
 		}else
 		{
