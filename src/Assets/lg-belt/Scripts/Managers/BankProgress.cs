@@ -45,23 +45,23 @@ public class BankProgress : MonoBehaviour {
 
 	public void UpdateBankTickets(bool showParticle, string amount, bool isSubtract = false)
 	{
-		long x = 0;
-		if(isSubtract == false)
+		long bankTickets = 0;
+		if(!isSubtract)
 		{
-			x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
+			bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
 				+ Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", amount);
 		}
 		else
 		{
-			x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
+			bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets)
 				- Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", amount);
 		}				
 
-		PlayerProfile.BankTickets = Encryption.Encrypt("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", x);
+		PlayerProfile.BankTickets = Encryption.Encrypt("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", bankTickets);
 
-		UpdateProgress(x);
+		UpdateProgress(bankTickets);
 
-		if(showParticle == true)
+		if(showParticle)
 		{
 			PlayEffect();
 		}
@@ -177,13 +177,13 @@ public class BankProgress : MonoBehaviour {
 
     void Update()
     {
-        if(PlatformSharedDataManager.Instance.BankTicketsNeedUpdate == true)
+        if(PlatformSharedDataManager.Instance.BankTicketsNeedUpdate)
         {
-            long x = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets);
+            long bankTickets = Encryption.DecryptLong("HASH_KEY_PLACEHOLDER", "VALUE_KEY_PLACEHOLDER", PlayerProfile.BankTickets);
 
-            if(ticketAmountNum != x)
+            if(ticketAmountNum != bankTickets)
             {
-                UpdateProgress(x);
+                UpdateProgress(bankTickets);
             }
 
                    PlatformSharedDataManager.Instance.BankTicketsNeedUpdate = false;
