@@ -1557,13 +1557,13 @@ public class NetworkCommunication
         Constants.IS_REF_DEVICE_USED = true;
         PlayerProfile.refUsed = true;
         long myTicket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, PlayerProfile.DrawPoints);
-        long ticheckconfirmedEvent = myTicket;
+        long ticketBalance = myTicket;
         if (!ForegroundManager.Instance.stripPanel.CheckTicketSync(myTicket, -1L))
         {
-            ticheckconfirmedEvent = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, OfflineCache.Instance.Data.DrawPoints);
+            ticketBalance = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, OfflineCache.Instance.Data.DrawPoints);
         }
 
-        PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, ticheckconfirmedEvent + Constants.INVITE_TICKET_AMOUNT);
+        PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, ticketBalance + Constants.INVITE_TICKET_AMOUNT);
         OfflineCache.Instance.Save("bigtime-offline");
         ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
 
@@ -1652,8 +1652,8 @@ public class NetworkCommunication
                 CheckUserInfo(data);
                 break;
             case REST.GET_ACTIVE_POT:
-                PotData[] pd = JsonConvert.DeserializeObject<PotData[]>(data);
-                AddPot(pd, true);
+                PotData[] pots = JsonConvert.DeserializeObject<PotData[]>(data);
+                AddPot(pots, true);
                 if (OnUpdatePot != null)
                 {
                     OnUpdatePot.Invoke(true);
@@ -2259,8 +2259,8 @@ public class NetworkCommunication
 
     private void CheckUserInfo(string data)
     {
-        var DatRespense = JsonConvert.DeserializeObject<Dictionary<string, object>>(data);
-        foreach (KeyValuePair<string, object> item in DatRespense)
+        var sections = JsonConvert.DeserializeObject<Dictionary<string, object>>(data);
+        foreach (KeyValuePair<string, object> item in sections)
         {
             if (this._isSessionExpired)
             {
@@ -2269,8 +2269,8 @@ public class NetworkCommunication
 
             if (item.Key.IndexOf("-3") > -1)
             {
-                string RemoveString = item.Key.Replace("-3", string.Empty);
-                if (RemoveString == "pot")
+                string sectionKey = item.Key.Replace("-3", string.Empty);
+                if (sectionKey == "pot")
                 {
                     ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, Constants.GetSimpleInfo("err_no_pot"), null, null, (str) =>
                     {
@@ -2279,7 +2279,7 @@ public class NetworkCommunication
                 }
                 else
                 {
-                    SetAllData(RemoveString, item.Value.ToString());
+                    SetAllData(sectionKey, item.Value.ToString());
                 }
             }
             else
@@ -2325,30 +2325,30 @@ public class NetworkCommunication
                 }
                 break;
             case "events":
-                GameEvent[] g = JsonConvert.DeserializeObject<GameEvent[]>(data);
+                GameEvent[] gameEvents = JsonConvert.DeserializeObject<GameEvent[]>(data);
                 TicketEvent.Events = new Dictionary<string, long>();
-                for (int i = 0; i < g.Length; i++)
+                for (int i = 0; i < gameEvents.Length; i++)
                 {
-                    if (g[i].name == "AdVideoWatch-Daily-Display")
+                    if (gameEvents[i].name == "AdVideoWatch-Daily-Display")
                     {
-                        Constants.VIDEO_TO_WATCH = (int)g[i].credit;
+                        Constants.VIDEO_TO_WATCH = (int)gameEvents[i].credit;
                     }
-                    if (g[i].name == "DeviceRefUsed")
+                    if (gameEvents[i].name == "DeviceRefUsed")
                     {
-                        Constants.IS_REF_DEVICE_USED = g[i].description == "true" ? true : false;
+                        Constants.IS_REF_DEVICE_USED = gameEvents[i].description == "true" ? true : false;
                     }
-                    if (g[i].name == "user_referral")
+                    if (gameEvents[i].name == "user_referral")
                     {
-                        Constants.INVITE_TICKET_AMOUNT = (int)g[i].credit;
+                        Constants.INVITE_TICKET_AMOUNT = (int)gameEvents[i].credit;
                     }
 
-                    if (g[i].name == "user_bonus_sp01")
+                    if (gameEvents[i].name == "user_bonus_sp01")
                     {
-                        ExclusiveConstants.APP_BONUS_CREDIT = (int)g[i].credit;
+                        ExclusiveConstants.APP_BONUS_CREDIT = (int)gameEvents[i].credit;
                     }
                     try
                     {
-                        TicketEvent.Events.Add(g[i].name, g[i].credit);
+                        TicketEvent.Events.Add(gameEvents[i].name, gameEvents[i].credit);
                     }
                     catch (Exception e)
                     {
@@ -2385,18 +2385,18 @@ public class NetworkCommunication
                 break;
             case "countdown":
                 TimeToDraw[] drawTime = JsonConvert.DeserializeObject<TimeToDraw[]>(data);
-                TimeToDraw dj = null;
+                TimeToDraw timeToDraw = null;
                 if (drawTime.Length > 0)
                 {
-                    dj = drawTime[0];
+                    timeToDraw = drawTime[0];
                 }
                 else
                 {
-                    dj = new TimeToDraw(string.Empty, string.Empty, -1L, -1L);
+                    timeToDraw = new TimeToDraw(string.Empty, string.Empty, -1L, -1L);
                 }
-                Constants.TIME_TO_DRAW = dj;
-                string defaultTOkenDT = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, string.Empty);
-                string localEventDateEnc = PlayerPrefs.GetString("lsdd", defaultTOkenDT);
+                Constants.TIME_TO_DRAW = timeToDraw;
+                string defaultEventDateEnc = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, string.Empty);
+                string localEventDateEnc = PlayerPrefs.GetString("lsdd", defaultEventDateEnc);
                 string localEventDateStrDec = Encryption.Decrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, localEventDateEnc);
                 bool canUpdateEventDateCount = true;
                 Constants.SCHEDULED_DRAW_DATE = new DateTime(1970, 1, 1);
@@ -2474,12 +2474,12 @@ public class NetworkCommunication
                 SetBooster(false, data);
                 break;
             case "pot":
-                PotData[] bp = JsonConvert.DeserializeObject<PotData[]>(data);
-                AddPot(bp, false);
+                PotData[] pots = JsonConvert.DeserializeObject<PotData[]>(data);
+                AddPot(pots, false);
                 break;
             case "specialE":
                 List<ChallengeDetails> lists = JsonConvert.DeserializeObject<List<ChallengeDetails>>(data);
-                int lc = lists.Count;
+                int receivedCount = lists.Count;
                 List<string> defaultEvents = new List<string>()
                 {
                     "eid_1969-Challenge", "CrazyCrane-Challenge", "DynamicDash-Challenge",
@@ -2488,7 +2488,7 @@ public class NetworkCommunication
                     "SimpleStrider-Challenge", "DepthDodge-Challenge", "OuterOrbit-Challenge",
                     "TerraRova-Challenge", "ThrustVector-Challenge", "TotalRecall-Challenge",
                 };
-                for (int i = 0; i < lc; i++)
+                for (int i = 0; i < receivedCount; i++)
                 {
 
                     for (int j = 0; j < defaultEvents.Count; j++)
@@ -2510,19 +2510,19 @@ public class NetworkCommunication
 
                 if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 {
-                    ChallengeDetails letsLeapPluggCD = new ChallengeDetails();
-                    letsLeapPluggCD.eventName = "GameLetsLeap-Challenge";
-                    for (int i = 0; i < lc; i++)
+                    ChallengeDetails letsLeapChallenge = new ChallengeDetails();
+                    letsLeapChallenge.eventName = "GameLetsLeap-Challenge";
+                    for (int i = 0; i < receivedCount; i++)
                     {
-                        if (lists[i].eventName == letsLeapPluggCD.eventName)
+                        if (lists[i].eventName == letsLeapChallenge.eventName)
                         {
-                            letsLeapPluggCD.eventName = string.Empty;
+                            letsLeapChallenge.eventName = string.Empty;
                             break;
                         }
                     }
-                    if (letsLeapPluggCD.eventName != string.Empty && letsLeapPluggCD.eventName != null)
+                    if (letsLeapChallenge.eventName != string.Empty && letsLeapChallenge.eventName != null)
                     {
-                        lists.Add(letsLeapPluggCD);
+                        lists.Add(letsLeapChallenge);
                     }
                 }
 
@@ -2549,19 +2549,19 @@ public class NetworkCommunication
                 {
                     Constants.CHARITY_STATUS = JsonConvert.DeserializeObject<CharityStatus>(result[0].ToString());
                     CharityInfoData[] charityData = JsonConvert.DeserializeObject<CharityInfoData[]>(result[1].ToString());
-                    int c = charityData.Length;
+                    int charityCount = charityData.Length;
                     if (charityData.Length < Constants.MAX_CHARITY)
                     {
-                        c = charityData.Length;
+                        charityCount = charityData.Length;
                     }
                     else if (charityData.Length > Constants.MAX_CHARITY)
                     {
-                        c = Constants.MAX_CHARITY;
+                        charityCount = Constants.MAX_CHARITY;
                     }
 
                     List<CharityInfoData> temp = new List<CharityInfoData>();
                     Constants.MAX_CHARITY_TICKETS = 0;
-                    for (int i = 0; i < c; i++)
+                    for (int i = 0; i < charityCount; i++)
                     {
                         temp.Add(charityData[i]);
                         Constants.MAX_CHARITY_TICKETS += charityData[i].currentCredit;
@@ -2581,8 +2581,8 @@ public class NetworkCommunication
     private void SetProductInformation(string data)
     {
         PlatformDebugConsole.Print("**** SetProductInformation = " + data);
-        object charityData = JsonConvert.DeserializeObject<object>(data);
-        ProductInfo pInfo = JsonConvert.DeserializeObject<ProductInfo>(charityData.ToString());
+        object productData = JsonConvert.DeserializeObject<object>(data);
+        ProductInfo pInfo = JsonConvert.DeserializeObject<ProductInfo>(productData.ToString());
         ScoreManager.Instance.ScoreEventFactor = pInfo.scoreEventFactor;
         CheatCatchManager.Instance.SetLastKnownDBTime(pInfo.time);
         TalnetroAdsManager.Instance.SetAdListData(pInfo.talnetroAdIdData);
@@ -2593,11 +2593,11 @@ public class NetworkCommunication
         Booster b = new Booster();
         if (isActivate)
         {
-            SimpleActBooster csp = JsonConvert.DeserializeObject<SimpleActBooster>(data);
+            SimpleActBooster actBooster = JsonConvert.DeserializeObject<SimpleActBooster>(data);
             b.Active = true;
-            b.Type = Booster.GetTypeFromString(csp.boosterName);
-            b.ExpirationTime = DateTime.UtcNow.AddSeconds(csp.expiry);
-            b.Influence = (int)csp.times;
+            b.Type = Booster.GetTypeFromString(actBooster.boosterName);
+            b.ExpirationTime = DateTime.UtcNow.AddSeconds(actBooster.expiry);
+            b.Influence = (int)actBooster.times;
 
             PlayerPrefs.DeleteKey("BigTimeOfflineBoosterCache");
         }
@@ -2606,11 +2606,11 @@ public class NetworkCommunication
             BoosterType bType = (BoosterType)PlayerPrefs.GetInt("BigTimeOfflineBoosterCache", 0);
             if (bType == 0)
             {
-                SimpleBooster sp = JsonConvert.DeserializeObject<SimpleBooster>(data);
+                SimpleBooster simpleBooster = JsonConvert.DeserializeObject<SimpleBooster>(data);
                 b.Active = true;
-                b.Type = Booster.GetTypeFromString(sp.name);
-                b.ExpirationTime = DateTime.UtcNow.AddSeconds(sp.expiry);
-                b.Influence = (int)sp.times;
+                b.Type = Booster.GetTypeFromString(simpleBooster.name);
+                b.ExpirationTime = DateTime.UtcNow.AddSeconds(simpleBooster.expiry);
+                b.Influence = (int)simpleBooster.times;
             }
             else
             {
