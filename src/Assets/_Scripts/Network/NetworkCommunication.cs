@@ -258,8 +258,7 @@ public class NetworkCommunication
 
     public string GetUniqueIdentifier()
     {
-        string mac = SystemInfo.deviceUniqueIdentifier;
-        return mac;
+        return SystemInfo.deviceUniqueIdentifier;
     }
 
     private string GetMacAddress()
@@ -2366,8 +2365,7 @@ public class NetworkCommunication
                     UserDailyInfo di = JsonConvert.DeserializeObject<UserDailyInfo>(levelStats[2].ToString());
                     string lastUpdate = ui.lastUpdate;
                     PlayerPrefs.SetString("bt-lst", Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, lastUpdate));
-                    UserInfo ui2 = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(ui, uri, di);
-                    ui = ui2;
+                    ui = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(ui, uri, di);
 
                     if (OnUserInfoSucceed != null)
                     {
@@ -2414,7 +2412,7 @@ public class NetworkCommunication
                 }
                 if (Constants.TIME_TO_DRAW.timeLeftInSeconds > 0)
                 {
-                    DateTime compareDate = DateTime.UtcNow.AddSeconds((double)Constants.TIME_TO_DRAW.timeLeftInSeconds);
+                    DateTime compareDate = DateTime.UtcNow.AddSeconds(Constants.TIME_TO_DRAW.timeLeftInSeconds);
                     DateTime eventDate = new DateTime();
                     if (localEventDateStrDec != string.Empty)
                     {
@@ -2647,7 +2645,7 @@ public class NetworkCommunication
 
                 if (DateTime.TryParseExact(potData[i].targetDraw, "yyyy-MM-dd HH:mm:ss.f", CultureInfo.InvariantCulture, DateTimeStyles.None, out p.EndTime))
                 {
-                    p.StartTime = p.EndTime.AddDays((double)(-potData[i].nextDrawCyclePerDays));
+                    p.StartTime = p.EndTime.AddDays(-potData[i].nextDrawCyclePerDays);
                     ps.Add(p);
                 }
                 else
