@@ -283,7 +283,7 @@ public class NetworkCommunication
 
     public void ForceLogout(PANEL toPanel = PANEL.LOGIN_CHOICE)
     {
-        this.Logout(false, toPanel);
+        Logout(false, toPanel);
     }
 
     public void FailedTimeoutLogin()
@@ -293,7 +293,7 @@ public class NetworkCommunication
         {
             ForegroundManager.Instance.OpenPopupSpecial(POPUP.NO_INTERNET, Constants.GetSpecialInfo("no_internet"), null, null, (str) =>
             {
-                this.Logout(false, PANEL.LOGIN_CHOICE);
+                Logout(false, PANEL.LOGIN_CHOICE);
             });
         }
     }
@@ -325,7 +325,7 @@ public class NetworkCommunication
                 }
                 else if (PanelManager.Instance.type == PANEL.NONE || PanelManager.Instance.type == PANEL.LOGIN_CHOICE)
                 {
-                    this.Logout(false, PANEL.LOGIN_CHOICE);
+                    Logout(false, PANEL.LOGIN_CHOICE);
                 }
             });
         }
@@ -351,9 +351,9 @@ public class NetworkCommunication
     private void RetryAtIntro()
     {
         ResetAllData(true);
-        this._isSessionExpired = false;
-        this._isOnline = false;
-        this._isReconnectionUnRegister = false;
+        _isSessionExpired = false;
+        _isOnline = false;
+        _isReconnectionUnRegister = false;
         if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
             PlatformPanelManager.Instance.CleanupEvents();
@@ -451,7 +451,7 @@ public class NetworkCommunication
     public void ReConnectionCallback(bool isConnect)
     {
         _isOnline = isConnect;
-        if (!this.registered)
+        if (!registered)
         {
             _isReconnectionUnRegister = true;
             LoginManager.Instance.LoginApp(() =>
@@ -472,7 +472,7 @@ public class NetworkCommunication
         }
         else if (OnConnection != null)
         {
-            NetworkCommunication.OnConnection.Invoke(_isOnline, REST.NONE);
+            OnConnection.Invoke(_isOnline, REST.NONE);
         }
     }
 
@@ -481,7 +481,7 @@ public class NetworkCommunication
         _isOnline = isConnect;
         if (OnConnection != null)
         {
-            NetworkCommunication.OnConnection.Invoke(_isOnline, REST.NONE);
+            OnConnection.Invoke(_isOnline, REST.NONE);
         }
     }
 
@@ -663,7 +663,7 @@ public class NetworkCommunication
     public void GetUserStart()
     {
         _eventType = (int)EVENT_TYPE.START;
-        if (this.registered)
+        if (registered)
         {
             PlatformSharedDataManager.Instance.SetCurrentUser(PlayerPrefs.GetString("BigTimeAppID", string.Empty), PlayerPrefs.GetString("BigTimeAppToken", string.Empty), PlayerPrefs.GetString("BigTimeUserID", string.Empty), PlayerPrefs.GetString("BigTimeUserAccessToken", string.Empty));
         }
@@ -675,7 +675,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserEnd()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -687,7 +687,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserPot()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -699,7 +699,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserInfo()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -733,12 +733,12 @@ public class NetworkCommunication
     {
         if (gameId != string.Empty)
         {
-            this._gameId = gameId;
+            _gameId = gameId;
         }
 
         if (score != -1L)
         {
-            this._score = score;
+            _score = score;
         }
 
         if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
@@ -755,7 +755,7 @@ public class NetworkCommunication
     {
         if (gameId != string.Empty)
         {
-            this._gameId = gameId;
+            _gameId = gameId;
         }
 
         ConnectToServer(REST.GET_USER_SCORE_PA_LB);
@@ -821,7 +821,7 @@ public class NetworkCommunication
 
     public void AddAndActivateBooster(BoosterType boosterType)
     {
-        if (this._isOnline)
+        if (_isOnline)
         {
             _boosterType = boosterType;
             ConnectToServer(REST.ADD_AND_ACTIVATE_BOOSTER);
@@ -891,7 +891,7 @@ public class NetworkCommunication
         if (isRefEmployee)
         {
             // the invite tickets are added once the server takes the credit (UpdateRefTicket, ADD_CREDIT)
-            this.AddCredit("Bonus", "user_bonus", 1, 0);
+            AddCredit("Bonus", "user_bonus", 1, 0);
         }
         else
         {
@@ -902,7 +902,7 @@ public class NetworkCommunication
 
     public void AddPendingReferral(string nameAndLastNames)
     {
-        this._nameAndLastNames = nameAndLastNames;
+        _nameAndLastNames = nameAndLastNames;
         ConnectToServer(REST.ADD_PENDING_REF);
     }
 
@@ -936,13 +936,13 @@ public class NetworkCommunication
 
     public void DepositBank(string amount)
     {
-        this._bankAmount = amount;
+        _bankAmount = amount;
         ConnectToServer(REST.DEPOSIT_BANK);
     }
 
     public void WithDrawBank(string amount)
     {
-        this._bankAmount = amount;
+        _bankAmount = amount;
         ConnectToServer(REST.WITHDRAW_BANK);
     }
 
@@ -953,7 +953,7 @@ public class NetworkCommunication
 
     public void TransferCash(string cashEncrypt = "")
     {
-        this._transferAmount = cashEncrypt;
+        _transferAmount = cashEncrypt;
         ConnectToServer(REST.TRANSFER_CASH);
     }
     #endregion
@@ -1078,7 +1078,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.AGREEMENT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1089,7 +1089,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_START:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1100,7 +1100,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_INFO:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1111,7 +1111,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_POT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1122,7 +1122,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_END:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1166,7 +1166,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_ACTIVE_BOOSTER_SIMPLE:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1177,7 +1177,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_AND_ACTIVATE_BOOSTER:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1188,7 +1188,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TUTORIAL_SAW:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1210,7 +1210,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.UPDATE_CHARITY:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1221,7 +1221,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ENTER_REF_CODE:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1232,7 +1232,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_PENDING_REF:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1243,7 +1243,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_REF_EARNED_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1254,7 +1254,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_EARNED_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1265,7 +1265,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_REF_PENDING_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1276,7 +1276,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.DAILY_BONUS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1317,7 +1317,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_USER_SCORE_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1328,7 +1328,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_USER_SCORE_PA_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1339,7 +1339,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_SCORE_PA_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1350,7 +1350,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1362,7 +1362,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_APP_BONUS_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1374,7 +1374,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.CHECK_BONUS_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1385,7 +1385,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.SUBMIT_PUSH_INFO:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1407,7 +1407,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.SWITCH_TO_FB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1422,7 +1422,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.LOGOUT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1444,7 +1444,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.DEPOSIT_BANK:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1455,7 +1455,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.WITHDRAW_BANK:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1477,7 +1477,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.CASH_CLAIM:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1491,20 +1491,20 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                if (!this.registered || string.IsNullOrEmpty(this._transferAmount))
+                if (!registered || string.IsNullOrEmpty(_transferAmount))
                 {
                     registeredException = true;
                 }
                 else
                 {
                     url = restDomain + "/tran/pconv/" + _userId;
-                    long ticket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, this._transferAmount);
+                    long ticket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, _transferAmount);
                     request = new TransferTicket(restType, url, _accessToken,
                         MD5_SALT, _userId, ticket.ToString());
                 }
                 break;
             case REST.TEST:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1577,21 +1577,21 @@ public class NetworkCommunication
         bool isRefChecking = false;
         bool isRefEmployee = false;
 
-        if (!string.IsNullOrEmpty(this._refCode))
+        if (!string.IsNullOrEmpty(_refCode))
         {
             isRefChecking = true;
-            isRefEmployee = this._refCode.LastIndexOf('!') == this._refCode.Length - 1;
+            isRefEmployee = _refCode.LastIndexOf('!') == _refCode.Length - 1;
         }
 
-        this._refCode = string.Empty;
-        this._slots = string.Empty;
+        _refCode = string.Empty;
+        _slots = string.Empty;
 
-        if (this._isSessionExpired)
+        if (_isSessionExpired)
         {
             return;
         }
 
-        this._isOnline = true;
+        _isOnline = true;
         PlatformDebugConsole.Print("type = " + type.ToString());
         switch (type)
         {
@@ -1614,7 +1614,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_PROD_INFO:
-                this.SetProductInformation(data);
+                SetProductInformation(data);
                 if (OnGetProductInfo != null)
                 {
                     OnGetProductInfo.Invoke();
@@ -1629,12 +1629,12 @@ public class NetworkCommunication
             case REST.BUNDLE_LOADED:
                 break;
             case REST.LOGIN_FB:
-                this.LoginGameSucceed(data, true);
+                LoginGameSucceed(data, true);
                 break;
             case REST.REGISTER_EMAIL:
             case REST.LOGIN_EMAIL:
             case REST.LOGIN_GUEST:
-                this.LoginGameSucceed(data, false);
+                LoginGameSucceed(data, false);
                 break;
             case REST.AGREEMENT:
                 break;
@@ -1642,7 +1642,7 @@ public class NetworkCommunication
                 CheckUserInfo(data);
                 break;
             case REST.GET_USER_INFO:
-                this.SetAllData("user", data);
+                SetAllData("user", data);
                 break;
             case REST.GET_USER_POT:
                 CheckUserInfo(data);
@@ -1661,18 +1661,18 @@ public class NetworkCommunication
             case REST.GET_AVERAGE_TICKET:
                 break;
             case REST.GET_CURRENT_COUNTDOWN:
-                this.SetAllData("countdown", data);
+                SetAllData("countdown", data);
                 break;
             case REST.GET_ACTIVE_BOOSTER_SIMPLE:
-                this.SetBooster(false, data);
+                SetBooster(false, data);
                 break;
             case REST.ADD_AND_ACTIVATE_BOOSTER:
-                this.SetBooster(true, data);
+                SetBooster(true, data);
                 break;
             case REST.TUTORIAL_SAW:
                 break;
             case REST.GET_CHARITY:
-                this.SetAllData("charities", data);
+                SetAllData("charities", data);
                 break;
             case REST.UPDATE_CHARITY:
                 break;
@@ -1717,7 +1717,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_WINNER:
-                this.SetWinnerLists(data);
+                SetWinnerLists(data);
                 break;
             case REST.LIKE_WINNER:
                 break;
@@ -1737,7 +1737,7 @@ public class NetworkCommunication
             case REST.ADD_CREDIT:
                 if (isRefChecking && isRefEmployee)
                 {
-                    this.UpdateRefTicket();
+                    UpdateRefTicket();
                 }
                 if (OnAddedCreditSucceed != null)
                 {
@@ -1747,7 +1747,7 @@ public class NetworkCommunication
             case REST.ADD_APP_BONUS_CREDIT:
                 if (isRefChecking && isRefEmployee)
                 {
-                    this.UpdateRefTicket();
+                    UpdateRefTicket();
                 }
                 if (OnAddedAppBonusCreditSucceed != null)
                 {
@@ -1763,10 +1763,10 @@ public class NetworkCommunication
             case REST.SUBMIT_PUSH_INFO:
                 break;
             case REST.RESET_PASSWORD:
-                this.ReturnToEmail();
+                ReturnToEmail();
                 break;
             case REST.SWITCH_TO_FB:
-                this.SetSwitchToFacebook(data);
+                SetSwitchToFacebook(data);
                 break;
             case REST.LOGOUT:
                 break;
@@ -1793,7 +1793,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                this._transferAmount = string.Empty;
+                _transferAmount = string.Empty;
                 if (OnTransferTicket != null)
                 {
                     OnTransferTicket.Invoke(true);
@@ -1806,14 +1806,14 @@ public class NetworkCommunication
 
     private void OnCallFailed(REST type, bool updateConnection)
     {
-        this._refCode = string.Empty;
-        this._slots = string.Empty;
+        _refCode = string.Empty;
+        _slots = string.Empty;
 
-        this._isOnline = false;
+        _isOnline = false;
         switch (type)
         {
             case REST.REGISTER_APP:
-                if (this.userId == string.Empty)
+                if (userId == string.Empty)
                 {
                     if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                     {
@@ -1824,7 +1824,7 @@ public class NetworkCommunication
                         SceneManager.Instance.ClearAllCache();
                     }
 
-                    this.ReturnToLoginChoice();
+                    ReturnToLoginChoice();
                 }
                 break;
             case REST.GET_BUNDLE:
@@ -1868,11 +1868,11 @@ public class NetworkCommunication
                     }
                     if (PlayerPrefs.GetInt("BigTimeGuestUser", 0) == 1)
                     {
-                        this.ReturnToRegisterChoice();
+                        ReturnToRegisterChoice();
                     }
                     else
                     {
-                        this.ReturnToLoginChoice();
+                        ReturnToLoginChoice();
                     }
                 }
                 break;
@@ -1882,13 +1882,13 @@ public class NetworkCommunication
                     if (PlatformPanelManager.Instance.currentScene == SCENE.MAIN)
                     {
                         PlatformPanelManager.Instance.ClearAllCache();
-                        this.ReturnToEmail();
+                        ReturnToEmail();
                     }
                 }
                 else if (SceneManager.Instance.currentScene == SCENE.MAIN)
                 {
                     SceneManager.Instance.ClearAllCache();
-                    this.ReturnToEmail();
+                    ReturnToEmail();
                 }
                 break;
             case REST.LOGIN_GUEST:
@@ -1900,7 +1900,7 @@ public class NetworkCommunication
                 {
                     SceneManager.Instance.ClearAllCache();
                 }
-                this.ReturnToLoginChoice();
+                ReturnToLoginChoice();
                 break;
             case REST.AGREEMENT:
                 break;
@@ -1982,7 +1982,7 @@ public class NetworkCommunication
             case REST.UPDATE_CHARITY:
                 break;
             case REST.ENTER_REF_CODE:
-                if (!string.IsNullOrEmpty(this._refFbId) && OnEnterRefCode != null)
+                if (!string.IsNullOrEmpty(_refFbId) && OnEnterRefCode != null)
                 {
                     OnEnterRefCode.Invoke(false);
                 }
@@ -2088,7 +2088,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                this._transferAmount = string.Empty;
+                _transferAmount = string.Empty;
                 if (OnTransferTicket != null)
                 {
                     OnTransferTicket.Invoke(false);
@@ -2188,7 +2188,7 @@ public class NetworkCommunication
         }
         else if (OnLoginGameFinished != null)
         {
-            NetworkCommunication.OnLoginGameFinished.Invoke();
+            OnLoginGameFinished.Invoke();
         }
     }
 
@@ -2261,7 +2261,7 @@ public class NetworkCommunication
         var sections = JsonConvert.DeserializeObject<Dictionary<string, object>>(data);
         foreach (KeyValuePair<string, object> item in sections)
         {
-            if (this._isSessionExpired)
+            if (_isSessionExpired)
             {
                 break;
             }
@@ -2662,7 +2662,7 @@ public class NetworkCommunication
                 GetAverageTicketAmt();
                 if (callCountdown)
                 {
-                    this.GetCurrentCountDown();
+                    GetCurrentCountDown();
                 }
             }
         }
