@@ -302,8 +302,7 @@ public class TalnetroAdsManager : MonoBehaviour {
 	
 	IEnumerator downloadImage(string url, string filename) 
 	{
-		string imgFile = Application.persistentDataPath + "/" + filename;
-		string imgFilePath = imgFile;
+		string imgFilePath = Application.persistentDataPath + "/" + filename;
 		
 		if (!File.Exists(imgFilePath))
 		{
@@ -472,7 +471,7 @@ public class TalnetroAdsManager : MonoBehaviour {
 				_adsPriorityList[_currentAdIndex] --;
 			}
 
-			float totalPriorityWeight = this.GetTotalPriortyWeight();
+			float totalPriorityWeight = GetTotalPriortyWeight();
 			if( totalPriorityWeight <= 0 )
 			{
 				PlayerPrefs.SetString("wadcurlist", string.Empty);
