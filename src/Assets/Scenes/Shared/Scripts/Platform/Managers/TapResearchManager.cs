@@ -61,8 +61,8 @@ public class TapResearchManager : MonoBehaviour
 		if( PlayerPrefs.GetInt( "uvtr", 0) == 1 )
 		{
 			int pendingQuantity = TALNETRO.Encryption.DecryptInt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", PlayerPrefs.GetString("trpr", string.Empty));
-			string encrpyQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", pendingQuantity + quantity);
-			PlayerPrefs.SetString("trpr", encrpyQuantity);
+			string encryptedQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", pendingQuantity + quantity);
+			PlayerPrefs.SetString("trpr", encryptedQuantity);
 		}
 	}	
 	
@@ -88,14 +88,14 @@ public class TapResearchManager : MonoBehaviour
 	{	
 		if( PlayerPrefs.GetInt( "uvtr", 0) == 1 )
 		{
-			string encrpyQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", 0);
-			string newQuantity = PlayerPrefs.GetString("trpr", encrpyQuantity);
+			string encryptedQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", 0);
+			string storedQuantity = PlayerPrefs.GetString("trpr", encryptedQuantity);
 			
-			int quantity = TALNETRO.Encryption.DecryptInt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", newQuantity);
+			int quantity = TALNETRO.Encryption.DecryptInt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", storedQuantity);
 			
 			if( quantity != 0 )
 			{
-				return (long)quantity;
+				return quantity;
 			}			
 		}
 		return -1;
@@ -103,7 +103,7 @@ public class TapResearchManager : MonoBehaviour
 
 	public void EmptyPendingReward()
 	{
-		string encrpyQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", 0);
-		PlayerPrefs.SetString("trpr", encrpyQuantity);
+		string encryptedQuantity = TALNETRO.Encryption.Encrypt("ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER", 0);
+		PlayerPrefs.SetString("trpr", encryptedQuantity);
 	}
 }
