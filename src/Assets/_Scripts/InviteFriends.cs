@@ -37,8 +37,8 @@ public class InviteFriends : Panel
             }
         }
 
-        string str = string.Format("{0:0.00}", Constants.CASH_DATA.CashConstantAmount);
-        infoText.ReplaceWithStringAndPural(true, Constants.INVITE_TICKET_AMOUNT, new[] { TALNETRO.Conversion.AddCommas(Constants.INVITE_TICKET_AMOUNT), str }, null, null);
+        string cashAmountText = string.Format("{0:0.00}", Constants.CASH_DATA.CashConstantAmount);
+        infoText.ReplaceWithStringAndPural(true, Constants.INVITE_TICKET_AMOUNT, new[] { TALNETRO.Conversion.AddCommas(Constants.INVITE_TICKET_AMOUNT), cashAmountText }, null, null);
     }
 
     public override void Init()

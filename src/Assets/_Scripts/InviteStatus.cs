@@ -112,8 +112,8 @@ public class InviteStatus : Panel
         }
         else
         {
-            string str = string.Format("{0:0.00}", kMinCash);
-            ForegroundManager.Instance.OpenPopup1Btn(POPUP.SIMPLE_DIALOG, "You must have a minimum balance of $" + str + " to cash out.", "Info", "Ok");
+            string minCashText = string.Format("{0:0.00}", kMinCash);
+            ForegroundManager.Instance.OpenPopup1Btn(POPUP.SIMPLE_DIALOG, "You must have a minimum balance of $" + minCashText + " to cash out.", "Info", "Ok");
         }
     }
 

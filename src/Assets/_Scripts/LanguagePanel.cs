@@ -69,7 +69,7 @@ public class LanguagePanel : Panel
             }
             else
             {
-                SmartCultureInfo tmpInfo = LanguageManager.Instance.GetSupportedSystemLanguage();
+                SmartCultureInfo systemLanguage = LanguageManager.Instance.GetSupportedSystemLanguage();
                 GameObject buttonLang = Instantiate(ButtonLanguage);
                 buttonLang.transform.SetParent(content.transform);
                 buttonLang.transform.localPosition = Vector3.zero;
@@ -77,7 +77,7 @@ public class LanguagePanel : Panel
                 buttonLang.transform.localRotation = Quaternion.identity;
 
                 Text lanNativeText = buttonLang.GetComponentsInChildren<Text>(true)[0];
-                lanNativeText.text = tmpInfo.nativeName;
+                lanNativeText.text = systemLanguage.nativeName;
 
                 Button button = buttonLang.GetComponent<Button>();
                 _allButtons.Add(button);

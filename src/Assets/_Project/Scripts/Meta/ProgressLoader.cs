@@ -13,9 +13,9 @@ public class ProgressLoader : MonoBehaviour {
         }
 
         if(text != null) {
-            int v = (int) ( value * 100f );
-            string t = v.ToString() + "%";
-            text.ReplaceWithString(new string[] { t }, null);
+            int percent = (int) ( value * 100f );
+            string percentText = percent.ToString() + "%";
+            text.ReplaceWithString(new string[] { percentText }, null);
         }
     }
 }
