@@ -132,9 +132,7 @@ public class InviteButtons : Panel
         ForegroundManager.Instance.PlayTouchEffectForwardSound();
         if (facebookButton.gameObject.activeSelf)
         {
-            bool shopType = false;
-            shopType = true;            
-            string message = Constants.REFERRAL_MSG(Constants.INVITE_TICKET_AMOUNT, Pots.Instance.CurrentPot.EndSize, shopType);
+            string message = Constants.REFERRAL_MSG(Constants.INVITE_TICKET_AMOUNT, Pots.Instance.CurrentPot.EndSize, true);
             NativeManager.Instance.SendFBMessage(Constants.LINK_CODE, message, string.Empty, "https://images.example/s/img/game_BT.jpg", message);
         }
     }
