@@ -2359,17 +2359,17 @@ public class NetworkCommunication
             case "user":
                 try
                 {
-                    object[] levelStats = JsonConvert.DeserializeObject<object[]>(data);
-                    UserInfo ui = JsonConvert.DeserializeObject<UserInfo>(levelStats[0].ToString());
-                    UserRefInfo uri = JsonConvert.DeserializeObject<UserRefInfo>(levelStats[1].ToString());
-                    UserDailyInfo di = JsonConvert.DeserializeObject<UserDailyInfo>(levelStats[2].ToString());
-                    string lastUpdate = ui.lastUpdate;
+                    object[] userParts = JsonConvert.DeserializeObject<object[]>(data);
+                    UserInfo userInfo = JsonConvert.DeserializeObject<UserInfo>(userParts[0].ToString());
+                    UserRefInfo refInfo = JsonConvert.DeserializeObject<UserRefInfo>(userParts[1].ToString());
+                    UserDailyInfo dailyInfo = JsonConvert.DeserializeObject<UserDailyInfo>(userParts[2].ToString());
+                    string lastUpdate = userInfo.lastUpdate;
                     PlayerPrefs.SetString("bt-lst", Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, lastUpdate));
-                    ui = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(ui, uri, di);
+                    userInfo = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(userInfo, refInfo, dailyInfo);
 
                     if (OnUserInfoSucceed != null)
                     {
-                        OnUserInfoSucceed.Invoke(ui, uri, di);
+                        OnUserInfoSucceed.Invoke(userInfo, refInfo, dailyInfo);
                     }
                 }
                 catch (Exception e)
