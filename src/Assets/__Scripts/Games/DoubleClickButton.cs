@@ -40,8 +40,8 @@ public class DoubleClickButton : MonoBehaviour, IPointerUpHandler, IPointerDownH
     {
         if (_clickCount == 1)
         {
-            float disTime = Time.time - _startClick;
-            if (disTime < TIME_BTW_CLICK && !_isTrigger)
+            float elapsedTime = Time.time - _startClick;
+            if (elapsedTime < TIME_BTW_CLICK && !_isTrigger)
             {
                 _isTrigger = true;
                 if (onDoubleClick != null)
