@@ -258,8 +258,7 @@ public class NetworkCommunication
 
     public string GetUniqueIdentifier()
     {
-        string mac = SystemInfo.deviceUniqueIdentifier;
-        return mac;
+        return SystemInfo.deviceUniqueIdentifier;
     }
 
     private string GetMacAddress()
@@ -284,7 +283,7 @@ public class NetworkCommunication
 
     public void ForceLogout(PANEL toPanel = PANEL.LOGIN_CHOICE)
     {
-        this.Logout(false, toPanel);
+        Logout(false, toPanel);
     }
 
     public void FailedTimeoutLogin()
@@ -294,7 +293,7 @@ public class NetworkCommunication
         {
             ForegroundManager.Instance.OpenPopupSpecial(POPUP.NO_INTERNET, Constants.GetSpecialInfo("no_internet"), null, null, (str) =>
             {
-                this.Logout(false, PANEL.LOGIN_CHOICE);
+                Logout(false, PANEL.LOGIN_CHOICE);
             });
         }
     }
@@ -326,7 +325,7 @@ public class NetworkCommunication
                 }
                 else if (PanelManager.Instance.type == PANEL.NONE || PanelManager.Instance.type == PANEL.LOGIN_CHOICE)
                 {
-                    this.Logout(false, PANEL.LOGIN_CHOICE);
+                    Logout(false, PANEL.LOGIN_CHOICE);
                 }
             });
         }
@@ -352,9 +351,9 @@ public class NetworkCommunication
     private void RetryAtIntro()
     {
         ResetAllData(true);
-        this._isSessionExpired = false;
-        this._isOnline = false;
-        this._isReconnectionUnRegister = false;
+        _isSessionExpired = false;
+        _isOnline = false;
+        _isReconnectionUnRegister = false;
         if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
             PlatformPanelManager.Instance.CleanupEvents();
@@ -452,7 +451,7 @@ public class NetworkCommunication
     public void ReConnectionCallback(bool isConnect)
     {
         _isOnline = isConnect;
-        if (!this.registered)
+        if (!registered)
         {
             _isReconnectionUnRegister = true;
             LoginManager.Instance.LoginApp(() =>
@@ -473,7 +472,7 @@ public class NetworkCommunication
         }
         else if (OnConnection != null)
         {
-            NetworkCommunication.OnConnection.Invoke(_isOnline, REST.NONE);
+            OnConnection.Invoke(_isOnline, REST.NONE);
         }
     }
 
@@ -482,7 +481,7 @@ public class NetworkCommunication
         _isOnline = isConnect;
         if (OnConnection != null)
         {
-            NetworkCommunication.OnConnection.Invoke(_isOnline, REST.NONE);
+            OnConnection.Invoke(_isOnline, REST.NONE);
         }
     }
 
@@ -664,7 +663,7 @@ public class NetworkCommunication
     public void GetUserStart()
     {
         _eventType = (int)EVENT_TYPE.START;
-        if (this.registered)
+        if (registered)
         {
             PlatformSharedDataManager.Instance.SetCurrentUser(PlayerPrefs.GetString("BigTimeAppID", string.Empty), PlayerPrefs.GetString("BigTimeAppToken", string.Empty), PlayerPrefs.GetString("BigTimeUserID", string.Empty), PlayerPrefs.GetString("BigTimeUserAccessToken", string.Empty));
         }
@@ -676,7 +675,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserEnd()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -688,7 +687,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserPot()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -700,7 +699,7 @@ public class NetworkCommunication
     /// </summary>
     public void GetUserInfo()
     {
-        if (!this.registered)
+        if (!registered)
         {
             return;
         }
@@ -734,12 +733,12 @@ public class NetworkCommunication
     {
         if (gameId != string.Empty)
         {
-            this._gameId = gameId;
+            _gameId = gameId;
         }
 
         if (score != -1L)
         {
-            this._score = score;
+            _score = score;
         }
 
         if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
@@ -756,7 +755,7 @@ public class NetworkCommunication
     {
         if (gameId != string.Empty)
         {
-            this._gameId = gameId;
+            _gameId = gameId;
         }
 
         ConnectToServer(REST.GET_USER_SCORE_PA_LB);
@@ -822,7 +821,7 @@ public class NetworkCommunication
 
     public void AddAndActivateBooster(BoosterType boosterType)
     {
-        if (this._isOnline)
+        if (_isOnline)
         {
             _boosterType = boosterType;
             ConnectToServer(REST.ADD_AND_ACTIVATE_BOOSTER);
@@ -892,7 +891,7 @@ public class NetworkCommunication
         if (isRefEmployee)
         {
             // the invite tickets are added once the server takes the credit (UpdateRefTicket, ADD_CREDIT)
-            this.AddCredit("Bonus", "user_bonus", 1, 0);
+            AddCredit("Bonus", "user_bonus", 1, 0);
         }
         else
         {
@@ -903,7 +902,7 @@ public class NetworkCommunication
 
     public void AddPendingReferral(string nameAndLastNames)
     {
-        this._nameAndLastNames = nameAndLastNames;
+        _nameAndLastNames = nameAndLastNames;
         ConnectToServer(REST.ADD_PENDING_REF);
     }
 
@@ -937,13 +936,13 @@ public class NetworkCommunication
 
     public void DepositBank(string amount)
     {
-        this._bankAmount = amount;
+        _bankAmount = amount;
         ConnectToServer(REST.DEPOSIT_BANK);
     }
 
     public void WithDrawBank(string amount)
     {
-        this._bankAmount = amount;
+        _bankAmount = amount;
         ConnectToServer(REST.WITHDRAW_BANK);
     }
 
@@ -954,7 +953,7 @@ public class NetworkCommunication
 
     public void TransferCash(string cashEncrypt = "")
     {
-        this._transferAmount = cashEncrypt;
+        _transferAmount = cashEncrypt;
         ConnectToServer(REST.TRANSFER_CASH);
     }
     #endregion
@@ -1079,7 +1078,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.AGREEMENT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1090,7 +1089,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_START:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1101,7 +1100,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_INFO:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1112,7 +1111,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_POT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1123,7 +1122,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_END:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1167,7 +1166,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_ACTIVE_BOOSTER_SIMPLE:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1178,7 +1177,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_AND_ACTIVATE_BOOSTER:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1189,7 +1188,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TUTORIAL_SAW:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1211,7 +1210,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.UPDATE_CHARITY:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1222,7 +1221,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ENTER_REF_CODE:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1233,7 +1232,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_PENDING_REF:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1244,7 +1243,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_REF_EARNED_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1255,7 +1254,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_EARNED_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1266,7 +1265,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_REF_PENDING_LISTS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1277,7 +1276,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.DAILY_BONUS:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1318,7 +1317,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_USER_SCORE_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1329,7 +1328,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_USER_SCORE_PA_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1340,7 +1339,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_USER_SCORE_PA_LB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1351,7 +1350,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1363,7 +1362,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.ADD_APP_BONUS_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1375,7 +1374,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.CHECK_BONUS_CREDIT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1386,7 +1385,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.SUBMIT_PUSH_INFO:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1408,7 +1407,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.SWITCH_TO_FB:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1423,7 +1422,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.LOGOUT:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1445,7 +1444,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.DEPOSIT_BANK:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1456,7 +1455,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.WITHDRAW_BANK:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1478,7 +1477,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.CASH_CLAIM:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1492,20 +1491,20 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                if (!this.registered || string.IsNullOrEmpty(this._transferAmount))
+                if (!registered || string.IsNullOrEmpty(_transferAmount))
                 {
                     registeredException = true;
                 }
                 else
                 {
                     url = restDomain + "/tran/pconv/" + _userId;
-                    long ticket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, this._transferAmount);
+                    long ticket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, _transferAmount);
                     request = new TransferTicket(restType, url, _accessToken,
                         MD5_SALT, _userId, ticket.ToString());
                 }
                 break;
             case REST.TEST:
-                if (!this.registered)
+                if (!registered)
                 {
                     registeredException = true;
                 }
@@ -1557,13 +1556,13 @@ public class NetworkCommunication
         Constants.IS_REF_DEVICE_USED = true;
         PlayerProfile.refUsed = true;
         long myTicket = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, PlayerProfile.DrawPoints);
-        long ticheckconfirmedEvent = myTicket;
+        long ticketBalance = myTicket;
         if (!ForegroundManager.Instance.stripPanel.CheckTicketSync(myTicket, -1L))
         {
-            ticheckconfirmedEvent = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, OfflineCache.Instance.Data.DrawPoints);
+            ticketBalance = Encryption.DecryptLong(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, OfflineCache.Instance.Data.DrawPoints);
         }
 
-        PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, ticheckconfirmedEvent + Constants.INVITE_TICKET_AMOUNT);
+        PlayerProfile.DrawPoints = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, ticketBalance + Constants.INVITE_TICKET_AMOUNT);
         OfflineCache.Instance.Save("bigtime-offline");
         ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
 
@@ -1578,21 +1577,21 @@ public class NetworkCommunication
         bool isRefChecking = false;
         bool isRefEmployee = false;
 
-        if (!string.IsNullOrEmpty(this._refCode))
+        if (!string.IsNullOrEmpty(_refCode))
         {
             isRefChecking = true;
-            isRefEmployee = this._refCode.LastIndexOf('!') == this._refCode.Length - 1;
+            isRefEmployee = _refCode.LastIndexOf('!') == _refCode.Length - 1;
         }
 
-        this._refCode = string.Empty;
-        this._slots = string.Empty;
+        _refCode = string.Empty;
+        _slots = string.Empty;
 
-        if (this._isSessionExpired)
+        if (_isSessionExpired)
         {
             return;
         }
 
-        this._isOnline = true;
+        _isOnline = true;
         PlatformDebugConsole.Print("type = " + type.ToString());
         switch (type)
         {
@@ -1615,7 +1614,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_PROD_INFO:
-                this.SetProductInformation(data);
+                SetProductInformation(data);
                 if (OnGetProductInfo != null)
                 {
                     OnGetProductInfo.Invoke();
@@ -1630,12 +1629,12 @@ public class NetworkCommunication
             case REST.BUNDLE_LOADED:
                 break;
             case REST.LOGIN_FB:
-                this.LoginGameSucceed(data, true);
+                LoginGameSucceed(data, true);
                 break;
             case REST.REGISTER_EMAIL:
             case REST.LOGIN_EMAIL:
             case REST.LOGIN_GUEST:
-                this.LoginGameSucceed(data, false);
+                LoginGameSucceed(data, false);
                 break;
             case REST.AGREEMENT:
                 break;
@@ -1643,7 +1642,7 @@ public class NetworkCommunication
                 CheckUserInfo(data);
                 break;
             case REST.GET_USER_INFO:
-                this.SetAllData("user", data);
+                SetAllData("user", data);
                 break;
             case REST.GET_USER_POT:
                 CheckUserInfo(data);
@@ -1652,8 +1651,8 @@ public class NetworkCommunication
                 CheckUserInfo(data);
                 break;
             case REST.GET_ACTIVE_POT:
-                PotData[] pd = JsonConvert.DeserializeObject<PotData[]>(data);
-                AddPot(pd, true);
+                PotData[] pots = JsonConvert.DeserializeObject<PotData[]>(data);
+                AddPot(pots, true);
                 if (OnUpdatePot != null)
                 {
                     OnUpdatePot.Invoke(true);
@@ -1662,18 +1661,18 @@ public class NetworkCommunication
             case REST.GET_AVERAGE_TICKET:
                 break;
             case REST.GET_CURRENT_COUNTDOWN:
-                this.SetAllData("countdown", data);
+                SetAllData("countdown", data);
                 break;
             case REST.GET_ACTIVE_BOOSTER_SIMPLE:
-                this.SetBooster(false, data);
+                SetBooster(false, data);
                 break;
             case REST.ADD_AND_ACTIVATE_BOOSTER:
-                this.SetBooster(true, data);
+                SetBooster(true, data);
                 break;
             case REST.TUTORIAL_SAW:
                 break;
             case REST.GET_CHARITY:
-                this.SetAllData("charities", data);
+                SetAllData("charities", data);
                 break;
             case REST.UPDATE_CHARITY:
                 break;
@@ -1718,7 +1717,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.GET_WINNER:
-                this.SetWinnerLists(data);
+                SetWinnerLists(data);
                 break;
             case REST.LIKE_WINNER:
                 break;
@@ -1738,7 +1737,7 @@ public class NetworkCommunication
             case REST.ADD_CREDIT:
                 if (isRefChecking && isRefEmployee)
                 {
-                    this.UpdateRefTicket();
+                    UpdateRefTicket();
                 }
                 if (OnAddedCreditSucceed != null)
                 {
@@ -1748,7 +1747,7 @@ public class NetworkCommunication
             case REST.ADD_APP_BONUS_CREDIT:
                 if (isRefChecking && isRefEmployee)
                 {
-                    this.UpdateRefTicket();
+                    UpdateRefTicket();
                 }
                 if (OnAddedAppBonusCreditSucceed != null)
                 {
@@ -1764,10 +1763,10 @@ public class NetworkCommunication
             case REST.SUBMIT_PUSH_INFO:
                 break;
             case REST.RESET_PASSWORD:
-                this.ReturnToEmail();
+                ReturnToEmail();
                 break;
             case REST.SWITCH_TO_FB:
-                this.SetSwitchToFacebook(data);
+                SetSwitchToFacebook(data);
                 break;
             case REST.LOGOUT:
                 break;
@@ -1794,7 +1793,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                this._transferAmount = string.Empty;
+                _transferAmount = string.Empty;
                 if (OnTransferTicket != null)
                 {
                     OnTransferTicket.Invoke(true);
@@ -1807,14 +1806,14 @@ public class NetworkCommunication
 
     private void OnCallFailed(REST type, bool updateConnection)
     {
-        this._refCode = string.Empty;
-        this._slots = string.Empty;
+        _refCode = string.Empty;
+        _slots = string.Empty;
 
-        this._isOnline = false;
+        _isOnline = false;
         switch (type)
         {
             case REST.REGISTER_APP:
-                if (this.userId == string.Empty)
+                if (userId == string.Empty)
                 {
                     if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                     {
@@ -1825,7 +1824,7 @@ public class NetworkCommunication
                         SceneManager.Instance.ClearAllCache();
                     }
 
-                    this.ReturnToLoginChoice();
+                    ReturnToLoginChoice();
                 }
                 break;
             case REST.GET_BUNDLE:
@@ -1869,11 +1868,11 @@ public class NetworkCommunication
                     }
                     if (PlayerPrefs.GetInt("BigTimeGuestUser", 0) == 1)
                     {
-                        this.ReturnToRegisterChoice();
+                        ReturnToRegisterChoice();
                     }
                     else
                     {
-                        this.ReturnToLoginChoice();
+                        ReturnToLoginChoice();
                     }
                 }
                 break;
@@ -1883,13 +1882,13 @@ public class NetworkCommunication
                     if (PlatformPanelManager.Instance.currentScene == SCENE.MAIN)
                     {
                         PlatformPanelManager.Instance.ClearAllCache();
-                        this.ReturnToEmail();
+                        ReturnToEmail();
                     }
                 }
                 else if (SceneManager.Instance.currentScene == SCENE.MAIN)
                 {
                     SceneManager.Instance.ClearAllCache();
-                    this.ReturnToEmail();
+                    ReturnToEmail();
                 }
                 break;
             case REST.LOGIN_GUEST:
@@ -1901,7 +1900,7 @@ public class NetworkCommunication
                 {
                     SceneManager.Instance.ClearAllCache();
                 }
-                this.ReturnToLoginChoice();
+                ReturnToLoginChoice();
                 break;
             case REST.AGREEMENT:
                 break;
@@ -1983,7 +1982,7 @@ public class NetworkCommunication
             case REST.UPDATE_CHARITY:
                 break;
             case REST.ENTER_REF_CODE:
-                if (!string.IsNullOrEmpty(this._refFbId) && OnEnterRefCode != null)
+                if (!string.IsNullOrEmpty(_refFbId) && OnEnterRefCode != null)
                 {
                     OnEnterRefCode.Invoke(false);
                 }
@@ -2089,7 +2088,7 @@ public class NetworkCommunication
                 }
                 break;
             case REST.TRANSFER_CASH:
-                this._transferAmount = string.Empty;
+                _transferAmount = string.Empty;
                 if (OnTransferTicket != null)
                 {
                     OnTransferTicket.Invoke(false);
@@ -2189,7 +2188,7 @@ public class NetworkCommunication
         }
         else if (OnLoginGameFinished != null)
         {
-            NetworkCommunication.OnLoginGameFinished.Invoke();
+            OnLoginGameFinished.Invoke();
         }
     }
 
@@ -2259,18 +2258,18 @@ public class NetworkCommunication
 
     private void CheckUserInfo(string data)
     {
-        var DatRespense = JsonConvert.DeserializeObject<Dictionary<string, object>>(data);
-        foreach (KeyValuePair<string, object> item in DatRespense)
+        var sections = JsonConvert.DeserializeObject<Dictionary<string, object>>(data);
+        foreach (KeyValuePair<string, object> item in sections)
         {
-            if (this._isSessionExpired)
+            if (_isSessionExpired)
             {
                 break;
             }
 
             if (item.Key.IndexOf("-3") > -1)
             {
-                string RemoveString = item.Key.Replace("-3", string.Empty);
-                if (RemoveString == "pot")
+                string sectionKey = item.Key.Replace("-3", string.Empty);
+                if (sectionKey == "pot")
                 {
                     ForegroundManager.Instance.OpenPopupSimple(POPUP.SIMPLE_DIALOG, Constants.GetSimpleInfo("err_no_pot"), null, null, (str) =>
                     {
@@ -2279,7 +2278,7 @@ public class NetworkCommunication
                 }
                 else
                 {
-                    SetAllData(RemoveString, item.Value.ToString());
+                    SetAllData(sectionKey, item.Value.ToString());
                 }
             }
             else
@@ -2325,30 +2324,30 @@ public class NetworkCommunication
                 }
                 break;
             case "events":
-                GameEvent[] g = JsonConvert.DeserializeObject<GameEvent[]>(data);
+                GameEvent[] gameEvents = JsonConvert.DeserializeObject<GameEvent[]>(data);
                 TicketEvent.Events = new Dictionary<string, long>();
-                for (int i = 0; i < g.Length; i++)
+                for (int i = 0; i < gameEvents.Length; i++)
                 {
-                    if (g[i].name == "AdVideoWatch-Daily-Display")
+                    if (gameEvents[i].name == "AdVideoWatch-Daily-Display")
                     {
-                        Constants.VIDEO_TO_WATCH = (int)g[i].credit;
+                        Constants.VIDEO_TO_WATCH = (int)gameEvents[i].credit;
                     }
-                    if (g[i].name == "DeviceRefUsed")
+                    if (gameEvents[i].name == "DeviceRefUsed")
                     {
-                        Constants.IS_REF_DEVICE_USED = g[i].description == "true" ? true : false;
+                        Constants.IS_REF_DEVICE_USED = gameEvents[i].description == "true" ? true : false;
                     }
-                    if (g[i].name == "user_referral")
+                    if (gameEvents[i].name == "user_referral")
                     {
-                        Constants.INVITE_TICKET_AMOUNT = (int)g[i].credit;
+                        Constants.INVITE_TICKET_AMOUNT = (int)gameEvents[i].credit;
                     }
 
-                    if (g[i].name == "user_bonus_sp01")
+                    if (gameEvents[i].name == "user_bonus_sp01")
                     {
-                        ExclusiveConstants.APP_BONUS_CREDIT = (int)g[i].credit;
+                        ExclusiveConstants.APP_BONUS_CREDIT = (int)gameEvents[i].credit;
                     }
                     try
                     {
-                        TicketEvent.Events.Add(g[i].name, g[i].credit);
+                        TicketEvent.Events.Add(gameEvents[i].name, gameEvents[i].credit);
                     }
                     catch (Exception e)
                     {
@@ -2360,18 +2359,17 @@ public class NetworkCommunication
             case "user":
                 try
                 {
-                    object[] levelStats = JsonConvert.DeserializeObject<object[]>(data);
-                    UserInfo ui = JsonConvert.DeserializeObject<UserInfo>(levelStats[0].ToString());
-                    UserRefInfo uri = JsonConvert.DeserializeObject<UserRefInfo>(levelStats[1].ToString());
-                    UserDailyInfo di = JsonConvert.DeserializeObject<UserDailyInfo>(levelStats[2].ToString());
-                    string lastUpdate = ui.lastUpdate;
+                    object[] userParts = JsonConvert.DeserializeObject<object[]>(data);
+                    UserInfo userInfo = JsonConvert.DeserializeObject<UserInfo>(userParts[0].ToString());
+                    UserRefInfo refInfo = JsonConvert.DeserializeObject<UserRefInfo>(userParts[1].ToString());
+                    UserDailyInfo dailyInfo = JsonConvert.DeserializeObject<UserDailyInfo>(userParts[2].ToString());
+                    string lastUpdate = userInfo.lastUpdate;
                     PlayerPrefs.SetString("bt-lst", Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, lastUpdate));
-                    UserInfo ui2 = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(ui, uri, di);
-                    ui = ui2;
+                    userInfo = PlatformSharedDataManager.Instance.SyncCurrentUserInfo(userInfo, refInfo, dailyInfo);
 
                     if (OnUserInfoSucceed != null)
                     {
-                        OnUserInfoSucceed.Invoke(ui, uri, di);
+                        OnUserInfoSucceed.Invoke(userInfo, refInfo, dailyInfo);
                     }
                 }
                 catch (Exception e)
@@ -2385,18 +2383,18 @@ public class NetworkCommunication
                 break;
             case "countdown":
                 TimeToDraw[] drawTime = JsonConvert.DeserializeObject<TimeToDraw[]>(data);
-                TimeToDraw dj = null;
+                TimeToDraw timeToDraw = null;
                 if (drawTime.Length > 0)
                 {
-                    dj = drawTime[0];
+                    timeToDraw = drawTime[0];
                 }
                 else
                 {
-                    dj = new TimeToDraw(string.Empty, string.Empty, -1L, -1L);
+                    timeToDraw = new TimeToDraw(string.Empty, string.Empty, -1L, -1L);
                 }
-                Constants.TIME_TO_DRAW = dj;
-                string defaultTOkenDT = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, string.Empty);
-                string localEventDateEnc = PlayerPrefs.GetString("lsdd", defaultTOkenDT);
+                Constants.TIME_TO_DRAW = timeToDraw;
+                string defaultEventDateEnc = Encryption.Encrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, string.Empty);
+                string localEventDateEnc = PlayerPrefs.GetString("lsdd", defaultEventDateEnc);
                 string localEventDateStrDec = Encryption.Decrypt(Constants.SECURITY_NAME_KEY, Constants.SECURITY_KEY, localEventDateEnc);
                 bool canUpdateEventDateCount = true;
                 Constants.SCHEDULED_DRAW_DATE = new DateTime(1970, 1, 1);
@@ -2414,7 +2412,7 @@ public class NetworkCommunication
                 }
                 if (Constants.TIME_TO_DRAW.timeLeftInSeconds > 0)
                 {
-                    DateTime compareDate = DateTime.UtcNow.AddSeconds((double)Constants.TIME_TO_DRAW.timeLeftInSeconds);
+                    DateTime compareDate = DateTime.UtcNow.AddSeconds(Constants.TIME_TO_DRAW.timeLeftInSeconds);
                     DateTime eventDate = new DateTime();
                     if (localEventDateStrDec != string.Empty)
                     {
@@ -2474,12 +2472,12 @@ public class NetworkCommunication
                 SetBooster(false, data);
                 break;
             case "pot":
-                PotData[] bp = JsonConvert.DeserializeObject<PotData[]>(data);
-                AddPot(bp, false);
+                PotData[] pots = JsonConvert.DeserializeObject<PotData[]>(data);
+                AddPot(pots, false);
                 break;
             case "specialE":
                 List<ChallengeDetails> lists = JsonConvert.DeserializeObject<List<ChallengeDetails>>(data);
-                int lc = lists.Count;
+                int receivedCount = lists.Count;
                 List<string> defaultEvents = new List<string>()
                 {
                     "eid_1969-Challenge", "CrazyCrane-Challenge", "DynamicDash-Challenge",
@@ -2488,7 +2486,7 @@ public class NetworkCommunication
                     "SimpleStrider-Challenge", "DepthDodge-Challenge", "OuterOrbit-Challenge",
                     "TerraRova-Challenge", "ThrustVector-Challenge", "TotalRecall-Challenge",
                 };
-                for (int i = 0; i < lc; i++)
+                for (int i = 0; i < receivedCount; i++)
                 {
 
                     for (int j = 0; j < defaultEvents.Count; j++)
@@ -2510,19 +2508,19 @@ public class NetworkCommunication
 
                 if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 {
-                    ChallengeDetails letsLeapPluggCD = new ChallengeDetails();
-                    letsLeapPluggCD.eventName = "GameLetsLeap-Challenge";
-                    for (int i = 0; i < lc; i++)
+                    ChallengeDetails letsLeapChallenge = new ChallengeDetails();
+                    letsLeapChallenge.eventName = "GameLetsLeap-Challenge";
+                    for (int i = 0; i < receivedCount; i++)
                     {
-                        if (lists[i].eventName == letsLeapPluggCD.eventName)
+                        if (lists[i].eventName == letsLeapChallenge.eventName)
                         {
-                            letsLeapPluggCD.eventName = string.Empty;
+                            letsLeapChallenge.eventName = string.Empty;
                             break;
                         }
                     }
-                    if (letsLeapPluggCD.eventName != string.Empty && letsLeapPluggCD.eventName != null)
+                    if (letsLeapChallenge.eventName != string.Empty && letsLeapChallenge.eventName != null)
                     {
-                        lists.Add(letsLeapPluggCD);
+                        lists.Add(letsLeapChallenge);
                     }
                 }
 
@@ -2549,19 +2547,19 @@ public class NetworkCommunication
                 {
                     Constants.CHARITY_STATUS = JsonConvert.DeserializeObject<CharityStatus>(result[0].ToString());
                     CharityInfoData[] charityData = JsonConvert.DeserializeObject<CharityInfoData[]>(result[1].ToString());
-                    int c = charityData.Length;
+                    int charityCount = charityData.Length;
                     if (charityData.Length < Constants.MAX_CHARITY)
                     {
-                        c = charityData.Length;
+                        charityCount = charityData.Length;
                     }
                     else if (charityData.Length > Constants.MAX_CHARITY)
                     {
-                        c = Constants.MAX_CHARITY;
+                        charityCount = Constants.MAX_CHARITY;
                     }
 
                     List<CharityInfoData> temp = new List<CharityInfoData>();
                     Constants.MAX_CHARITY_TICKETS = 0;
-                    for (int i = 0; i < c; i++)
+                    for (int i = 0; i < charityCount; i++)
                     {
                         temp.Add(charityData[i]);
                         Constants.MAX_CHARITY_TICKETS += charityData[i].currentCredit;
@@ -2581,8 +2579,8 @@ public class NetworkCommunication
     private void SetProductInformation(string data)
     {
         PlatformDebugConsole.Print("**** SetProductInformation = " + data);
-        object charityData = JsonConvert.DeserializeObject<object>(data);
-        ProductInfo pInfo = JsonConvert.DeserializeObject<ProductInfo>(charityData.ToString());
+        object productData = JsonConvert.DeserializeObject<object>(data);
+        ProductInfo pInfo = JsonConvert.DeserializeObject<ProductInfo>(productData.ToString());
         ScoreManager.Instance.ScoreEventFactor = pInfo.scoreEventFactor;
         CheatCatchManager.Instance.SetLastKnownDBTime(pInfo.time);
         TalnetroAdsManager.Instance.SetAdListData(pInfo.talnetroAdIdData);
@@ -2593,11 +2591,11 @@ public class NetworkCommunication
         Booster b = new Booster();
         if (isActivate)
         {
-            SimpleActBooster csp = JsonConvert.DeserializeObject<SimpleActBooster>(data);
+            SimpleActBooster actBooster = JsonConvert.DeserializeObject<SimpleActBooster>(data);
             b.Active = true;
-            b.Type = Booster.GetTypeFromString(csp.boosterName);
-            b.ExpirationTime = DateTime.UtcNow.AddSeconds(csp.expiry);
-            b.Influence = (int)csp.times;
+            b.Type = Booster.GetTypeFromString(actBooster.boosterName);
+            b.ExpirationTime = DateTime.UtcNow.AddSeconds(actBooster.expiry);
+            b.Influence = (int)actBooster.times;
 
             PlayerPrefs.DeleteKey("BigTimeOfflineBoosterCache");
         }
@@ -2606,11 +2604,11 @@ public class NetworkCommunication
             BoosterType bType = (BoosterType)PlayerPrefs.GetInt("BigTimeOfflineBoosterCache", 0);
             if (bType == 0)
             {
-                SimpleBooster sp = JsonConvert.DeserializeObject<SimpleBooster>(data);
+                SimpleBooster simpleBooster = JsonConvert.DeserializeObject<SimpleBooster>(data);
                 b.Active = true;
-                b.Type = Booster.GetTypeFromString(sp.name);
-                b.ExpirationTime = DateTime.UtcNow.AddSeconds(sp.expiry);
-                b.Influence = (int)sp.times;
+                b.Type = Booster.GetTypeFromString(simpleBooster.name);
+                b.ExpirationTime = DateTime.UtcNow.AddSeconds(simpleBooster.expiry);
+                b.Influence = (int)simpleBooster.times;
             }
             else
             {
@@ -2647,7 +2645,7 @@ public class NetworkCommunication
 
                 if (DateTime.TryParseExact(potData[i].targetDraw, "yyyy-MM-dd HH:mm:ss.f", CultureInfo.InvariantCulture, DateTimeStyles.None, out p.EndTime))
                 {
-                    p.StartTime = p.EndTime.AddDays((double)(-potData[i].nextDrawCyclePerDays));
+                    p.StartTime = p.EndTime.AddDays(-potData[i].nextDrawCyclePerDays);
                     ps.Add(p);
                 }
                 else
@@ -2664,7 +2662,7 @@ public class NetworkCommunication
                 GetAverageTicketAmt();
                 if (callCountdown)
                 {
-                    this.GetCurrentCountDown();
+                    GetCurrentCountDown();
                 }
             }
         }
