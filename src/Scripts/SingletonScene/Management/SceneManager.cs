@@ -323,7 +323,7 @@ public class SceneManager : MonoBehaviour
         {
             { "Version", "2.9.3" },
             { "Language", LocalizationManager.Instance.LanguageCode },
-            { "Bundle Version", 14 },
+            { "Bundle Version", Constants.BUNDLE_VERSION },
             { "Platform", Constants.PLATFORM }
         });
 
@@ -333,7 +333,7 @@ public class SceneManager : MonoBehaviour
             {
                 { "Version", "2.9.3" },
                 { "Language", LocalizationManager.Instance.LanguageCode },
-                { "Bundle Version", 14 },
+                { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
             });
         }
@@ -342,7 +342,7 @@ public class SceneManager : MonoBehaviour
         // FOR CLOUD SAVE
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
 
-        if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != 14)
+        if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != Constants.BUNDLE_VERSION)
         {
             Caching.CleanCache();
         }
@@ -403,7 +403,7 @@ public class SceneManager : MonoBehaviour
             {
                 { "Version", "2.9.3" },
                 { "Language", LocalizationManager.Instance.LanguageCode },
-                { "Bundle Version", 14 },
+                { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
             });
         }
@@ -1412,14 +1412,14 @@ public class SceneManager : MonoBehaviour
 
     public IEnumerator LoadBundleWithCache<T>(string name) where T : UnityEngine.Object
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 
         yield return StartCoroutine(AssetBundleManager.LoadObject<T>(_currentGameInfo, version, name));
     }
 
     public void UnloadAssetBundle(bool allObjects = true)
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 
         if (_assetBundle != null)
         {
@@ -1495,7 +1495,7 @@ public class SceneManager : MonoBehaviour
         {
             UnloadIntroAssetBundle(true);
 
-            int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+            int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
             _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
             AssetBundleManager.OnFailed += FailedLoadBundle;
 
@@ -1675,7 +1675,7 @@ public class SceneManager : MonoBehaviour
                 {
                     ForegroundManager.Instance.ShowLoader();
 
-                    int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+                    int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
                     _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
                     AssetBundleManager.OnFailed += FailedLoadBundle;
 
@@ -1694,7 +1694,7 @@ public class SceneManager : MonoBehaviour
 
     IEnumerator DownloadProgress()
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
         yield return StartCoroutine(AssetBundleManager.DownloadAssetBundle(_currentGameInfo, version));
         _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + _currentGameInfo.Id.ToString(), 1);

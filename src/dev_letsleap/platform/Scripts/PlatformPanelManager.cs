@@ -253,7 +253,7 @@ public class PlatformPanelManager : MonoBehaviour {
             {
                 { "Version", "2.9.3" },
 				{ "Language", LocalizationManager.Instance.LanguageCode },
-				{ "Bundle Version", 14 },
+				{ "Bundle Version", Constants.BUNDLE_VERSION },
 				{ "Platform", Constants.PLATFORM }
             });
 
@@ -262,7 +262,7 @@ public class PlatformPanelManager : MonoBehaviour {
 				{
 					{ "Version", "2.9.3" },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
-					{ "Bundle Version", 14 },
+					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
 				});
 		}
@@ -271,7 +271,7 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		System.Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
 
-		if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != 14) {
+		if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != Constants.BUNDLE_VERSION) {
 			Caching.CleanCache();
 		}
 
@@ -326,7 +326,7 @@ public class PlatformPanelManager : MonoBehaviour {
 				{
 					{ "Version", "2.9.3" },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
-					{ "Bundle Version", 14 },
+					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
 				});
 		}
@@ -1142,12 +1142,12 @@ public class PlatformPanelManager : MonoBehaviour {
     }
 
 	public IEnumerator LoadBundleWithCache <T>(string name) where T : UnityEngine.Object {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		yield return StartCoroutine(AssetBundleManager.LoadObject<T>(_currentGameInfo, version, name));
 	}
 
 	public void UnloadAssetBundle (bool allObjects = true) {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		if (_assetBundle != null) {
 			AssetBundleManager.Unload(_currentGameInfo, version, true);
 			AssetBundleManager.OnFailed -= FailedLoadBundle;
@@ -1275,7 +1275,7 @@ public class PlatformPanelManager : MonoBehaviour {
 		                                         (string obj) => {
 			                                         ForegroundManager.Instance.ShowLoader(true);
 
-			                                         int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+			                                         int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 			                                         _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
 			                                         AssetBundleManager.OnFailed += FailedLoadBundle;
 			                                         if (_assetBundle == null) {
@@ -1289,7 +1289,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	}
 
 	IEnumerator DownloadProgress () {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		
 		yield return StartCoroutine(AssetBundleManager.DownloadAssetBundle(_currentGameInfo, version));
 
