@@ -981,7 +981,7 @@ public class SceneManager : MonoBehaviour
                 break;
         }
 
-        challengeMul = Mathf.Min(challengeMul, 5);
+        challengeMul = Mathf.Min(challengeMul, Constants.MAX_CHALLENGE);
 
         return challengeMul;
     }
@@ -998,7 +998,7 @@ public class SceneManager : MonoBehaviour
         switch (_currentGameInfo.Id)
         {
             case GameId.RoverRanger:
-                if(_challenges["RoverRanger-Challenge"] >= 5)
+                if(_challenges["RoverRanger-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1008,7 +1008,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.GustyGrove:
-                if(_challenges["GustyGrove-Challenge"] >= 5)
+                if(_challenges["GustyGrove-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1018,7 +1018,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.GalacticGateways:
-                if(_challenges["GalacticGateways-Challenge"] >= 5)
+                if(_challenges["GalacticGateways-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1028,7 +1028,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.BeamingBoxes:
-                if (_challenges["CrazyCrane-Challenge"] >= 5)
+                if (_challenges["CrazyCrane-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1038,7 +1038,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.KineticConsole:
-                if(_challenges["PipeStripes-Challenge"] >= 5)
+                if(_challenges["PipeStripes-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1048,7 +1048,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.SimpleStrider:
-                if(_challenges["SimpleStrider-Challenge"] >= 5)
+                if(_challenges["SimpleStrider-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1058,7 +1058,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.ChronoCombine:
-                if(_challenges["ChronoCombine-Challenge"] >= 5)
+                if(_challenges["ChronoCombine-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1068,7 +1068,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.DynamicDash:
-                if(_challenges["DynamicDash-Challenge"] >= 5)
+                if(_challenges["DynamicDash-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1078,7 +1078,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.BubblingAbyss:
-                if(_challenges["eid_1969-Challenge"] >= 5)
+                if(_challenges["eid_1969-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1088,7 +1088,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.CreationStation:
-                if (_challenges["CreationStation-Challenge"] >= 5)
+                if (_challenges["CreationStation-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1098,7 +1098,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.TerraRova:
-                if (_challenges["TerraRova-Challenge"] >= 5)
+                if (_challenges["TerraRova-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1108,7 +1108,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.OuterOrbit:
-                if (_challenges["OuterOrbit-Challenge"] >= 5)
+                if (_challenges["OuterOrbit-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1118,7 +1118,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.DepthDodge:
-                if (_challenges["DepthDodge-Challenge"] >= 5)
+                if (_challenges["DepthDodge-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1128,7 +1128,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.TotalRecall:
-                if (_challenges["TotalRecall-Challenge"] >= 5)
+                if (_challenges["TotalRecall-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1138,7 +1138,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.ThrustVector:
-                if (_challenges["ThrustVector-Challenge"] >= 5)
+                if (_challenges["ThrustVector-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }

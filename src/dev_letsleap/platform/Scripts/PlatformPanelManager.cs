@@ -817,7 +817,7 @@ public class PlatformPanelManager : MonoBehaviour {
 				break;
 		}
 
-		challnegeTimes = Mathf.Min(challnegeTimes, 5);
+		challnegeTimes = Mathf.Min(challnegeTimes, Constants.MAX_CHALLENGE);
 		return challnegeTimes;
 	}
 
@@ -829,112 +829,112 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		switch (_currentGameInfo.Id) {
 			case GameId.RoverRanger:
-				if (_challenges["RoverRanger-Challenge"] >= 5) {
+				if (_challenges["RoverRanger-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["RoverRanger-Challenge"] * 25;
 				}
 				break;
 			case GameId.GustyGrove:
-				if (_challenges["GustyGrove-Challenge"] >= 5) {
+				if (_challenges["GustyGrove-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["GustyGrove-Challenge"] * 25;
 				}
 				break;
 			case GameId.MiniGame:
-				if (_challenges["GameLetsLeap-Challenge"] >= 5) {
+				if (_challenges["GameLetsLeap-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 15 + _challenges["GameLetsLeap-Challenge"] * 25;
 				}
 				break;
 			case GameId.GalacticGateways:
-				if (_challenges["GalacticGateways-Challenge"] >= 5) {
+				if (_challenges["GalacticGateways-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["GalacticGateways-Challenge"] * 25;
 				}
 				break;
 			case GameId.BeamingBoxes:
-				if (_challenges["CrazyCrane-Challenge"] >= 5) {
+				if (_challenges["CrazyCrane-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["CrazyCrane-Challenge"] * 10;
 				}
 				break;
 			case GameId.KineticConsole:
-				if (_challenges["PipeStripes-Challenge"] >= 5) {
+				if (_challenges["PipeStripes-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["PipeStripes-Challenge"] * 10;
 				}
 				break;
 			case GameId.SimpleStrider:
-				if (_challenges["SimpleStrider-Challenge"] >= 5) {
+				if (_challenges["SimpleStrider-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["SimpleStrider-Challenge"] * 20;
 				}
 				break;
 			case GameId.ChronoCombine:
-				if (_challenges["ChronoCombine-Challenge"] >= 5) {
+				if (_challenges["ChronoCombine-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["ChronoCombine-Challenge"] * 10;
 				}
 				break;
 			case GameId.DynamicDash:
-				if (_challenges["DynamicDash-Challenge"] >= 5) {
+				if (_challenges["DynamicDash-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["DynamicDash-Challenge"] * 20;
 				}
 				break;
 			case GameId.BubblingAbyss:
-				if (_challenges["eid_1969-Challenge"] >= 5) {
+				if (_challenges["eid_1969-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["eid_1969-Challenge"] * 25;
 				}
 				break;
 			case GameId.CreationStation:
-				if (_challenges["CreationStation-Challenge"] >= 5) {
+				if (_challenges["CreationStation-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["CreationStation-Challenge"] * 25;
 				}
 				break;
 			case GameId.TerraRova:
-				if (_challenges["TerraRova-Challenge"] >= 5) {
+				if (_challenges["TerraRova-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["TerraRova-Challenge"] * 20;
 				}
 				break;
 			case GameId.OuterOrbit:
-				if (_challenges["OuterOrbit-Challenge"] >= 5) {
+				if (_challenges["OuterOrbit-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["OuterOrbit-Challenge"] * 20;
 				}
 				break;
 			case GameId.DepthDodge:
-				if (_challenges["DepthDodge-Challenge"] >= 5) {
+				if (_challenges["DepthDodge-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["DepthDodge-Challenge"] * 20;
 				}
 				break;
 			case GameId.TotalRecall:
-				if (_challenges["TotalRecall-Challenge"] >= 5) {
+				if (_challenges["TotalRecall-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["TotalRecall-Challenge"] * 10;
 				}
 				break;
 			case GameId.ThrustVector:
-				if (_challenges["ThrustVector-Challenge"] >= 5) {
+				if (_challenges["ThrustVector-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["ThrustVector-Challenge"] * 20;
