@@ -321,7 +321,7 @@ public class SceneManager : MonoBehaviour
     {
         Analytics.Analytics.CustomEvent("Start Application", new Dictionary<string, object>
         {
-            { "Version", "2.9.3" },
+            { "Version", Constants.BIGTIME_PLATFORM_VERSION },
             { "Language", LocalizationManager.Instance.LanguageCode },
             { "Bundle Version", Constants.BUNDLE_VERSION },
             { "Platform", Constants.PLATFORM }
@@ -331,7 +331,7 @@ public class SceneManager : MonoBehaviour
         {
             Analytics.Analytics.CustomEvent("First Launch", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
                 { "Language", LocalizationManager.Instance.LanguageCode },
                 { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
@@ -349,7 +349,7 @@ public class SceneManager : MonoBehaviour
 
         Constants.INVITE_LIMIT = PlayerPrefs.GetInt("BigTimeFacebookInviteLimit", Constants.INVITE_LIMIT);
 
-        PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+        PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes.ToString(), 1);
@@ -401,7 +401,7 @@ public class SceneManager : MonoBehaviour
 
             Analytics.Analytics.CustomEvent("Start Application", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
                 { "Language", LocalizationManager.Instance.LanguageCode },
                 { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
@@ -570,7 +570,7 @@ public class SceneManager : MonoBehaviour
     {
         NetworkCommunication.Instance.ResetAllData(true);
 
-        PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+        PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes.ToString(), 1);

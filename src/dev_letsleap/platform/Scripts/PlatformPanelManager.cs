@@ -251,7 +251,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	IEnumerator Start () {
 		Analytics.CustomEvent("Start Application", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
 				{ "Language", LocalizationManager.Instance.LanguageCode },
 				{ "Bundle Version", Constants.BUNDLE_VERSION },
 				{ "Platform", Constants.PLATFORM }
@@ -260,7 +260,7 @@ public class PlatformPanelManager : MonoBehaviour {
 		if (Constants.IsFirstLogin) {
 			Analytics.CustomEvent("First Launch", new Dictionary<string, object>
 				{
-					{ "Version", "2.9.3" },
+					{ "Version", Constants.BIGTIME_PLATFORM_VERSION },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
 					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
@@ -277,7 +277,7 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		// Load init values
 		Constants.INVITE_LIMIT = PlayerPrefs.GetInt("BigTimeFacebookInviteLimit", Constants.INVITE_LIMIT);
-		PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+		PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
 
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove + "", 1);
@@ -324,7 +324,7 @@ public class PlatformPanelManager : MonoBehaviour {
 
 			Analytics.CustomEvent("Start Application", new Dictionary<string, object>
 				{
-					{ "Version", "2.9.3" },
+					{ "Version", Constants.BIGTIME_PLATFORM_VERSION },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
 					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
@@ -461,7 +461,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	public void ClearAllCache () {
 		NetworkCommunication.Instance.ResetAllData(true);
 
-		PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+		PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes + "", 1);
