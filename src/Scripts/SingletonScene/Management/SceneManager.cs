@@ -1359,7 +1359,7 @@ public class SceneManager : MonoBehaviour
     {
         if (extraAssets.Length > 0)
         {
-            int version = 1;
+            int version = Constants.ASSET_VERSION;
             _introAssetBundle = AssetBundleManager.GetAssetBundles(extraAssets, version);
             if (_introAssetBundle == null)
             {
@@ -1376,7 +1376,7 @@ public class SceneManager : MonoBehaviour
 
     IEnumerator DownloadIntroProgress()
     {
-        int version = 1;
+        int version = Constants.ASSET_VERSION;
         yield return StartCoroutine(AssetBundleManager.DownloadAssetBundles(extraAssets, version));
         _introAssetBundle = AssetBundleManager.GetAssetBundles(extraAssets, version);
     }
@@ -1394,7 +1394,7 @@ public class SceneManager : MonoBehaviour
 
     public IEnumerator LoadDialogBundleWithCache<T>(string name) where T : UnityEngine.Object
     {
-        int version = 1;
+        int version = Constants.ASSET_VERSION;
 
         if (_introAssetBundle == null)
         {
@@ -1433,7 +1433,7 @@ public class SceneManager : MonoBehaviour
     {
         if (extraAssets.Length > 0)
         {
-            int version = 1;
+            int version = Constants.ASSET_VERSION;
 
             if (_introAssetBundle != null)
             {
