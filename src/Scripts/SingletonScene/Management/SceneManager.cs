@@ -522,8 +522,7 @@ public class SceneManager : MonoBehaviour
 
     public bool CheckTutorial()
     {
-        bool check = PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.Id.ToString(), 0) == 0;
-        return check;
+        return PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.Id.ToString(), 0) == 0;
     }
 
     public bool IsTutorialReady()

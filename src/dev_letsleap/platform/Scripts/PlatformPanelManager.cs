@@ -418,8 +418,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	}
 
 	public bool CheckTutorial () {
-		bool needTutorial = PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.IdAsString, 0) == 0;
-		return needTutorial;
+		return PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.IdAsString, 0) == 0;
 	}
 
 	public bool IsTutorialComplete () {
@@ -593,9 +592,7 @@ public class PlatformPanelManager : MonoBehaviour {
 			} 
 			
 			string ticketName = string.Empty;
-			long ticketTogo = 0;
-			ticketTogo = scoreNum;
-			if (ticketTogo >= ticketCount) {
+			if (scoreNum >= ticketCount) {
 				switch (gameInfo.Id) {
 					case GameId.BeamingBoxes:
 						ticketName = "CrazyCrane-Challenge";
