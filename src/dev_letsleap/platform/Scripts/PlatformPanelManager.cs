@@ -585,14 +585,14 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		// Start challenge send priority
 		if (NetworkCommunication.Instance.registered && !Constants.IS_FIRST_TIME_TUTORIAL) {
-			long ticketCount = GetChallengeNum();
-			if (ticketCount >= int.MaxValue) {
+			long challengeNum = GetChallengeNum();
+			if (challengeNum >= int.MaxValue) {
 				CallLeaderboard();
 				return;
 			} 
 			
 			string ticketName = string.Empty;
-			if (scoreNum >= ticketCount) {
+			if (scoreNum >= challengeNum) {
 				switch (gameInfo.Id) {
 					case GameId.BeamingBoxes:
 						ticketName = "CrazyCrane-Challenge";
@@ -651,11 +651,11 @@ public class PlatformPanelManager : MonoBehaviour {
 				ShowEndGamePopup.onPopupClosed += CallLeaderboard;
 				Gameover gProgressDisplay = _gameScene.gameoverPanel;
 				if (gProgressDisplay != null) {
-					int nextTicketCount = GetChallengeNum();
-					if (nextTicketCount >= int.MaxValue) {
+					int nextChallengeNum = GetChallengeNum();
+					if (nextChallengeNum >= int.MaxValue) {
 						gProgressDisplay.ShowChallenge(new string[] { "YOU", "ARE", "AWESOME!" });
 					} else {
-						gProgressDisplay.ShowChallenge(new string[] { "Next Bonus", "@", Conversion.AddCommas(nextTicketCount) });
+						gProgressDisplay.ShowChallenge(new string[] { "Next Bonus", "@", Conversion.AddCommas(nextChallengeNum) });
 					}
 				}
 			} else {
