@@ -216,7 +216,7 @@ public class LeaderboardContent : MonoBehaviour
 			newObj = leaderInfoPools [index];
 			newObj.SetActive (true);
 		} else {
-			newObj = (GameObject)Instantiate (leaderInfoPrefab);
+			newObj = Instantiate (leaderInfoPrefab);
 			newObj.transform.SetParent (myRectTransform.transform);
 			newObj.transform.localPosition = Vector3.zero;
 			newObj.transform.localEulerAngles = Vector3.zero;

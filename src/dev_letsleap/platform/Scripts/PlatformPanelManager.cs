@@ -1187,7 +1187,7 @@ public class PlatformPanelManager : MonoBehaviour {
                 GameUIScene.SetActive(false);
                 MainUIScene.SetActive(false);
                 IntroUIScene.SetActive(false);
-                DailyBonusScene = Instantiate(DailyBonusScenePrefab) as GameObject;
+                DailyBonusScene = Instantiate(DailyBonusScenePrefab);
                 DailyBonusScene.SetActive(true);
                 break;
 		}
