@@ -166,7 +166,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
         {
             return false;
         }
-        if(ExclusiveConstants.SINGLE_GAME_PLATFORM == true)
+        if(ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
             if(rewardType == REWARDTYPE.OPEN_BIGTIME || rewardType == REWARDTYPE.OPEN_MOREGAMES)
             {
@@ -234,7 +234,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
                 ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
                 ForegroundManager.Instance.stripPanel.UpdateLevelBar();
 
-                if (ExclusiveConstants.SINGLE_GAME_PLATFORM == true)
+                if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 {
                     Analytics.CustomEvent("Ads Completed Per User", new Dictionary<string, object>
                     {
@@ -276,6 +276,6 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public void AddRewardToUserData()
     {
-        updateReceivedTickets(((int)PlatformOfferRewardsManager.REWARDTYPE.NONE).ToString());
+        updateReceivedTickets(((int)REWARDTYPE.NONE).ToString());
     }
 }
