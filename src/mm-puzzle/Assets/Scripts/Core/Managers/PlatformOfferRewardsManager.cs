@@ -95,7 +95,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
     {
         bool rewarded = false;
         int currentEventIndex = int.Parse(appReward);
-        if (currentEventIndex == 5) return false;
+        if (currentEventIndex == (int)REWARDTYPE.OPEN_MOREGAMES) return false;
 
         if (!_receivedTicketList.Contains(currentEventIndex))
         {
@@ -138,7 +138,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
     //Connect to APP
     public long GetReward()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex))
         {
@@ -198,7 +198,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public string GetBonusEventID()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex) || NetworkCommunication.Instance.isOnline == false)
         {
@@ -210,7 +210,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public string GetBonusEventCode()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex) || NetworkCommunication.Instance.isOnline == false)
         {
