@@ -9,14 +9,14 @@ public class EmailInfo
 		
 				public EmailInfo()
 				{
-								this.name = string.Empty;
-								this.lastName = string.Empty;
-								this.email = PlayerPrefs.GetString ("BigTimeEmail", string.Empty);
-								this.password = PlayerPrefs.GetString ("BigTimePassword", string.Empty);
-								if (this.password != string.Empty && !System.Text.RegularExpressions.Regex.IsMatch (this.password, "^[0-9a-f]{32}$")) {
+								name = string.Empty;
+								lastName = string.Empty;
+								email = PlayerPrefs.GetString ("BigTimeEmail", string.Empty);
+								password = PlayerPrefs.GetString ("BigTimePassword", string.Empty);
+								if (password != string.Empty && !System.Text.RegularExpressions.Regex.IsMatch (password, "^[0-9a-f]{32}$")) {
 												// a password saved in plain text by an earlier version: keep only its MD5
-												this.password = TALNETRO.MD5Core.GetHashString (this.password).ToLower ();
-												PlayerPrefs.SetString ("BigTimePassword", this.password);
+												password = TALNETRO.MD5Core.GetHashString (password).ToLower ();
+												PlayerPrefs.SetString ("BigTimePassword", password);
 								}
 				}
 }
