@@ -321,9 +321,9 @@ public class SceneManager : MonoBehaviour
     {
         Analytics.Analytics.CustomEvent("Start Application", new Dictionary<string, object>
         {
-            { "Version", "2.9.3" },
+            { "Version", Constants.BIGTIME_PLATFORM_VERSION },
             { "Language", LocalizationManager.Instance.LanguageCode },
-            { "Bundle Version", 14 },
+            { "Bundle Version", Constants.BUNDLE_VERSION },
             { "Platform", Constants.PLATFORM }
         });
 
@@ -331,9 +331,9 @@ public class SceneManager : MonoBehaviour
         {
             Analytics.Analytics.CustomEvent("First Launch", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
                 { "Language", LocalizationManager.Instance.LanguageCode },
-                { "Bundle Version", 14 },
+                { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
             });
         }
@@ -342,14 +342,14 @@ public class SceneManager : MonoBehaviour
         // FOR CLOUD SAVE
         Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
 
-        if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != 14)
+        if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != Constants.BUNDLE_VERSION)
         {
             Caching.CleanCache();
         }
 
         Constants.INVITE_LIMIT = PlayerPrefs.GetInt("BigTimeFacebookInviteLimit", Constants.INVITE_LIMIT);
 
-        PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+        PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes.ToString(), 1);
@@ -401,9 +401,9 @@ public class SceneManager : MonoBehaviour
 
             Analytics.Analytics.CustomEvent("Start Application", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
                 { "Language", LocalizationManager.Instance.LanguageCode },
-                { "Bundle Version", 14 },
+                { "Bundle Version", Constants.BUNDLE_VERSION },
                 { "Platform", Constants.PLATFORM }
             });
         }
@@ -522,8 +522,7 @@ public class SceneManager : MonoBehaviour
 
     public bool CheckTutorial()
     {
-        bool check = PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.Id.ToString(), 0) == 0;
-        return check;
+        return PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.Id.ToString(), 0) == 0;
     }
 
     public bool IsTutorialReady()
@@ -570,7 +569,7 @@ public class SceneManager : MonoBehaviour
     {
         NetworkCommunication.Instance.ResetAllData(true);
 
-        PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+        PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove.ToString(), 1);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes.ToString(), 1);
@@ -981,7 +980,7 @@ public class SceneManager : MonoBehaviour
                 break;
         }
 
-        challengeMul = Mathf.Min(challengeMul, 5);
+        challengeMul = Mathf.Min(challengeMul, Constants.MAX_CHALLENGE);
 
         return challengeMul;
     }
@@ -998,7 +997,7 @@ public class SceneManager : MonoBehaviour
         switch (_currentGameInfo.Id)
         {
             case GameId.RoverRanger:
-                if(_challenges["RoverRanger-Challenge"] >= 5)
+                if(_challenges["RoverRanger-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1008,7 +1007,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.GustyGrove:
-                if(_challenges["GustyGrove-Challenge"] >= 5)
+                if(_challenges["GustyGrove-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1018,7 +1017,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.GalacticGateways:
-                if(_challenges["GalacticGateways-Challenge"] >= 5)
+                if(_challenges["GalacticGateways-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1028,7 +1027,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.BeamingBoxes:
-                if (_challenges["CrazyCrane-Challenge"] >= 5)
+                if (_challenges["CrazyCrane-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1038,7 +1037,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.KineticConsole:
-                if(_challenges["PipeStripes-Challenge"] >= 5)
+                if(_challenges["PipeStripes-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1048,7 +1047,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.SimpleStrider:
-                if(_challenges["SimpleStrider-Challenge"] >= 5)
+                if(_challenges["SimpleStrider-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1058,7 +1057,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.ChronoCombine:
-                if(_challenges["ChronoCombine-Challenge"] >= 5)
+                if(_challenges["ChronoCombine-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1068,7 +1067,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.DynamicDash:
-                if(_challenges["DynamicDash-Challenge"] >= 5)
+                if(_challenges["DynamicDash-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1078,7 +1077,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.BubblingAbyss:
-                if(_challenges["eid_1969-Challenge"] >= 5)
+                if(_challenges["eid_1969-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1088,7 +1087,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.CreationStation:
-                if (_challenges["CreationStation-Challenge"] >= 5)
+                if (_challenges["CreationStation-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1098,7 +1097,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.TerraRova:
-                if (_challenges["TerraRova-Challenge"] >= 5)
+                if (_challenges["TerraRova-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1108,7 +1107,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.OuterOrbit:
-                if (_challenges["OuterOrbit-Challenge"] >= 5)
+                if (_challenges["OuterOrbit-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1118,7 +1117,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.DepthDodge:
-                if (_challenges["DepthDodge-Challenge"] >= 5)
+                if (_challenges["DepthDodge-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1128,7 +1127,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.TotalRecall:
-                if (_challenges["TotalRecall-Challenge"] >= 5)
+                if (_challenges["TotalRecall-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1138,7 +1137,7 @@ public class SceneManager : MonoBehaviour
                 }
                 break;
             case GameId.ThrustVector:
-                if (_challenges["ThrustVector-Challenge"] >= 5)
+                if (_challenges["ThrustVector-Challenge"] >= Constants.MAX_CHALLENGE)
                 {
                     challengeNum = int.MaxValue;
                 }
@@ -1359,7 +1358,7 @@ public class SceneManager : MonoBehaviour
     {
         if (extraAssets.Length > 0)
         {
-            int version = 1;
+            int version = Constants.ASSET_VERSION;
             _introAssetBundle = AssetBundleManager.GetAssetBundles(extraAssets, version);
             if (_introAssetBundle == null)
             {
@@ -1376,7 +1375,7 @@ public class SceneManager : MonoBehaviour
 
     IEnumerator DownloadIntroProgress()
     {
-        int version = 1;
+        int version = Constants.ASSET_VERSION;
         yield return StartCoroutine(AssetBundleManager.DownloadAssetBundles(extraAssets, version));
         _introAssetBundle = AssetBundleManager.GetAssetBundles(extraAssets, version);
     }
@@ -1394,7 +1393,7 @@ public class SceneManager : MonoBehaviour
 
     public IEnumerator LoadDialogBundleWithCache<T>(string name) where T : UnityEngine.Object
     {
-        int version = 1;
+        int version = Constants.ASSET_VERSION;
 
         if (_introAssetBundle == null)
         {
@@ -1412,14 +1411,14 @@ public class SceneManager : MonoBehaviour
 
     public IEnumerator LoadBundleWithCache<T>(string name) where T : UnityEngine.Object
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 
         yield return StartCoroutine(AssetBundleManager.LoadObject<T>(_currentGameInfo, version, name));
     }
 
     public void UnloadAssetBundle(bool allObjects = true)
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 
         if (_assetBundle != null)
         {
@@ -1433,7 +1432,7 @@ public class SceneManager : MonoBehaviour
     {
         if (extraAssets.Length > 0)
         {
-            int version = 1;
+            int version = Constants.ASSET_VERSION;
 
             if (_introAssetBundle != null)
             {
@@ -1495,7 +1494,7 @@ public class SceneManager : MonoBehaviour
         {
             UnloadIntroAssetBundle(true);
 
-            int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+            int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
             _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
             AssetBundleManager.OnFailed += FailedLoadBundle;
 
@@ -1675,7 +1674,7 @@ public class SceneManager : MonoBehaviour
                 {
                     ForegroundManager.Instance.ShowLoader();
 
-                    int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+                    int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
                     _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
                     AssetBundleManager.OnFailed += FailedLoadBundle;
 
@@ -1694,7 +1693,7 @@ public class SceneManager : MonoBehaviour
 
     IEnumerator DownloadProgress()
     {
-        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+        int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
         yield return StartCoroutine(AssetBundleManager.DownloadAssetBundle(_currentGameInfo, version));
         _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
         PlayerPrefs.SetInt("BigTimeGameUnlock" + _currentGameInfo.Id.ToString(), 1);

@@ -251,18 +251,18 @@ public class PlatformPanelManager : MonoBehaviour {
 	IEnumerator Start () {
 		Analytics.CustomEvent("Start Application", new Dictionary<string, object>
             {
-                { "Version", "2.9.3" },
+                { "Version", Constants.BIGTIME_PLATFORM_VERSION },
 				{ "Language", LocalizationManager.Instance.LanguageCode },
-				{ "Bundle Version", 14 },
+				{ "Bundle Version", Constants.BUNDLE_VERSION },
 				{ "Platform", Constants.PLATFORM }
             });
 
 		if (Constants.IsFirstLogin) {
 			Analytics.CustomEvent("First Launch", new Dictionary<string, object>
 				{
-					{ "Version", "2.9.3" },
+					{ "Version", Constants.BIGTIME_PLATFORM_VERSION },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
-					{ "Bundle Version", 14 },
+					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
 				});
 		}
@@ -271,13 +271,13 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		System.Environment.SetEnvironmentVariable("MONO_REFLECTION_SERIALIZER", "yes");
 
-		if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != 14) {
+		if (PlayerPrefs.GetInt("BigTimeBundleVersion", -1) != Constants.BUNDLE_VERSION) {
 			Caching.CleanCache();
 		}
 
 		// Load init values
 		Constants.INVITE_LIMIT = PlayerPrefs.GetInt("BigTimeFacebookInviteLimit", Constants.INVITE_LIMIT);
-		PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+		PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
 
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove + "", 1);
@@ -324,9 +324,9 @@ public class PlatformPanelManager : MonoBehaviour {
 
 			Analytics.CustomEvent("Start Application", new Dictionary<string, object>
 				{
-					{ "Version", "2.9.3" },
+					{ "Version", Constants.BIGTIME_PLATFORM_VERSION },
 					{ "Language", LocalizationManager.Instance.LanguageCode },
-					{ "Bundle Version", 14 },
+					{ "Bundle Version", Constants.BUNDLE_VERSION },
 					{ "Platform", Constants.PLATFORM }
 				});
 		}
@@ -418,8 +418,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	}
 
 	public bool CheckTutorial () {
-		bool needTutorial = PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.IdAsString, 0) == 0;
-		return needTutorial;
+		return PlayerPrefs.GetInt("BigTimeInGameTutorial" + _currentGameInfo.IdAsString, 0) == 0;
 	}
 
 	public bool IsTutorialComplete () {
@@ -461,7 +460,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	public void ClearAllCache () {
 		NetworkCommunication.Instance.ResetAllData(true);
 
-		PlayerPrefs.SetString("BigTimeCurrentVersion", "2.9.3");
+		PlayerPrefs.SetString("BigTimeCurrentVersion", Constants.BIGTIME_PLATFORM_VERSION);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.KineticConsole + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.GustyGrove + "", 1);
 		PlayerPrefs.SetInt("BigTimeGameUnlock" + GameId.BeamingBoxes + "", 1);
@@ -586,16 +585,14 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		// Start challenge send priority
 		if (NetworkCommunication.Instance.registered && !Constants.IS_FIRST_TIME_TUTORIAL) {
-			long ticketCount = GetChallengeNum();
-			if (ticketCount >= int.MaxValue) {
+			long challengeNum = GetChallengeNum();
+			if (challengeNum >= int.MaxValue) {
 				CallLeaderboard();
 				return;
 			} 
 			
 			string ticketName = string.Empty;
-			long ticketTogo = 0;
-			ticketTogo = scoreNum;
-			if (ticketTogo >= ticketCount) {
+			if (scoreNum >= challengeNum) {
 				switch (gameInfo.Id) {
 					case GameId.BeamingBoxes:
 						ticketName = "CrazyCrane-Challenge";
@@ -654,11 +651,11 @@ public class PlatformPanelManager : MonoBehaviour {
 				ShowEndGamePopup.onPopupClosed += CallLeaderboard;
 				Gameover gProgressDisplay = _gameScene.gameoverPanel;
 				if (gProgressDisplay != null) {
-					int nextTicketCount = GetChallengeNum();
-					if (nextTicketCount >= int.MaxValue) {
+					int nextChallengeNum = GetChallengeNum();
+					if (nextChallengeNum >= int.MaxValue) {
 						gProgressDisplay.ShowChallenge(new string[] { "YOU", "ARE", "AWESOME!" });
 					} else {
-						gProgressDisplay.ShowChallenge(new string[] { "Next Bonus", "@", Conversion.AddCommas(nextTicketCount) });
+						gProgressDisplay.ShowChallenge(new string[] { "Next Bonus", "@", Conversion.AddCommas(nextChallengeNum) });
 					}
 				}
 			} else {
@@ -817,7 +814,7 @@ public class PlatformPanelManager : MonoBehaviour {
 				break;
 		}
 
-		challnegeTimes = Mathf.Min(challnegeTimes, 5);
+		challnegeTimes = Mathf.Min(challnegeTimes, Constants.MAX_CHALLENGE);
 		return challnegeTimes;
 	}
 
@@ -829,112 +826,112 @@ public class PlatformPanelManager : MonoBehaviour {
 
 		switch (_currentGameInfo.Id) {
 			case GameId.RoverRanger:
-				if (_challenges["RoverRanger-Challenge"] >= 5) {
+				if (_challenges["RoverRanger-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["RoverRanger-Challenge"] * 25;
 				}
 				break;
 			case GameId.GustyGrove:
-				if (_challenges["GustyGrove-Challenge"] >= 5) {
+				if (_challenges["GustyGrove-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["GustyGrove-Challenge"] * 25;
 				}
 				break;
 			case GameId.MiniGame:
-				if (_challenges["GameLetsLeap-Challenge"] >= 5) {
+				if (_challenges["GameLetsLeap-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 15 + _challenges["GameLetsLeap-Challenge"] * 25;
 				}
 				break;
 			case GameId.GalacticGateways:
-				if (_challenges["GalacticGateways-Challenge"] >= 5) {
+				if (_challenges["GalacticGateways-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["GalacticGateways-Challenge"] * 25;
 				}
 				break;
 			case GameId.BeamingBoxes:
-				if (_challenges["CrazyCrane-Challenge"] >= 5) {
+				if (_challenges["CrazyCrane-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["CrazyCrane-Challenge"] * 10;
 				}
 				break;
 			case GameId.KineticConsole:
-				if (_challenges["PipeStripes-Challenge"] >= 5) {
+				if (_challenges["PipeStripes-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["PipeStripes-Challenge"] * 10;
 				}
 				break;
 			case GameId.SimpleStrider:
-				if (_challenges["SimpleStrider-Challenge"] >= 5) {
+				if (_challenges["SimpleStrider-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["SimpleStrider-Challenge"] * 20;
 				}
 				break;
 			case GameId.ChronoCombine:
-				if (_challenges["ChronoCombine-Challenge"] >= 5) {
+				if (_challenges["ChronoCombine-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["ChronoCombine-Challenge"] * 10;
 				}
 				break;
 			case GameId.DynamicDash:
-				if (_challenges["DynamicDash-Challenge"] >= 5) {
+				if (_challenges["DynamicDash-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["DynamicDash-Challenge"] * 20;
 				}
 				break;
 			case GameId.BubblingAbyss:
-				if (_challenges["eid_1969-Challenge"] >= 5) {
+				if (_challenges["eid_1969-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["eid_1969-Challenge"] * 25;
 				}
 				break;
 			case GameId.CreationStation:
-				if (_challenges["CreationStation-Challenge"] >= 5) {
+				if (_challenges["CreationStation-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 25 + _challenges["CreationStation-Challenge"] * 25;
 				}
 				break;
 			case GameId.TerraRova:
-				if (_challenges["TerraRova-Challenge"] >= 5) {
+				if (_challenges["TerraRova-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["TerraRova-Challenge"] * 20;
 				}
 				break;
 			case GameId.OuterOrbit:
-				if (_challenges["OuterOrbit-Challenge"] >= 5) {
+				if (_challenges["OuterOrbit-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["OuterOrbit-Challenge"] * 20;
 				}
 				break;
 			case GameId.DepthDodge:
-				if (_challenges["DepthDodge-Challenge"] >= 5) {
+				if (_challenges["DepthDodge-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["DepthDodge-Challenge"] * 20;
 				}
 				break;
 			case GameId.TotalRecall:
-				if (_challenges["TotalRecall-Challenge"] >= 5) {
+				if (_challenges["TotalRecall-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 10 + _challenges["TotalRecall-Challenge"] * 10;
 				}
 				break;
 			case GameId.ThrustVector:
-				if (_challenges["ThrustVector-Challenge"] >= 5) {
+				if (_challenges["ThrustVector-Challenge"] >= Constants.MAX_CHALLENGE) {
 					challenge = int.MaxValue;
 				} else {
 					challenge = 20 + _challenges["ThrustVector-Challenge"] * 20;
@@ -1142,12 +1139,12 @@ public class PlatformPanelManager : MonoBehaviour {
     }
 
 	public IEnumerator LoadBundleWithCache <T>(string name) where T : UnityEngine.Object {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		yield return StartCoroutine(AssetBundleManager.LoadObject<T>(_currentGameInfo, version, name));
 	}
 
 	public void UnloadAssetBundle (bool allObjects = true) {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		if (_assetBundle != null) {
 			AssetBundleManager.Unload(_currentGameInfo, version, true);
 			AssetBundleManager.OnFailed -= FailedLoadBundle;
@@ -1190,7 +1187,7 @@ public class PlatformPanelManager : MonoBehaviour {
                 GameUIScene.SetActive(false);
                 MainUIScene.SetActive(false);
                 IntroUIScene.SetActive(false);
-                DailyBonusScene = Instantiate(DailyBonusScenePrefab) as GameObject;
+                DailyBonusScene = Instantiate(DailyBonusScenePrefab);
                 DailyBonusScene.SetActive(true);
                 break;
 		}
@@ -1275,7 +1272,7 @@ public class PlatformPanelManager : MonoBehaviour {
 		                                         (string obj) => {
 			                                         ForegroundManager.Instance.ShowLoader(true);
 
-			                                         int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+			                                         int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 			                                         _assetBundle = AssetBundleManager.GetAssetBundle(_currentGameInfo, version);
 			                                         AssetBundleManager.OnFailed += FailedLoadBundle;
 			                                         if (_assetBundle == null) {
@@ -1289,7 +1286,7 @@ public class PlatformPanelManager : MonoBehaviour {
 	}
 
 	IEnumerator DownloadProgress () {
-		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", 14);
+		int version = PlayerPrefs.GetInt("BigTimeBundleVersion", Constants.BUNDLE_VERSION);
 		
 		yield return StartCoroutine(AssetBundleManager.DownloadAssetBundle(_currentGameInfo, version));
 

@@ -95,7 +95,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
     {
         bool rewarded = false;
         int currentEventIndex = int.Parse(appReward);
-        if (currentEventIndex == 5) return false;
+        if (currentEventIndex == (int)REWARDTYPE.OPEN_MOREGAMES) return false;
 
         if (!_receivedTicketList.Contains(currentEventIndex))
         {
@@ -138,7 +138,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
     //Connect to APP
     public long GetReward()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex))
         {
@@ -166,7 +166,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
         {
             return false;
         }
-        if(ExclusiveConstants.SINGLE_GAME_PLATFORM == true)
+        if(ExclusiveConstants.SINGLE_GAME_PLATFORM)
         {
             if(rewardType == REWARDTYPE.OPEN_BIGTIME || rewardType == REWARDTYPE.OPEN_MOREGAMES)
             {
@@ -198,7 +198,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public string GetBonusEventID()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex) || NetworkCommunication.Instance.isOnline == false)
         {
@@ -210,7 +210,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public string GetBonusEventCode()
     {
-        int eventIndex = 0;
+        int eventIndex = (int)REWARDTYPE.NONE;
 
         if (_receivedTicketList.Contains(eventIndex) || NetworkCommunication.Instance.isOnline == false)
         {
@@ -234,7 +234,7 @@ public class PlatformOfferRewardsManager : MonoBehaviour
                 ForegroundManager.Instance.stripPanel.UpdateTicketOnly(true);
                 ForegroundManager.Instance.stripPanel.UpdateLevelBar();
 
-                if (ExclusiveConstants.SINGLE_GAME_PLATFORM == true)
+                if (ExclusiveConstants.SINGLE_GAME_PLATFORM)
                 {
                     Analytics.CustomEvent("Ads Completed Per User", new Dictionary<string, object>
                     {
@@ -276,6 +276,6 @@ public class PlatformOfferRewardsManager : MonoBehaviour
 
     public void AddRewardToUserData()
     {
-        updateReceivedTickets(((int)PlatformOfferRewardsManager.REWARDTYPE.NONE).ToString());
+        updateReceivedTickets(((int)REWARDTYPE.NONE).ToString());
     }
 }
