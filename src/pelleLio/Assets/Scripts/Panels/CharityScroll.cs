@@ -73,7 +73,7 @@ public class CharityScroll : Panel {
 
 					charities[i].gameObject.SetActive(true);
 					
-					float result = (float)donation / (float)Constants.MAX_CHARITY_TICKETS;
+					float result = (float)donation / Constants.MAX_CHARITY_TICKETS;
 					int percent = Mathf.RoundToInt(result * 100);
 
 					total += percent;
