@@ -957,10 +957,10 @@ public class Gameover : Panel {
 		PlatformDebugConsole.Print("onSaveMomentFailedEvent: " + param);
 		ToggleInteractiveButtons(true);
 	}
-	private void onSaveMomentFinishedEvent (bool flag) {
-		UnityEngine.Debug.Log("onSaveMomentFinishedEvent ---- " + flag);
+	private void onSaveMomentFinishedEvent (bool hasReward) {
+		UnityEngine.Debug.Log("onSaveMomentFinishedEvent ---- " + hasReward);
 
-		if (flag == true)  {
+		if (hasReward == true)  {
 			Kiip.showPoptart();
 		} else {
 			ToggleInteractiveButtons(true);
