@@ -120,7 +120,7 @@ public class Bank : Panel {
 
 		N100.onClick.AddListener(ClickSendingData100);
 		N1K.onClick.AddListener(ClickSendingData1K);
-		N10K.onClick.AddListener(ClickSendingDataAll);
+		N10K.onClick.AddListener(ClickSendingData10K);
 	}
 
 	public override void RemoveListeners() {
@@ -183,7 +183,7 @@ public class Bank : Panel {
 		ClickSendingData(Encryption.Encrypt(KEY, IV, 1000));
 	}
 
-	void ClickSendingDataAll() {
+	void ClickSendingData10K() {
 		ClickSendingData(Encryption.Encrypt(KEY, IV, 10000));
 	}
 
