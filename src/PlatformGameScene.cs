@@ -308,21 +308,21 @@ public class PlatformGameScene : Scene
     }
 
     #endregion
-    private GameObject StarBar;
+    private GameObject _starBar;
 
     public void ShowStars(bool show)
     {
-        if(this.StarBar == null)
+        if(_starBar == null)
         {
-            this.StarBar = GameObject.Find("StarBar");
+            _starBar = GameObject.Find("StarBar");
         }
-        if(this.StarBar != null)
+        if(_starBar != null)
         {
-            if(this.StarBar.GetComponentInChildren<ChallengeStarTitleSprite>()!=null)
+            if(_starBar.GetComponentInChildren<ChallengeStarTitleSprite>()!=null)
             {
                 if (PlatformPanelManager.Instance.isSetChallenge)
                 {
-                    this.StarBar.GetComponentInChildren<ChallengeStarTitleSprite>().ShowChallenge(PlatformPanelManager.Instance.gameInfo.Id);
+                    _starBar.GetComponentInChildren<ChallengeStarTitleSprite>().ShowChallenge(PlatformPanelManager.Instance.gameInfo.Id);
                 }
             }
         }
