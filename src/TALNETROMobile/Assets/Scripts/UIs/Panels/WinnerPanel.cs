@@ -98,9 +98,9 @@ public class WinnerPanel : Panel
 		_ticketText.ReplaceWithNumber(false, tickets, null);
 	}
 	
-	private void UpdateLike(int num)
+	private void UpdateLike(int likes)
 	{
-		_likeText.ReplaceWithNumber(true, num, null);
+		_likeText.ReplaceWithNumber(true, likes, null);
 	}
 	
 	private void CheckTime(System.DateTime date)
@@ -190,8 +190,8 @@ public class WinnerPanel : Panel
 	#region Actions
 	private void OnDoubleClick()
 	{
-		string str = "BigTimeLikeTALNETRO" + Constants.CURRENT_TALNETRO.WinnerId;
-		bool isLike = PlayerPrefs.GetInt(str, 0) == 0 ? false : true;
+		string likeKey = "BigTimeLikeTALNETRO" + Constants.CURRENT_TALNETRO.WinnerId;
+		bool isLike = PlayerPrefs.GetInt(likeKey, 0) == 0 ? false : true;
 		if (!isLike)
 		{
 			heart.Play("Open");
@@ -199,7 +199,7 @@ public class WinnerPanel : Panel
 			Constants.CURRENT_TALNETRO.NumLikes++;
 			UpdateLike(Constants.CURRENT_TALNETRO.NumLikes);
 			TimeManager.Instance.AnimatorDelayed(heart, "Closed", DisabledHeart, true);
-			PlayerPrefs.SetInt(str, 1);
+			PlayerPrefs.SetInt(likeKey, 1);
 		}
 	}
 	
