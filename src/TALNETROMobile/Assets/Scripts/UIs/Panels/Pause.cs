@@ -96,48 +96,48 @@ public class Pause : Panel
 	
 	private void LoadImage()
 	{
-		string temp = string.Empty;
+		string imageName = string.Empty;
 		switch (_currentChar)
 		{
 			case CHARACTER.Frendal:
-				temp = "frendal_illustration";
+				imageName = "frendal_illustration";
 				break;
 			case CHARACTER.Flora:
-				temp = "flora_illustration";
+				imageName = "flora_illustration";
 				break;
 			case CHARACTER.Boady:
-				temp = "boady_illustration";
+				imageName = "boady_illustration";
 				break;
 			case CHARACTER.George:
-				temp = "george_illustration";
+				imageName = "george_illustration";
 				break;
 			case CHARACTER.Ayce:
-				temp = "ayce_illustration";
+				imageName = "ayce_illustration";
 				break;
 			case CHARACTER.Luna:
-				temp = "luna_illustration";
+				imageName = "luna_illustration";
 				break;
 			case CHARACTER.Pops:
-				temp = "pops_illustration";
+				imageName = "pops_illustration";
 				break;
 			case CHARACTER.Celeste:
-				temp = "celeste_illustration";
+				imageName = "celeste_illustration";
 				break;
 			case CHARACTER.Phil:
-				temp = "phil_illustration";
+				imageName = "phil_illustration";
 				break;
 			case CHARACTER.Nolyc:
-				temp = "nolyc_illustration";
+				imageName = "nolyc_illustration";
 				break;
 			case CHARACTER.Doge:
-				temp = "doge_illustration";
+				imageName = "doge_illustration";
 				break;
 		}
 		
-		_sprite = Resources.Load<Sprite>(IMAGE_PATH + temp);
+		_sprite = Resources.Load<Sprite>(IMAGE_PATH + imageName);
 		if (_sprite == null)
 		{
-			StartCoroutine(WaitForLoadImage(temp));
+			StartCoroutine(WaitForLoadImage(imageName));
 		}
 		else
 		{
