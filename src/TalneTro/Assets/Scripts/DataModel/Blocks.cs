@@ -16,16 +16,4 @@ namespace DB
         public Sprite Sprite { get { return sprite; } }
     }
 
-    public class Characters : Database<Character>
-    {}
-
-    [Serializable]
-    public class Character : Data
-    {
-        [SerializeField]
-        private Animator prefab;
-
-        public Animator Prefab { get { return prefab; } }
-    }
-
 }
